@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Tiled2Unity
+{
+    /// <summary>
+    /// Marker type only. All data lives in TmxObject.
+    /// </summary>
+    public class PolygonObject : TmxObject
+    {
+    }
+}

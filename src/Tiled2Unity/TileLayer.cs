@@ -1,0 +1,9 @@
+namespace Tiled2Unity
+{
+    /// <summary>
+    /// Marker type for tile layers. It adds nothing to Layer.
+    /// </summary>
+    public class TileLayer : Layer
+    {
+    }
+}
