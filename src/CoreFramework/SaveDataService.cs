@@ -132,7 +132,8 @@ namespace CoreFramework
 				// stays true.
 				m_saveThread = new Thread(new ThreadStart(DoSaveJobThreaded))
 				{
-					Name = k_saveThreadName
+					Name = k_saveThreadName,
+					IsBackground = true
 				};
 				m_saveThread.Start();
 				

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using CoreFramework;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 namespace Goth
 {
 	using CoreFramework;
-	using CoreFramework.Director;
 	using MoreMountains.CorgiEngine;
 	using MoreMountains.Tools;
 	using UnityEngine;

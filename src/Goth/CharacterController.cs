@@ -110,7 +110,7 @@ namespace Goth
                 m_healthComponent.OnDeath += OnDeath;
             }
 
-            m_notificationService.AddObserver(Notifications.SuccessCeremonyMainBegan, OnSuccessCeremonyMainBegan);
+            m_notificationService.AddObserver(GothNotifications.k_successCeremonyMainBegan, OnSuccessCeremonyMainBegan);
         }
 
         protected virtual void StopEventListening()

@@ -380,7 +380,7 @@ namespace Goth
 				dialog.OnPurchaseCancelled -= OnCharacterPurchaseCancelled;
 
 				m_account.Withdraw ( "Premium", m_purchaseCost );
-				m_audioService.Play2DSound ( "PremiumCurrency", Goth.AudioService.AudioType.SFX );
+				m_audioService.Play2DSound ( "PremiumCurrency" );
 				// The deposit must happen before Refresh so GetCharacterCost sees the character as
 				// owned and returns 0.
 				m_account.Deposit ( m_targetPlayerType.ToString (), 1 );

@@ -301,7 +301,7 @@ namespace Goth
 		public void TriggerToggleInfo ()
 		{
 			// The sound is picked from the state before the toggle: negative when closing the bio.
-			m_audioService.Play2DSound ( m_showingBio ? "ButtonSelect_Negative" : "ButtonSelect_Positive", Goth.AudioService.AudioType.UI );
+			m_audioService.Play2DSound ( m_showingBio ? "ButtonSelect_Negative" : "ButtonSelect_Positive" );
 
 			m_showingBio = !m_showingBio;
 			m_objectBioContainer.SetActive ( m_showingBio );

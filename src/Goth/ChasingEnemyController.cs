@@ -1,7 +1,6 @@
 namespace Goth
 {
 	using CoreFramework;
-	using CoreFramework.Director;
 	using DG.Tweening;
 	using DG.Tweening.Core;
 	using DG.Tweening.Plugins.Options;

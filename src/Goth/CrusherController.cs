@@ -125,7 +125,7 @@ namespace Goth
             // Guard keeps a second looping move sound from starting if this state is entered while
             // one is still held.
             if (m_audioMoving == null)
-                m_audioMoving = m_audioService.Play3DSound(Sounds.CrusherMoving, position);
+                m_audioMoving = m_audioService.Play3DSound(AudioKeys.Sfx.k_crusherMoving, position);
         }
 
         private void UpdateMovingState()
@@ -147,11 +147,11 @@ namespace Goth
                 m_audioMoving = null;
             }
 
-            m_notificationService.PostNotification(NotificationType.ShakeCamera, null, k_shakeData);
+            m_notificationService.PostNotification(GothNotifications.k_shakeCamera, null, k_shakeData);
             
             var position = m_view.transform.position;
             position.z = 0.0f;
-            m_audioService.Play3DSound(Sounds.CrusherLanding, position);
+            m_audioService.Play3DSound(AudioKeys.Sfx.k_crusherLanding, position);
         }
 
         private void OnMovingCompleted()

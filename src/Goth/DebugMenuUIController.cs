@@ -131,13 +131,13 @@ namespace Goth
         public void OnAddGrindPressed()
         {
             BankAccount account = GlobalDirector.Service<BankService>().GetAccount(m_accountID);
-            account.Deposit(BankConstants.k_currencyGrind, m_grindAmount);
+            account.Deposit(GothIdentifiers.k_currencyGrind, m_grindAmount);
         }
 
         public void OnRemoveGrindPressed()
         {
             BankAccount account = GlobalDirector.Service<BankService>().GetAccount(m_accountID);
-            account.Withdraw(BankConstants.k_currencyGrind, m_grindAmount);
+            account.Withdraw(GothIdentifiers.k_currencyGrind, m_grindAmount);
         }
 
         public void OnGrindAmountChanged(string grindString)
@@ -183,7 +183,7 @@ namespace Goth
             // state rather than all being set alike.
             DebugToggleComponent[] components = FindObjectsOfType<DebugToggleComponent>();
             foreach(DebugToggleComponent component in components) {
-                if(component.m_type == DebugToggleType.Checkpoints) {
+                if(component.m_type == DebugToggleType.Checkpoint) {
                     component.ToggleObjects();
                 }
             }

@@ -8,7 +8,7 @@ namespace Goth
     /// </summary>
     public sealed class DebugToggleComponent : MonoBehaviour
     {
-        public DebugToggleType m_type = DebugToggleType.Checkpoints;
+        public DebugToggleType m_type = DebugToggleType.Checkpoint;
         [SerializeField]
         private List<GameObject> m_objectsToToggle = new List<GameObject>();
 

@@ -23,7 +23,7 @@ namespace Goth
     
     public override void TriggerButtonAction()
     {
-      m_notificationService.PostNotification(Notifications.LevelProgressionEnd);
+      m_notificationService.PostNotification(GothNotifications.k_completedLevel);
 
       Vector3 pos = new Vector3();
       pos = transform.position;

@@ -119,7 +119,7 @@ namespace Goth
             this.MMEventStartListening<MMStateChangeEvent<MoreMountains.CorgiEngine.CharacterStates.MovementStates>>();
             this.MMEventStartListening<MMDamageTakenEvent>();
             this.MMEventStartListening<MMStompEvent>();
-            m_notificationService.AddObserver(NotificationType.PlayerKilled, OnPlayerKilled);
+            m_notificationService.AddObserver(GothNotifications.k_playerKilled, OnPlayerKilled);
         }
         protected override void StopEventListening()
         {
@@ -129,7 +129,7 @@ namespace Goth
             this.MMEventStopListening<MMStompEvent>();
             if (m_notificationService != null)
             {
-                m_notificationService.RemoveObserver(NotificationType.PlayerKilled, OnPlayerKilled);
+                m_notificationService.RemoveObserver(GothNotifications.k_playerKilled, OnPlayerKilled);
             }
         }
         protected override void OnDeathFadeComplete()

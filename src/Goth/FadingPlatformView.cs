@@ -56,12 +56,12 @@ namespace Goth
             }
             else if (index == 0)
             {
-                if (m_type == Type.Normal || m_type == Type.LeftCapped)
+                if (m_type == Type.FullyCapped || m_type == Type.LeftCapped)
                     sprite = GetSprite(m_theme, m_reactiveType, "Left");
             }
             else if (index == size - 1)
             {
-                if (m_type == Type.Normal || m_type == Type.RightCapped)
+                if (m_type == Type.FullyCapped || m_type == Type.RightCapped)
                     sprite = GetSprite(m_theme, m_reactiveType, "Right");
             }
 

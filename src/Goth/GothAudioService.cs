@@ -16,6 +16,14 @@ namespace Goth
         public const float k_defaultMaxDistance = 500f;
 
         /// <summary>
+        /// How a sound is placed; Positional sounds play in 3D at the position given.
+        /// </summary>
+        public enum AudioGroup
+        {
+            Positional
+        }
+
+        /// <summary>
         /// Limit and volume set for each channel when initialisation completes.
         /// </summary>
         private readonly Dictionary<AudioChannels, AudioChannelInfo> k_channelInfo = new Dictionary<AudioChannels, AudioChannelInfo>
@@ -38,6 +46,11 @@ namespace Goth
         };
 
         private HashSet<int> m_cachedMutedChannels = new HashSet<int>();
+
+        public AudioAdapter Play3DSound(string soundId, UnityEngine.Vector3 position, AudioGroup audioGroup, int timeSamples = 0)
+        {
+            return base.Play3DSound(soundId, position, timeSamples);
+        }
 
         public override void OnCompleteInitialisation()
         {

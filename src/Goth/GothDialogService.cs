@@ -110,8 +110,8 @@ namespace Goth
             m_notificationService = GlobalDirector.Service<NotificationService>();
 
             // Sequences start from notifications instead of direct calls.
-            m_notificationService.AddObserver((int)GothNotification.DialogSequenceBegan, TriggerDialogSequence);
-            m_notificationService.AddObserver((int)GothNotification.OverlayInFront, TriggerClearDialogOverlay);
+            m_notificationService.AddObserver((int)GothNotifications.k_dialogSequenceStart, TriggerDialogSequence);
+            m_notificationService.AddObserver((int)GothNotifications.k_clearDialogOverlay, TriggerClearDialogOverlay);
         }
 
         public override void OnUnregister()
@@ -472,9 +472,9 @@ namespace Goth
 			DialogSequenceData data = m_dialogDataLoader.GetItem(id);
 			if (data != null)
 			{
-                // The whole list goes into the queue as one entry, so the first dequeue returns
-                // that list, not a single line.
-                m_dialogSequenceQueue.Enqueue(data.m_data);
+                // Every line of the sequence is queued; the first is shown now and each click
+                // shows the next.
+                data.m_data.ForEach(m_dialogSequenceQueue.Enqueue);
 
                 // push the first one onto the dialog stack
                 DialogData firstData = m_dialogSequenceQueue.Dequeue();
@@ -513,7 +513,7 @@ namespace Goth
                 m_audioService.Play2DSound("DialogConcludes");
 
                 // we have finished the dialog
-                m_notificationService.PostNotification((int)GothNotification.DialogSequenceFinished);
+                m_notificationService.PostNotification((int)GothNotifications.k_dialogSequenceFinished);
             }
             else
             {

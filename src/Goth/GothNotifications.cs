@@ -6,7 +6,7 @@ namespace Goth
     public static class GothNotifications
     {
         /// <summary>
-        /// General game notifications run from 1 to 17.
+        /// General game notifications run from 1 to 18.
         /// </summary>
         public const int k_completedLevel = 1;
         public const int k_restartLevel = 2;
@@ -25,6 +25,10 @@ namespace Goth
         public const int k_lootBoxOpened = 15;
         public const int k_successCeremonyMainBegan = 16;
         public const int k_debugMenuToggled = 17;
+        /// <summary>
+        /// Posted when the player is placed at a checkpoint other than by a respawn.
+        /// </summary>
+        public const int k_checkpointUpdate = 18;
 
         /// <summary>
         /// Tutorial notifications start at 1000 so they stay apart from the general ids and can be
@@ -59,6 +63,11 @@ namespace Goth
         /// reuse 1023.
         /// </summary>
         public const int k_sceneChanged = 1023;
+
+        /// <summary>
+        /// Posted by the tutorial when it needs a running renovation cancelled before it continues.
+        /// </summary>
+        public const int k_tutorialCancelRenovation = 1024;
 
         /// <summary>
         /// Keys for values sent with a notification, for example the shake size and length with

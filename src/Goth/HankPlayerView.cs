@@ -27,7 +27,7 @@ namespace Goth
         {
             base.Initialise();
             m_notificationService = GlobalDirector.Service<NotificationService>();
-            m_notificationService.AddObserver(NotificationType.WeaponReloaded, OnWeaponReloaded);
+            m_notificationService.AddObserver(GothNotifications.k_weaponReload, OnWeaponReloaded);
         }
         public override void TriggerProjectile(System.Action callback = null)
         {

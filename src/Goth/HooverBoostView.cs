@@ -23,9 +23,9 @@ namespace Goth
             if (m_notificationService == null)
             {
                 m_notificationService = GlobalDirector.Service<NotificationService>();
-                m_notificationService.AddObserver(NotificationId.LevelCompleted, OnLevelCompleted);
-                m_notificationService.AddObserver(NotificationId.CharacterDied, OnPlayerKilled);
-                m_notificationService.AddObserver(NotificationId.CharacterRevived, OnPlayerRevived);
+                m_notificationService.AddObserver(GothNotifications.k_completedLevel, OnLevelCompleted);
+                m_notificationService.AddObserver(GothNotifications.k_playerKilled, OnPlayerKilled);
+                m_notificationService.AddObserver(GothNotifications.k_playerRevived, OnPlayerRevived);
             }
 
             // Each call replaces m_loopingAudio, so a second call without StopSfx leaves the

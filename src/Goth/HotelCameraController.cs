@@ -119,7 +119,7 @@ namespace Goth
 			if (wasFocusedOnLobby)
 			{
 				// focusing from the lobby, go to canonical vertical center
-				position = m_cameraPan.GetPositionOnAxis(0f);
+				position = m_cameraPan.GetPositionOnAxis(0f, 0f);
 			}
 			else
 			{
@@ -242,7 +242,7 @@ namespace Goth
             callback.SafeInvoke();
 
             // Lets the tutorial continue only once the camera has settled.
-            GlobalDirector.Service<TutorialService>().SetReadyToContinueTutorial(tutorialID);
+            GlobalDirector.Service<TutorialService>().SetReadyToContinueTutorial(tutorialID, true);
         }
 	}
 }

@@ -101,25 +101,25 @@ namespace Goth
         public void ClearGrindCurrency()
         {
             // Withdrawing the full current balance takes the currency to zero.
-            int grind = m_account.GetBalance(BankConstants.k_currencyGrind);
-            m_account.Withdraw(BankConstants.k_currencyGrind, grind);
+            int grind = m_account.GetBalance(GothIdentifiers.k_currencyGrind);
+            m_account.Withdraw(GothIdentifiers.k_currencyGrind, grind);
         }
 
         public void AddGrindCurrency(int amount)
         {
-            m_account.Deposit(BankConstants.k_currencyGrind, amount);
+            m_account.Deposit(GothIdentifiers.k_currencyGrind, amount);
         }
 
         public void ClearPremiumCurrency()
         {
-            int premium = m_account.GetBalance(BankConstants.k_currencyPremium);
-            m_account.Withdraw(BankConstants.k_currencyPremium, premium);
+            int premium = m_account.GetBalance(GothIdentifiers.k_currencyPremium);
+            m_account.Withdraw(GothIdentifiers.k_currencyPremium, premium);
             m_audioService.Play2DSound("PremiumCurrency", 0);
         }
 
         public void AddPremiumCurrency(int amount)
         {
-            m_account.Deposit(BankConstants.k_currencyPremium, amount);
+            m_account.Deposit(GothIdentifiers.k_currencyPremium, amount);
         }
 
         public void ClearLevelStars()

@@ -1,7 +1,6 @@
 namespace Goth
 {
 	using CoreFramework;
-	using CoreFramework.Director;
 	using CoreFramework.Json;
 	using UnityEngine;
 
@@ -30,8 +29,8 @@ namespace Goth
 
 			// Cast to GothAudioService so the Goth audio bank and sound types can be used.
 			m_audioService = GlobalDirector.Service<AudioService>() as GothAudioService;
-			m_audioService.LoadAudioBank(GothAudioBankType.HotelDecoration);
-			m_musicTrack = m_audioService.Play2DSound(GothAudioType.HotelLobbyMusic, (int)GothAudioLayerType.Music);
+			m_audioService.LoadAudioBank(AudioKeys.AudioBanks.k_hotelDecoration);
+			m_musicTrack = m_audioService.Play2DSound(AudioKeys.Music.k_hotelLobbyMusic, (int)AudioChannels.Music);
 
 			m_hotelDataService = GlobalDirector.Service<HotelDataService>();
 			m_hotelFactory = m_factoryProvider.RegisterFactory<HotelFactory>();
@@ -119,7 +118,7 @@ namespace Goth
 
 			if (m_audioService != null)
 			{
-				m_audioService.UnloadAudioBank(GothAudioBankType.HotelDecoration);
+				m_audioService.UnloadAudioBank(AudioKeys.AudioBanks.k_hotelDecoration);
 
 				// Unsubscribing here keeps the disposed director from receiving pause and resume
 				// callbacks.
@@ -159,7 +158,7 @@ namespace Goth
 				m_analyticsService.LogEvent("hotelAction");
 
 				GothSceneService sceneService = GlobalDirector.Service<SceneService>() as GothSceneService;
-				sceneService.SwitchToScene(GothSceneType.LevelSelect);
+				sceneService.SwitchToScene(SceneIdentifiers.k_sceneLevelSelect);
 			}
 		}
 

@@ -1,7 +1,6 @@
 namespace Goth
 {
 	using CoreFramework;
-	using CoreFramework.Director;
 	using CoreFramework.Json;
 	using UnityEngine;
 
@@ -41,7 +40,7 @@ namespace Goth
 			{
 				m_playPressed = true;
 
-				m_audioService.Play2DSound(GothAudioType.ButtonSelect_Positive, 0);
+				m_audioService.Play2DSound(AudioKeys.UI.k_buttonSelectPositive, 0);
 
 				//Log Analytics
 				m_analyticsService.LogParameter("missionID", "NA");
@@ -50,9 +49,9 @@ namespace Goth
 				m_analyticsService.LogParameter("UIAction", "click");
 				string UIName = "play";
 				m_analyticsService.LogParameter("UIName", UIName);
-				// GothSceneType.Landing is turned into a string here, so UILocation becomes its
-				// enum name followed by "_play".
-				string UILocation = string.Format("{0}_{1}", GothSceneType.Landing, UIName);
+				// SceneIdentifiers.k_sceneLanding is the scene name, so UILocation becomes
+				// "Landing" followed by "_play".
+				string UILocation = string.Format("{0}_{1}", SceneIdentifiers.k_sceneLanding, UIName);
 				m_analyticsService.LogParameter("UILocation", UILocation);
 				m_analyticsService.LogParameter("UIType", "button");
 				m_analyticsService.LogEvent("uiInteraction");
@@ -61,7 +60,7 @@ namespace Goth
 				{
 					// The callback runs after the level scene loads and gives its director the
 					// intro level and character, using level 1 as both zone and level.
-					m_sceneService.SwitchToScene(GothSceneType.Level, () =>
+					m_sceneService.SwitchToScene(SceneIdentifiers.k_sceneLevel, () =>
 					{
 						LevelLocalDirector levelDirector = FindObjectOfType<LevelLocalDirector>() as LevelLocalDirector;
 						levelDirector.Initialise(k_introLevel, k_introLevel, k_introPlayerType);
@@ -84,8 +83,8 @@ namespace Goth
 			m_analyticsService = GlobalDirector.Service<AnalyticsService>();
 			m_psdkService = PsdkService.Instance;
 			
-			m_audioService.LoadAudioBank(GothAudioBankType.LevelSelect);
-			m_musicTrack = m_audioService.Play2DSound(GothAudioType.SagaMapMusic, (int)GothAudioLayerType.Music);
+			m_audioService.LoadAudioBank(AudioKeys.AudioBanks.k_levelSelect);
+			m_musicTrack = m_audioService.Play2DSound(AudioKeys.Music.k_sagaMapMusic, (int)AudioChannels.Music);
 
 			GothDialogService dialogService = GlobalDirector.Service<DialogService>() as GothDialogService;
 			dialogService.CreateDialogObjects();
@@ -132,7 +131,7 @@ namespace Goth
 
 			if (m_audioService != null)
 			{
-				m_audioService.UnloadAudioBank(GothAudioBankType.Lobby);
+				m_audioService.UnloadAudioBank(AudioKeys.AudioBanks.k_lobby);
 				m_audioService = null;
 			}
 
@@ -157,7 +156,7 @@ namespace Goth
 			}
 			else
 			{
-				m_sceneService.SwitchToScene(GothSceneType.LevelSelect);
+				m_sceneService.SwitchToScene(SceneIdentifiers.k_sceneLevelSelect);
 			}
 		}
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using CoreFramework;
+using CoreFramework.Json;
 using DG.Tweening;
 using MoreMountains.CorgiEngine;
 using MoreMountains.Tools;
@@ -91,8 +92,8 @@ namespace Goth
             transform.position = m_cameraTarget = m_target.position + m_offset;
 
             m_notificationService = GlobalDirector.Service<NotificationService>();
-            m_notificationService.AddObserver(NotificationId.CharacterDied, OnPlayerKilled);
-            m_notificationService.AddObserver(NotificationId.ShakeCamera, OnShakeCamera);
+            m_notificationService.AddObserver(GothNotifications.k_playerKilled, OnPlayerKilled);
+            m_notificationService.AddObserver(GothNotifications.k_shakeCamera, OnShakeCamera);
 
             m_levelBounds = LevelManager.Instance.LevelBounds;
 
@@ -165,6 +166,28 @@ namespace Goth
             }
 
             m_lastTargetPosition = m_target.position;
+        }
+
+        /// <summary>
+        /// Glides the camera to look at a position (kept within the level bounds) and calls back
+        /// when it arrives. The target is dropped first so the follow does not pull the camera
+        /// elsewhere meanwhile; callers set it again in the callback, and the follow carries on
+        /// from where the glide ended.
+        /// </summary>
+        public void FocusOnPosition(Vector3 position, System.Action callback = null)
+        {
+            TweenUtils.Stop(m_translateTween, false);
+            RemoveTarget();
+
+            Vector3 cameraPosition = ClampPosition(position + m_offset);
+            m_cameraTarget = cameraPosition;
+
+            m_translateTween = transform.DOMove(cameraPosition, k_translateDuration).SetEase(Ease.InOutSine);
+            m_translateTween.OnComplete(() =>
+            {
+                m_translateTween = null;
+                callback.SafeInvoke();
+            });
         }
 
         public void RemoveTarget()

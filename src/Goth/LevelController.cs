@@ -390,18 +390,18 @@ namespace Goth
 
         private void StartBoostSelectionState()
         {
-            m_notificationService.AddObserver(NotificationID.SelectBoost, TutorialRefreshBoostUI);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialRefreshBoostUI, TutorialRefreshBoostUI);
 
             var bsLoader = GlobalDirector.Service<MetadataService>().GetLoader<BoostData>() as BoostDataLoader;
             Array all = Enum.GetValues(typeof(BoostType));
             foreach(BoostType type in all)
             {
-                if (type == BoostType.NA)
+                if (type == BoostType.None)
                 {
                     continue;
                 }
                 
-                // Every BoostType except NA must have a loader entry under its enum name, because
+                // Every BoostType except None must have a loader entry under its enum name, because
                 // the result is used without a null check.
                 var bsData = bsLoader.GetItem(type.ToString());
                 
@@ -449,8 +449,8 @@ namespace Goth
 
             m_currentMusic = m_audioService.Play2DSound( "GameplayMusic", 0 );
 
-            m_notificationService.AddObserver( NotificationID.PlayerReachedEnd, OnLevelSuccess );
-            m_notificationService.AddObserver( NotificationID.PlayerKilled, OnPlayerKilled );
+            m_notificationService.AddObserver( GothNotifications.k_completedLevel, OnLevelSuccess );
+            m_notificationService.AddObserver( GothNotifications.k_playerKilled, OnPlayerKilled );
 
             m_uiController.TriggerGameUI(false);
             m_timeService.Resume();
@@ -465,7 +465,7 @@ namespace Goth
 
             m_analyticsService.LogParameter("hpBalance", m_playerController.m_healthComponent.CurrentHealth);
             
-            m_analyticsService.LogEvent("missionStarted", invalidate: false);
+            m_analyticsService.LogEvent("missionStarted", null, false);
 
             m_progressionService.ProgressionData.m_lastEnteredLevel = m_levelNumber;
 

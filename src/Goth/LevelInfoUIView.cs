@@ -96,7 +96,7 @@ namespace Goth
 				m_subObjectiveViews.Add(subObjectiveView);
 			}
 
-			m_energyUI.Initialise(revealOnInitialise: false);
+			m_energyUI.Initialise(false);
 		}
 
 		public void Refresh(LevelContentData levelContentData)

@@ -1,7 +1,6 @@
 namespace Goth
 {
 	using CoreFramework;
-	using CoreFramework.Director;
 	using CoreFramework.Json;
 	using UnityEngine;
 	using UnityEngine.SceneManagement;
@@ -57,9 +56,9 @@ namespace Goth
 			m_factoryProvider.RegisterFactory<TriggerFactory>();
 
 			m_audioService = GlobalDirector.Service<AudioService>() as GothAudioService;
-			m_audioService.LoadAudioBank(GothAudioBankType.Level);
-			m_audioService.LoadAudioBank(GothAudioBankType.Enemy);
-			m_audioService.LoadAudioBank(GothAudioBankType.GenericCharacter);
+			m_audioService.LoadAudioBank(AudioKeys.AudioBanks.k_level);
+			m_audioService.LoadAudioBank(AudioKeys.AudioBanks.k_enemy);
+			m_audioService.LoadAudioBank(AudioKeys.AudioBanks.k_genericCharacter);
 
 			m_pooledObjectsService = GlobalDirector.Service<PooledObjectsService>() as GothPooledObjectsService;
 		}
@@ -68,9 +67,9 @@ namespace Goth
 		{
 			if (m_audioService != null)
 			{
-				m_audioService.UnloadAudioBank(GothAudioBankType.Level);
-				m_audioService.UnloadAudioBank(GothAudioBankType.Enemy);
-				m_audioService.UnloadAudioBank(GothAudioBankType.GenericCharacter);
+				m_audioService.UnloadAudioBank(AudioKeys.AudioBanks.k_level);
+				m_audioService.UnloadAudioBank(AudioKeys.AudioBanks.k_enemy);
+				m_audioService.UnloadAudioBank(AudioKeys.AudioBanks.k_genericCharacter);
 				m_audioService = null;
 			}
 
@@ -131,7 +130,7 @@ namespace Goth
 		{
 			// Add observers.
 			m_notificationService = GlobalDirector.Service<NotificationService>();
-			m_notificationService.AddObserver(NotificationType.ON_RESTART_LEVEL, OnRestartLevel);
+			m_notificationService.AddObserver(GothNotifications.k_restartLevel, OnRestartLevel);
 		}
 
 		/// <summary>

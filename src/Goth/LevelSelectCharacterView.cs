@@ -1,3 +1,4 @@
+using CoreFramework;
 using DG.Tweening;
 using Spine.Unity;
 using UnityEngine;

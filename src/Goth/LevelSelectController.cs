@@ -649,7 +649,7 @@ namespace Goth
                     // Notification 1002 is posted in the new scene's loaded callback, carrying the
                     // scene name.
                     m_notificationService.PostNotification(1002, null, notificationData);
-                }, muteAudio: false);
+                }, allowSameScene: false);
             }
         }
 
@@ -838,7 +838,7 @@ namespace Goth
                 // at that moment.
                 var localDirector = UnityEngine.Object.FindObjectOfType<LevelLocalDirector>();
                 localDirector.Initialise(zoneNumber, levelNumber, m_progressionService.ProgressionData.m_selectedPlayerType);
-            }, muteAudio: false);
+            }, allowSameScene: false);
         }
 
         private void StartZoneSelectState()
@@ -1484,7 +1484,7 @@ namespace Goth
                 {
                     var localDirector = UnityEngine.Object.FindObjectOfType<LevelSelectLocalDirector>();
                     localDirector.TriggerLevelCompleteCeremonyEnd(m_targetZone + 1);
-                }, muteAudio: true);
+                }, allowSameScene: true);
             }
         }
 
@@ -1756,7 +1756,7 @@ namespace Goth
                 if (!m_sceneService.IsTransitioning())
                 {
                     // Back on zone select reloads the LevelSelect scene.
-                    m_sceneService.SwitchToScene("LevelSelect", delegate { }, muteAudio: true);
+                    m_sceneService.SwitchToScene("LevelSelect", delegate { }, allowSameScene: true);
                 }
             }
             else if (m_fsm.IsInState(LevelSelectFSMDescriptor.State.ViewingZoneLevels))
@@ -1775,7 +1775,7 @@ namespace Goth
                    
                 if (!m_sceneService.IsTransitioning())
                 {
-                    m_sceneService.SwitchToScene("Landing", null, muteAudio: false);
+                    m_sceneService.SwitchToScene("Landing", null, allowSameScene: false);
                 }
             }
         }

@@ -87,25 +87,25 @@ namespace Goth
 
         public void ClearGrindCurrency()
         {
-            int grind = m_account.GetBalance(BankConstants.k_currencyGrind);
-            m_account.Withdraw(BankConstants.k_currencyGrind, grind);
+            int grind = m_account.GetBalance(GothIdentifiers.k_currencyGrind);
+            m_account.Withdraw(GothIdentifiers.k_currencyGrind, grind);
         }
 
         public void AddGrindCurrency(int amount)
         {
-            m_account.Deposit(BankConstants.k_currencyGrind, amount);
+            m_account.Deposit(GothIdentifiers.k_currencyGrind, amount);
         }
 
         public void ClearPremiumCurrency()
         {
-            int premium = m_account.GetBalance(BankConstants.k_currencyPremium);
-            m_account.Withdraw(BankConstants.k_currencyPremium, premium);
+            int premium = m_account.GetBalance(GothIdentifiers.k_currencyPremium);
+            m_account.Withdraw(GothIdentifiers.k_currencyPremium, premium);
             m_audioService.Play2DSound("PremiumCurrency", 0);
         }
 
         public void AddPremiumCurrency(int amount)
         {
-            m_account.Deposit(BankConstants.k_currencyPremium, amount);
+            m_account.Deposit(GothIdentifiers.k_currencyPremium, amount);
         }
 
         public void UnlockZone(int zoneNumber)
@@ -128,19 +128,19 @@ namespace Goth
 
         public void ClearEnergy()
         {
-            int energy = m_account.GetBalance(BankConstants.k_currencyEnergy);
-            m_account.Withdraw(BankConstants.k_currencyEnergy, energy);
+            int energy = m_account.GetBalance(GothIdentifiers.k_currencyStamina);
+            m_account.Withdraw(GothIdentifiers.k_currencyStamina, energy);
         }
 
         public void AddMaxEnergy()
         {
-            int currentEnergy = m_account.GetBalance(BankConstants.k_currencyEnergy);
-            int maxEnergy = m_account.GetMaximumBalance(BankConstants.k_currencyEnergy);
+            int currentEnergy = m_account.GetBalance(GothIdentifiers.k_currencyStamina);
+            int maxEnergy = m_account.GetMaximumBalance(GothIdentifiers.k_currencyStamina);
             // Only the missing amount is added. For example, a current value of 3 with a maximum
             // of 5 deposits 2, and a value already at or over the maximum adds nothing.
             int amountToAdd = maxEnergy - currentEnergy;
             if (amountToAdd > 0) {
-                m_account.Deposit(BankConstants.k_currencyEnergy, amountToAdd);
+                m_account.Deposit(GothIdentifiers.k_currencyStamina, amountToAdd);
             }
         }
 
@@ -149,9 +149,9 @@ namespace Goth
             if (modifyAmount < 0) {
                 // A negative amount is turned into a withdrawal of its size. For example, -5
                 // withdraws 5.
-                m_account.Withdraw(BankConstants.k_currencyEnergy, Mathf.Abs(modifyAmount));
+                m_account.Withdraw(GothIdentifiers.k_currencyStamina, Mathf.Abs(modifyAmount));
             } else {
-                m_account.Deposit(BankConstants.k_currencyEnergy, modifyAmount);
+                m_account.Deposit(GothIdentifiers.k_currencyStamina, modifyAmount);
             }
         }
 
@@ -246,13 +246,13 @@ namespace Goth
 
         public void ClearLootBoxKeys()
         {
-            int lootBoxKeys = m_account.GetBalance(BankConstants.k_currencyLootBoxKey);
-            m_account.Withdraw(BankConstants.k_currencyLootBoxKey, lootBoxKeys);
+            int lootBoxKeys = m_account.GetBalance(GothIdentifiers.k_collectibleLootBoxKey);
+            m_account.Withdraw(GothIdentifiers.k_collectibleLootBoxKey, lootBoxKeys);
         }
 
         public void AddLootBoxKeys(int amount)
         {
-            m_account.Deposit(BankConstants.k_currencyLootBoxKey, amount);
+            m_account.Deposit(GothIdentifiers.k_collectibleLootBoxKey, amount);
         }
 
         public void UnlockHotel()

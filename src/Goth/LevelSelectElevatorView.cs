@@ -1,3 +1,4 @@
+using CoreFramework;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;

@@ -1,7 +1,6 @@
 namespace Goth
 {
 	using CoreFramework;
-	using CoreFramework.Director;
 	using CoreFramework.Json;
 	using UnityEngine;
 
@@ -33,7 +32,7 @@ namespace Goth
 		{
 			if (m_audioService != null)
 			{
-				m_audioService.UnloadAudioBank(GothAudioBankType.LevelSelect);
+				m_audioService.UnloadAudioBank(AudioKeys.AudioBanks.k_levelSelect);
 				m_audioService = null;
 			}
 		}
@@ -58,7 +57,7 @@ namespace Goth
 			dialogService.CreateDialogObjects();
 
 			m_audioService = GlobalDirector.Service<AudioService>() as GothAudioService;
-			m_audioService.LoadAudioBank(GothAudioBankType.LevelSelect);
+			m_audioService.LoadAudioBank(AudioKeys.AudioBanks.k_levelSelect);
 
 			ObjectHighlightService objectHighlightService = GlobalDirector.Service<ObjectHighlightService>();
 			objectHighlightService.SetMainCamera(m_camera);

@@ -291,7 +291,7 @@ namespace Goth
 			if (!m_transitioning)
 			{
 				m_transitioning = true;
-				m_sceneService.SwitchToScene("LevelSelect");
+				m_sceneService.SwitchToScene("LevelSelect", null, true);
 			}
 		}
 

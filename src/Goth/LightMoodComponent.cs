@@ -34,8 +34,8 @@ namespace Goth
             m_bottomLightRenderer.transform.localPosition = new Vector3(0, position, 0);
 
             m_notificationService = GlobalDirector.Service<NotificationService>();
-            m_notificationService.AddObserver(NotificationId.CheckpointReached, OnCheckpointReached);
-            m_notificationService.AddObserver(NotificationId.CharacterRevived, OnPlayerRevived);
+            m_notificationService.AddObserver(GothNotifications.k_checkpointReached, OnCheckpointReached);
+            m_notificationService.AddObserver(GothNotifications.k_playerRevived, OnPlayerRevived);
 
             ScalingComponent[] scalingComps = GetComponentsInChildren<ScalingComponent>();
             foreach (var scaler in scalingComps)

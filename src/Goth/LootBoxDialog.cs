@@ -132,7 +132,7 @@ namespace Goth
 			// Rewards were already deposited by the service. This only plays the visual ceremony
 			// for currency-like items.
 			SendRewards();
-			GlobalDirector.Service<NotificationService>().PostNotification(NotificationService.Notification.OnLootBoxClosed);
+			GlobalDirector.Service<NotificationService>().PostNotification(GothNotifications.k_lootBoxOpened);
 		}
 
 		public void Initialise(LootBoxData data, LootBoxContentsData rewardItem)

@@ -262,7 +262,7 @@ namespace Goth
             specialOfferDialog.SetTitle("Spooky Gift", "lootBox_lootBoxAd");
             specialOfferDialog.SetPicture(SpecialOfferPicture.TimedLootbox);
             specialOfferDialog.SetItems(GetLootBoxItems("LootBoxTimed"));
-            specialOfferDialog.SetCost(!m_regenerating ? SpecialOfferCostType.Watchvideo : SpecialOfferCostType.Free, string.Empty);
+            specialOfferDialog.SetCost(!m_regenerating ? SpecialOfferCostType.Rv : SpecialOfferCostType.Free, string.Empty);
             specialOfferDialog.OnDialogResult += OnTriggerTimedDialogResult;
         }
 

@@ -128,9 +128,9 @@ namespace Goth
 		public override void OnCompleteInitialisation()
 		{
             m_notificationService = GlobalDirector.Service<NotificationService>();
-            m_notificationService.AddObserver(NotificationService.NotificationId.DisplayObjectHighlights, TriggerHighlightObjects);
-            m_notificationService.AddObserver(NotificationService.NotificationId.HideObjectHighlights, TriggerHighlightClear);
-            m_notificationService.AddObserver(NotificationService.NotificationId.WaitForInput, TriggerWaitForInput);
+            m_notificationService.AddObserver(GothNotifications.k_highlightObjects, TriggerHighlightObjects);
+            m_notificationService.AddObserver(GothNotifications.k_highlightClear, TriggerHighlightClear);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialWaitForInput, TriggerWaitForInput);
 		}
 
 
@@ -487,7 +487,7 @@ namespace Goth
 			{
 				// Posted before the handlers run, so listeners hear of the press before the target
 				// reacts to it.
-				m_notificationService.PostNotification(NotificationService.NotificationId.ObjectHighlightInputPressed);
+				m_notificationService.PostNotification(GothNotifications.k_tutorialInputReceived);
 
 				// The overlay catches the tap, so the target's own click handlers are called here,
 				// including those on child objects.

@@ -55,7 +55,7 @@ namespace Goth
         protected virtual void OnInitialise()
         {
             // Only instantiate on initialise if this obstacle is set up to spawn automatically
-            if (m_importData.m_spawnTime == SpawnTimeType.Automatic)
+            if (m_importData.m_spawnTime == SpawnTimeType.OnCreation)
             {
                 OnTriggered();
             }

@@ -387,7 +387,7 @@ namespace Goth
             m_view.ResetSkeleton();
 
             // Posts notification id 5 once the death fade finishes, after the skeleton is reset.
-            m_notificationService.PostNotification(new Notification(5, this));
+            m_notificationService.PostNotification(new Notification(5, this, null));
         }
 
         private void OnLevelSuccess(Notification notification)

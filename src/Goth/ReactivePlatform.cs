@@ -192,7 +192,7 @@ namespace Goth
             m_fsm.Start(ReactivePlatformFSM.State.Initialising);
 
             m_notificationService = GlobalDirector.Service<NotificationService>();
-            m_notificationService.AddObserver(NotificationService.NotificationType.Respawn, OnReviveNotification);
+            m_notificationService.AddObserver(GothNotifications.k_playerRevived, OnReviveNotification);
         }
 
         protected virtual void OnInitializationEnter() { }

@@ -1,6 +1,6 @@
 namespace Goth
 {
-	using CoreFramework.Director;
+	using CoreFramework;
 
 	/// <summary>
 	/// Builds the splash controller once the director is initialised.

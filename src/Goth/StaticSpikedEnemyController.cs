@@ -16,7 +16,7 @@ namespace Goth {
         /// </summary>
         protected override void StartEventListening() {
             base.StartEventListening();
-            m_notificationService.AddObserver(NotificationType.PlayerKilled, OnPlayerKilled);
+            m_notificationService.AddObserver(GothNotifications.k_playerKilled, OnPlayerKilled);
         }
 
         protected override void StopEventListening() {

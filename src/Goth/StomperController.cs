@@ -219,7 +219,7 @@ namespace Goth
                 {
                     m_shakeData["ShakeMoveMagnitude"] = (float)k_defaultShakeData["ShakeMoveMagnitude"] * distanceFactor;
                     m_shakeData["ShakeRotateMagnitude"] = (float)k_defaultShakeData["ShakeRotateMagnitude"] * distanceFactor;
-                    m_notificationService.PostNotification(NotificationService.NotificationName.ScreenShake, null, m_shakeData);
+                    m_notificationService.PostNotification(GothNotifications.k_shakeCamera, null, m_shakeData);
                 }
 
                 // Particles

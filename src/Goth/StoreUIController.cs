@@ -178,7 +178,7 @@ namespace Goth
         public void ShowStore()
         {
             // Reopens the last category the player viewed, or Premium if none has been set yet.
-            ShowStore(m_lastOpenedCategory != IAPType.INVALID ? m_lastOpenedCategory : IAPType.Premium, LastCategoryMode.Override);
+            ShowStore(m_lastOpenedCategory != IAPType.None ? m_lastOpenedCategory : IAPType.Premium, LastCategoryMode.Override);
         }
 
         public void ShowStore(IAPType targetCategory, LastCategoryMode lastCategoryMode = LastCategoryMode.Override)

@@ -96,7 +96,7 @@ namespace Goth
 
 			m_view.TriggerReveal();
 			m_view.TriggerMainCeremony();
-			m_notificationService.PostNotification(NotificationNames.RESCUE_SUCCESS_SHOW);
+			m_notificationService.PostNotification(GothNotifications.k_successCeremonyMainBegan);
 		}
 	}
 }

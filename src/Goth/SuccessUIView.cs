@@ -431,7 +431,7 @@ namespace Goth
             if (GlobalDirector.IsGlobalDirectorReady())
             {
                 // stop Level BGM
-                m_audioService.StopChannel((int)GothAudioChannel.Music);
+                m_audioService.StopChannel((int)AudioChannels.Music);
 
                 // play win music
                 m_audioService.Play2DSound("WinCeremonyMusic");                              

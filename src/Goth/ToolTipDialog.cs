@@ -77,13 +77,13 @@ namespace Goth
 
             gm.DialogPushedEvent += OnDialogPushed;
             PauseScreenView.OnPauseClicked += OnPauseClicked;
-            m_notificationService.AddObserver(Notification.DIED, OnDeathScreenShown);
+            m_notificationService.AddObserver(GothNotifications.k_playerKilled, OnDeathScreenShown);
        }
 
         void OnDestroy()
         {
             PauseScreenView.OnPauseClicked -= OnPauseClicked;
-            m_notificationService.RemoveObserver(Notification.DIED, OnDeathScreenShown);
+            m_notificationService.RemoveObserver(GothNotifications.k_playerKilled, OnDeathScreenShown);
             m_backButtonService.OnBackButtonPressed -= OnBackButtonPressed;
         }
 

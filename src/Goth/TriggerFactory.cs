@@ -42,7 +42,8 @@ namespace Goth
 					{
 						Object.Destroy(existingCollider);
 					}
-					SwitchVolume switchVolume = triggerVolume = obj.FindComponent<SwitchVolume>();
+					SwitchVolume switchVolume = obj.FindComponent<SwitchVolume>();
+					triggerVolume = switchVolume;
 					SwitchImportData switchImportData = triggerData as SwitchImportData;
 					switchVolume.Initialise(switchImportData.m_oneOff, switchImportData.m_timer);
 				}

@@ -139,13 +139,13 @@ namespace Goth
 
 		private bool ExecutePause(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.GUI_LockCommand);
+			m_notificationService.PostNotification(GothNotifications.k_pauseLevel);
 			return true;
 		}
 
 		private bool ExecuteUnpause(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.GUI_UnlockCommand);
+			m_notificationService.PostNotification(GothNotifications.k_unpauseLevel);
 			return true;
 		}
 
@@ -156,10 +156,10 @@ namespace Goth
 		private bool ExecuteDialog(Command command)
 		{
 			// This will notify us when the dialog has finished
-			m_notificationService.AddObserver(NotificationList.Tutorial_DialogFinished, OnDialogSequenceFinished);
+			m_notificationService.AddObserver(GothNotifications.k_dialogSequenceFinished, OnDialogSequenceFinished);
 
 			// Let the GUI instruction pop up
-			m_notificationService.PostNotification(NotificationList.GUI_PlayTutorialDialog, null, command.m_parameters);
+			m_notificationService.PostNotification(GothNotifications.k_dialogSequenceStart, null, command.m_parameters);
 			
 			// Return false, we don't want to execute the next command until we receive the notification that the dialog is finished
 			return false;
@@ -167,13 +167,13 @@ namespace Goth
 
 		private bool ExecuteHighlight(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.Tutorial_AddTutorialController, null, command.m_parameters);
+			m_notificationService.PostNotification(GothNotifications.k_highlightObjects, null, command.m_parameters);
 			return true;
 		}
 
 		private bool ExecuteHighlightClear(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.Tutorial_ClearTutorialControllers);
+			m_notificationService.PostNotification(GothNotifications.k_highlightClear);
 			return true;
 		}
 
@@ -184,10 +184,10 @@ namespace Goth
 			m_activeCommand = command;
 
 			// This will notify us when we have received the correct input
-			m_notificationService.AddObserver(NotificationList.Tutorial_CorrectInputReceived, OnTutorialInputReceived);
+			m_notificationService.AddObserver(GothNotifications.k_tutorialInputReceived, OnTutorialInputReceived);
 
 			// Wait for user input involving the highlighted objects
-			m_notificationService.PostNotification(NotificationList.Tutorial_WaitingForInput, null, command.m_parameters);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialWaitForInput, null, command.m_parameters);
 
 			// Return false, we don't want to execute the next command until we receive the notification and have the "WaitForInput" command finished
 			return false;
@@ -209,7 +209,7 @@ namespace Goth
 			m_activeCommand = command;
 
 			// This will notify us when the scene has changed
-			m_notificationService.AddObserver(NotificationList.Tutorial_SceneChanged, OnSceneChanged);
+			m_notificationService.AddObserver(GothNotifications.k_tutorialSceneChanged, OnSceneChanged);
 
 			return false;
 		}
@@ -219,7 +219,7 @@ namespace Goth
 			m_activeCommand = command;
 
 			// This will notify us when the ceremony has finished
-			m_notificationService.AddObserver(NotificationList.Tutorial_RoomIntroComplete, OnHotelIntroCompleted);
+			m_notificationService.AddObserver(GothNotifications.k_tutorialHotelIntroCompleted, OnHotelIntroCompleted);
 			
 			// This assumes a HotelLocalDirector exists in the loaded scene. The observer is added
 			// before the intro starts, so a completion posted at once is still caught.
@@ -231,7 +231,7 @@ namespace Goth
 
 		private bool ExecuteHighlightHotelRoomOne(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.Tutorial_HighlightHotelRoomOne);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialHighlightHotelRoomOne);
 			return true;
 		}
 
@@ -240,7 +240,7 @@ namespace Goth
 			m_activeCommand = command;
 
 			// This will notify us when room one is clicked
-			m_notificationService.AddObserver(NotificationList.Tutorial_RoomOneClicked, OnTutorialRoomClicked);
+			m_notificationService.AddObserver(GothNotifications.k_tutorialRoomClicked, OnTutorialRoomClicked);
 
 			return false;
 		}
@@ -250,10 +250,10 @@ namespace Goth
 			m_activeCommand = command;
 
 			// This will notify us when the camera has focused on room one
-			m_notificationService.AddObserver(NotificationList.Tutorial_HotelRoomOneFocused, OnRoomOneFocused);
+			m_notificationService.AddObserver(GothNotifications.k_tutorialRoomOneFocused, OnRoomOneFocused);
 
 			// Zoom in on room one
-			m_notificationService.PostNotification(NotificationList.Tutorial_FocusHotelRoomOne);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialFocusHotelRoomOne);
 
 			return false;
 		}
@@ -392,7 +392,7 @@ namespace Goth
 				return true;
 			}
 
-			m_notificationService.PostNotification(NotificationList.Tutorial_RevealRenovationButton, null, command.m_parameters);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialRevealDecorateButton, null, command.m_parameters);
 			return true;
 		}
 
@@ -409,14 +409,14 @@ namespace Goth
 			m_activeCommand = command;
 
 			// This will notify us when the renovate target button has been pressed
-			m_notificationService.AddObserver(NotificationList.Tutorial_RenovationInputReceived, OnRenovationButtonPressed);
+			m_notificationService.AddObserver(GothNotifications.k_tutorialRenovationButtonPressed, OnRenovationButtonPressed);
 
 			return false;
 		}
 
 		private bool ExecuteRevealDecorCatalog(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.Tutorial_RevealDecorCatalog, null, command.m_parameters);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialRevealDecorCatalog, null, command.m_parameters);
 			return true;
 		}
 
@@ -425,7 +425,7 @@ namespace Goth
 			m_activeCommand = command;
 
 			// This will notify us when a renovation has started
-			m_notificationService.AddObserver(NotificationList.Tutorial_RenovationStarted, OnRenovationStarted);
+			m_notificationService.AddObserver(GothNotifications.k_tutorialRenovationStarted, OnRenovationStarted);
 
 			return false;
 		}
@@ -443,14 +443,14 @@ namespace Goth
 			m_activeCommand = command;
 
 			// This will notify us when a renovation has finished
-			m_notificationService.AddObserver(NotificationList.Tutorial_RenovationFinished, OnNewDecorAdded);
+			m_notificationService.AddObserver(GothNotifications.k_tutorialNewDecorAdded, OnNewDecorAdded);
 
 			return false;
 		}
 
 		private bool ExecuteEnableHomeButton(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.Tutorial_EnableHomeButton);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialEnableHomeButton);
 			return true;
 		}
 
@@ -482,7 +482,7 @@ namespace Goth
 				return true;
 			}
 
-			m_notificationService.PostNotification(NotificationList.Tutorial_TransitionToScene);
+			m_notificationService.PostNotification(GothNotifications.k_sceneChanged);
 			
 			string newSceneName = command.m_parameters["TargetScene"].AsString();
 			GothSceneService sceneService = GlobalDirector.Service<SceneService>() as GothSceneService;
@@ -531,19 +531,19 @@ namespace Goth
 		
 		public bool ExecuteEnableRushRenovationButton(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.Tutorial_EnableRushRenovationButton);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialEnableRushRenovationButton);
 			return true;
 		}
 
 		public bool ExecuteRevealPaintCatalog(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.Tutorial_RevealPaintCatalog);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialRevealPaintCatalog);
 			return true;
 		}
 
 		public bool ExecuteEnableHotelButton(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.Tutorial_EnableHotelButton);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialEnableHotelButton);
 			return true;
 		}
 
@@ -552,7 +552,7 @@ namespace Goth
 			m_activeCommand = command;
 			
 			// This will notify us when the loot box has been opened
-			m_notificationService.AddObserver(NotificationList.RewardsService_LootBoxOpenedCloseUI, OnLootBoxOpened);
+			m_notificationService.AddObserver(GothNotifications.k_lootBoxOpened, OnLootBoxOpened);
 			
 			LootBoxService lootBoxService = GlobalDirector.Service<LootBoxService>();
 			lootBoxService.RewardTutorialLootBox();
@@ -565,17 +565,17 @@ namespace Goth
 			m_activeCommand = command;
 
 			// This will notify us when the camera has focused on the hotel
-			m_notificationService.AddObserver(NotificationList.Tutorial_FocusHotelDone, OnFocusedHotel);
+			m_notificationService.AddObserver(GothNotifications.k_tutorialFocusedHotel, OnFocusedHotel);
 
 			// Zoom in on hotel
-			m_notificationService.PostNotification(NotificationList.Tutorial_FocusHotel);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialTriggerFocusHotel);
 
 			return false;
 		}
 
 		public bool ExecuteCompleteMetagameTutorial(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.Tutorial_Finished);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialCompletedMetagame);
 			return true;
 		}
 
@@ -653,13 +653,13 @@ namespace Goth
 				return true;
 			}
 			
-			m_notificationService.PostNotification(NotificationList.Tutorial_RefreshBoostUI, null, command.m_parameters);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialRefreshBoostUI, null, command.m_parameters);
 			return true;
 		}
 
 		public bool ExecuteExitZoneLocked(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.Tutorial_ExitZoneLocked);
+			m_notificationService.PostNotification(GothNotifications.k_tutorialExitZoneLocked);
 			return true;
 		}
 
@@ -667,7 +667,7 @@ namespace Goth
 		
 		private bool ExecuteClearDialogOverlay(Command command)
 		{
-			m_notificationService.PostNotification(NotificationList.GUI_ClearDialogueOverlay, null, null);
+			m_notificationService.PostNotification(GothNotifications.k_clearDialogOverlay, null, null);
 			return true;
 		}
 

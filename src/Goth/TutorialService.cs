@@ -46,7 +46,7 @@ namespace Goth
             bool thirdTutorialEncountered = m_encounterService.IsEncountered("TutorialHotel4");
             if (thirdTutorialEncountered == false)
             {
-                m_notificationService.AddObserver(NotificationIDs.NewDecorAdded, OnNewDecorAdded);
+                m_notificationService.AddObserver(GothNotifications.k_tutorialNewDecorAdded, OnNewDecorAdded);
             }
 
             // Enabled last, so every service is cached before queued tutorial commands can run.
@@ -108,7 +108,7 @@ namespace Goth
             {
                 if (m_hotelDataService.RenovationInProgress())
                 {
-                    m_notificationService.PostNotification(NotificationIDs.CancelRenovation);
+                    m_notificationService.PostNotification(GothNotifications.k_tutorialCancelRenovation);
                 }
                 m_tutorialStates.AddOrUpdate(tutorialID, TutorialState.Ready);
             }
@@ -119,8 +119,8 @@ namespace Goth
                 // before setting Ready.
                 if (m_hotelDataService.RenovationInProgress())
                 {
-                    m_notificationService.PostNotification(NotificationIDs.CancelRenovation);
-                    m_notificationService.AddObserver(NotificationIDs.NewDecorAdded, TriggerReadyToContinueTutorial4);
+                    m_notificationService.PostNotification(GothNotifications.k_tutorialCancelRenovation);
+                    m_notificationService.AddObserver(GothNotifications.k_tutorialNewDecorAdded, TriggerReadyToContinueTutorial4);
                 }
                 else
                 {
@@ -131,8 +131,8 @@ namespace Goth
             {
                 if (m_hotelDataService.RenovationInProgress())
                 {
-                    m_notificationService.PostNotification(NotificationIDs.CancelRenovation);
-                    m_notificationService.AddObserver(NotificationIDs.NewDecorAdded, TriggerReadyToContinueTutorial5);
+                    m_notificationService.PostNotification(GothNotifications.k_tutorialCancelRenovation);
+                    m_notificationService.AddObserver(GothNotifications.k_tutorialNewDecorAdded, TriggerReadyToContinueTutorial5);
                 }
                 else
                 {
@@ -143,8 +143,8 @@ namespace Goth
             {
                 if (m_hotelDataService.RenovationInProgress())
                 {
-                    m_notificationService.PostNotification(NotificationIDs.CancelRenovation);
-                    m_notificationService.AddObserver(NotificationIDs.NewDecorAdded, TriggerReadyToContinueTutorial6);
+                    m_notificationService.PostNotification(GothNotifications.k_tutorialCancelRenovation);
+                    m_notificationService.AddObserver(GothNotifications.k_tutorialNewDecorAdded, TriggerReadyToContinueTutorial6);
                 }
                 else
                 {

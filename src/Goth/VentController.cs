@@ -67,7 +67,7 @@ namespace Goth
 
             m_notificationService = GlobalDirector.Service<NotificationService>();
             // Observer is removed in OnEntityDispose.
-            m_notificationService.AddObserver(NotificationService.NotificationName.LevelCompleted, OnLevelCompleted);
+            m_notificationService.AddObserver(GothNotifications.k_completedLevel, OnLevelCompleted);
 
             m_fsm = new FSM<VentFSMDescriptor>();
             m_fsm.AddStateBinding(VentFSMDescriptor.State.Inactive, StartInactiveState, UpdateInactiveState, null);

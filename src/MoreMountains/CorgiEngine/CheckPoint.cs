@@ -89,7 +89,7 @@ namespace MoreMountains.CorgiEngine
 
                 // Cache notification service
                 m_notificationService = GlobalDirector.Service<NotificationService>();
-                m_notificationService.AddObserver(NotificationType.CheckPointReached, OnCheckPointReached);
+                m_notificationService.AddObserver(GothNotifications.k_checkpointReached, OnCheckPointReached);
 
                 // Cache spawn position offset
                 m_spawnPosition = transform.position;
@@ -115,7 +115,7 @@ namespace MoreMountains.CorgiEngine
             if (updateManager)
             {
                 // If we did this because of a respawn we don't need to update the level manager
-                m_notificationService.PostNotification(NotificationType.CheckPointUpdate);
+                m_notificationService.PostNotification(GothNotifications.k_checkpointUpdate);
             }
             
             // Visuals   
@@ -183,7 +183,7 @@ namespace MoreMountains.CorgiEngine
             LevelManager.Instance.SetCurrentCheckpoint(this);
 
             // Send notification
-            m_notificationService.PostNotification(NotificationType.CheckPointReached, this);
+            m_notificationService.PostNotification(GothNotifications.k_checkpointReached, this);
             GlobalDirector.Service<AudioService>().Play2DSound("CheckpointReached");
         }       
 

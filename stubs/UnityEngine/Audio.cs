@@ -1,0 +1,179 @@
+// Stand-in for the Unity engine (UnityEngine): AudioSource; nothing is heard, what plays is recorded and timed with Time.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>Plays nothing aloud. It records each clip it starts (playedClips, and the shared
+    /// log AudioSource.playLog) and keeps the playback position on Time.unscaledTime, scaled by
+    /// pitch, as audio is not slowed by Time.timeScale. A clip that does not loop stops after
+    /// its length. Deactivating the object or disabling the source stops it, as in the engine.</summary>
+    public class AudioSource : Behaviour
+    {
+        private static readonly List<AudioClip> s_playLog = new List<AudioClip>();
+
+        [NonSerialized]
+        private readonly List<AudioClip> m_playedClips = new List<AudioClip>();
+        private AudioClip m_clip;
+        [NonSerialized]
+        private bool m_isPlaying;
+        [NonSerialized]
+        private float m_position;
+        [NonSerialized]
+        private float m_lastSyncTime;
+        private float m_pitch = 1f;
+
+        static AudioSource()
+        {
+            Engine.ResetCompleted += ClearPlayLog;
+        }
+
+        public float volume { get; set; } = 1f;
+        public bool loop { get; set; }
+        public float spatialBlend { get; set; }
+
+        /// <summary>Every clip started by any source, oldest first; Engine.Reset clears it.</summary>
+        public static IReadOnlyList<AudioClip> playLog
+        {
+            get { return s_playLog; }
+        }
+
+        public static void ClearPlayLog()
+        {
+            s_playLog.Clear();
+        }
+
+        /// <summary>Clips this source started, oldest first.</summary>
+        public IReadOnlyList<AudioClip> playedClips
+        {
+            get { return m_playedClips; }
+        }
+
+        public AudioClip clip
+        {
+            get { return m_clip; }
+            set
+            {
+                if (!ReferenceEquals(value, m_clip))
+                {
+                    Sync();
+                    m_isPlaying = false;
+                    m_position = 0f;
+                }
+                m_clip = value;
+            }
+        }
+
+        public float pitch
+        {
+            get { return m_pitch; }
+            set
+            {
+                Sync();
+                m_pitch = value;
+            }
+        }
+
+        public bool isPlaying
+        {
+            get
+            {
+                Sync();
+                return m_isPlaying;
+            }
+        }
+
+        /// <summary>Playback position in seconds.</summary>
+        public float time
+        {
+            get
+            {
+                Sync();
+                return m_position;
+            }
+            set
+            {
+                Sync();
+                m_position = Math.Max(0f, value);
+            }
+        }
+
+        /// <summary>Playback position in samples of the clip.</summary>
+        public int timeSamples
+        {
+            get { return (int)Math.Round(time * Frequency()); }
+            set { time = Frequency() > 0f ? value / Frequency() : 0f; }
+        }
+
+        public void Play()
+        {
+            Sync();
+            if (m_clip == null)
+            {
+                return;
+            }
+            m_isPlaying = true;
+            m_position = 0f;
+            Record(m_clip);
+        }
+
+        public void Stop()
+        {
+            Sync();
+            m_isPlaying = false;
+            m_position = 0f;
+        }
+
+        private void Record(AudioClip played)
+        {
+            m_playedClips.Add(played);
+            s_playLog.Add(played);
+        }
+
+        private float Frequency()
+        {
+            return m_clip != null ? m_clip.frequency : 0f;
+        }
+
+        /// <summary>Moves the playback position up to now; ends a clip that ran out.</summary>
+        private void Sync()
+        {
+            float now = Time.unscaledTime;
+            float elapsed = Math.Max(0f, now - m_lastSyncTime);
+            m_lastSyncTime = now;
+            if (!m_isPlaying)
+            {
+                return;
+            }
+            if (!isActiveAndEnabled || m_clip == null)
+            {
+                m_isPlaying = false;
+                m_position = 0f;
+                return;
+            }
+            float length = m_clip.length;
+            m_position += elapsed * Math.Abs(m_pitch);
+            if (length <= 0f)
+            {
+                if (!loop)
+                {
+                    m_isPlaying = false;
+                    m_position = 0f;
+                }
+                return;
+            }
+            if (m_position >= length)
+            {
+                if (loop)
+                {
+                    m_position %= length;
+                }
+                else
+                {
+                    m_isPlaying = false;
+                    m_position = 0f;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,275 @@
+// Stand-in for the Unity engine (UnityEngine): Resources, loading the project's text assets and blank art.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Loads assets by path (no extension, '/' separated, case-insensitive) from the Resources
+    /// folder next to the program (AppContext.BaseDirectory/Resources):
+    /// <list type="bullet">
+    /// <item>text files (.json .txt .csv .bytes .xml ...) come back as TextAssets;</item>
+    /// <item>art (Sprite, Texture2D, Texture, AudioClip, Font, Material, TMPro.TMP_FontAsset) comes back as a blank
+    /// placeholder named after the path's last part, since the project holds no art;</item>
+    /// <item>anything else (prefabs, ScriptableObjects) has no file here and comes back null.</item>
+    /// </list>
+    /// A path loads to the same object each time until Engine.Reset().
+    /// </summary>
+    public static class Resources
+    {
+        private const string k_folderName = "Resources";
+        private static readonly string[] k_textExtensions = { ".json", ".txt", ".csv", ".bytes", ".xml", ".html", ".htm", ".yaml", ".yml", ".fnt" };
+
+        private static Dictionary<string, string> s_textFiles;
+        private static Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
+
+        /// <summary>The folder assets are read from.</summary>
+        internal static string RootFolder
+        {
+            get { return Path.Combine(AppContext.BaseDirectory, k_folderName); }
+        }
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return Load(path, typeof(T)) as T;
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path == null || systemTypeInstance == null)
+            {
+                return null;
+            }
+            string key = Normalise(path);
+            string file;
+            bool isText = systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) && TextFiles.TryGetValue(key, out file);
+            // A text file is one asset whatever type it is asked as; each art type has its own placeholder.
+            string cacheKey = (isText ? "text" : systemTypeInstance.FullName) + "|" + key;
+            Object cached;
+            if (s_cache.TryGetValue(cacheKey, out cached) && cached != null)
+            {
+                return cached;
+            }
+
+            Object result = isText ? ReadTextAsset(TextFiles[key]) : Placeholder(systemTypeInstance, path);
+            if (result != null)
+            {
+                s_cache[cacheKey] = result;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The text assets in the folder (and its subfolders) or the file at the path; for art, the
+        /// one placeholder Load gives.
+        /// </summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var results = new List<T>();
+            if (path == null)
+            {
+                return results.ToArray();
+            }
+            string key = Normalise(path);
+            if (typeof(T).IsAssignableFrom(typeof(TextAsset)))
+            {
+                // A path naming a folder gives the files in it (and below), not a sibling file of
+                // the same name; otherwise the one file at the path.
+                var keys = new List<string>();
+                string folder = key.Length == 0 ? string.Empty : key + "/";
+                foreach (string candidate in TextFiles.Keys)
+                {
+                    if (candidate.StartsWith(folder, StringComparison.Ordinal))
+                    {
+                        keys.Add(candidate);
+                    }
+                }
+                if (keys.Count == 0 && TextFiles.ContainsKey(key))
+                {
+                    keys.Add(key);
+                }
+                keys.Sort(StringComparer.Ordinal);
+                foreach (string each in keys)
+                {
+                    T asset = Load(each, typeof(T)) as T;
+                    if (asset != null)
+                    {
+                        results.Add(asset);
+                    }
+                }
+            }
+            else
+            {
+                T asset = Load(path, typeof(T)) as T;
+                if (asset != null)
+                {
+                    results.Add(asset);
+                }
+            }
+            return results.ToArray();
+        }
+
+        public static ResourceRequest LoadAsync(string path)
+        {
+            return LoadAsync(path, typeof(Object));
+        }
+
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object
+        {
+            return LoadAsync(path, typeof(T));
+        }
+
+        /// <summary>The request is done at the end of the next frame Engine.RunFrame runs.</summary>
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            var request = new ResourceRequest(Load(path, type));
+            Engine.TrackAsyncOperation(request);
+            return request;
+        }
+
+        /// <summary>Forgets the loaded asset, so the next Load of its path makes a new object.</summary>
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            if ((object)assetToUnload == null)
+            {
+                return;
+            }
+            var keys = new List<string>();
+            foreach (KeyValuePair<string, Object> pair in s_cache)
+            {
+                if (ReferenceEquals(pair.Value, assetToUnload))
+                {
+                    keys.Add(pair.Key);
+                }
+            }
+            foreach (string key in keys)
+            {
+                s_cache.Remove(key);
+            }
+        }
+
+        /// <summary>Done at the end of the next frame; nothing to free here.</summary>
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var operation = new AsyncOperation();
+            Engine.TrackAsyncOperation(operation);
+            return operation;
+        }
+
+        internal static void ClearCache()
+        {
+            s_cache = new Dictionary<string, Object>();
+            s_textFiles = null;
+        }
+
+        private static Dictionary<string, string> TextFiles
+        {
+            get
+            {
+                if (s_textFiles == null)
+                {
+                    s_textFiles = IndexTextFiles();
+                }
+                return s_textFiles;
+            }
+        }
+
+        private static Dictionary<string, string> IndexTextFiles()
+        {
+            var files = new Dictionary<string, string>();
+            string root = RootFolder;
+            if (!Directory.Exists(root))
+            {
+                return files;
+            }
+            var found = new List<string>(Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories));
+            found.Sort(StringComparer.Ordinal);
+            foreach (string extension in k_textExtensions)
+            {
+                foreach (string file in found)
+                {
+                    if (!string.Equals(Path.GetExtension(file), extension, StringComparison.OrdinalIgnoreCase))
+                    {
+                        continue;
+                    }
+                    string relative = Path.GetRelativePath(root, file);
+                    string key = Normalise(relative.Substring(0, relative.Length - Path.GetExtension(relative).Length));
+                    if (!files.ContainsKey(key))
+                    {
+                        files.Add(key, file);
+                    }
+                }
+            }
+            return files;
+        }
+
+        private static string Normalise(string path)
+        {
+            return path.Replace('\\', '/').Trim('/').ToLowerInvariant();
+        }
+
+        private static TextAsset ReadTextAsset(string file)
+        {
+            try
+            {
+                return new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
+            }
+            catch (IOException exception)
+            {
+                Debug.LogException(exception);
+                return null;
+            }
+        }
+
+        /// <summary>A blank stand-in for art the project does not hold; null for other types.</summary>
+        private static Object Placeholder(Type type, string path)
+        {
+            string name = path.Replace('\\', '/').Trim('/');
+            int slash = name.LastIndexOf('/');
+            if (slash >= 0)
+            {
+                name = name.Substring(slash + 1);
+            }
+
+            Object result = null;
+            if (type == typeof(Texture2D) || type == typeof(Texture))
+            {
+                result = new Texture2D(1, 1);
+            }
+            else if (type == typeof(Sprite))
+            {
+                var texture = new Texture2D(1, 1);
+                texture.name = name;
+                result = Sprite.Create(texture, new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
+            }
+            else if (type == typeof(AudioClip))
+            {
+                result = AudioClip.CreateBlank(name);
+            }
+            else if (type == typeof(Font))
+            {
+                result = new Font(name);
+            }
+            else if (type == typeof(Material))
+            {
+                result = new Material(Shader.Find("Standard"));
+            }
+            else if (type.FullName == "TMPro.TMP_FontAsset")
+            {
+                // TextMeshPro's font asset is art too (a ScriptableObject).
+                result = ScriptableObject.CreateInstance(type);
+            }
+            if (result != null)
+            {
+                result.name = name;
+            }
+            return result;
+        }
+    }
+}

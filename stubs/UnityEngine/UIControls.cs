@@ -1,0 +1,380 @@
+// Stand-in for the Unity engine (UnityEngine.UI): the controls Selectable, Button, Slider and ScrollRect.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    /// <summary>The base of the interactive controls: the interactable switch, which canvas groups
+    /// on the object or above it can also turn off.</summary>
+    public class Selectable : UIBehaviour
+    {
+        [SerializeField] private bool m_Interactable = true;
+
+        public bool interactable
+        {
+            get { return m_Interactable; }
+            set { m_Interactable = value; }
+        }
+
+        /// <summary>Interactable itself and allowed by every canvas group above it.</summary>
+        public virtual bool IsInteractable()
+        {
+            return m_Interactable && CanvasGroup.AllGroupsAllow(transform, group => group.interactable);
+        }
+    }
+
+    /// <summary>A clickable button: a left click on an active, interactable button invokes
+    /// <see cref="onClick"/>. No input device clicks it here; the game's InputService or a test
+    /// calls <see cref="OnPointerClick"/> (or invokes onClick directly).</summary>
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return m_OnClick; }
+            set { m_OnClick = value; }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
+            {
+                return;
+            }
+            if (!IsActive() || !IsInteractable())
+            {
+                return;
+            }
+            m_OnClick.Invoke();
+        }
+    }
+
+    /// <summary>A slider: its value is kept within [minValue, maxValue] and a change invokes
+    /// <see cref="onValueChanged"/>.</summary>
+    public class Slider : Selectable
+    {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField] private float m_MinValue = 0f;
+        [SerializeField] private float m_MaxValue = 1f;
+        [SerializeField] private float m_Value;
+        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public float minValue
+        {
+            get { return m_MinValue; }
+            set { m_MinValue = value; Set(m_Value); }
+        }
+
+        public float maxValue
+        {
+            get { return m_MaxValue; }
+            set { m_MaxValue = value; Set(m_Value); }
+        }
+
+        public virtual float value
+        {
+            get { return m_Value; }
+            set { Set(value); }
+        }
+
+        public SliderEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
+
+        private void Set(float input)
+        {
+            float clamped = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
+            if (m_Value == clamped)
+            {
+                return;
+            }
+            m_Value = clamped;
+            m_OnValueChanged.Invoke(clamped);
+        }
+    }
+
+    /// <summary>
+    /// A scroll view, plain. The normalised position (0..1 per axis; x 0 = left, y 1 = top) is
+    /// held as set, and moves the content when the content is larger than the view on that axis
+    /// (content laid out as a direct child of the view). A drag (OnBeginDrag, OnDrag, OnEndDrag,
+    /// left button only) scrolls by the pointer's travel over the scrollable length, clamped to
+    /// 0..1, and sets <see cref="velocity"/> (units per second); after the drag, with inertia on,
+    /// LateUpdate carries the movement on and slows it by <see cref="decelerationRate"/> per
+    /// second. Each change of position invokes <see cref="onValueChanged"/>.
+    /// </summary>
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        [Serializable]
+        public class ScrollRectEvent : UnityEvent<Vector2>
+        {
+        }
+
+        private const float k_stopSpeed = 1f;
+
+        [SerializeField] private RectTransform m_Content;
+        [SerializeField] private RectTransform m_Viewport;
+        [SerializeField] private bool m_Horizontal = true;
+        [SerializeField] private bool m_Vertical = true;
+        [SerializeField] private bool m_Inertia = true;
+        [SerializeField] private float m_DecelerationRate = 0.135f;
+        [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+
+        private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
+        [NonSerialized] private Vector2 m_Velocity;
+        [NonSerialized] private bool m_Dragging;
+        [NonSerialized] private Vector2 m_PointerStartPosition;
+        [NonSerialized] private Vector2 m_DragStartNormalizedPosition;
+        [NonSerialized] private Vector2 m_LastPointerPosition;
+
+        public RectTransform content
+        {
+            get { return m_Content; }
+            set { m_Content = value; }
+        }
+
+        public RectTransform viewport
+        {
+            get { return m_Viewport; }
+            set { m_Viewport = value; }
+        }
+
+        public bool horizontal
+        {
+            get { return m_Horizontal; }
+            set { m_Horizontal = value; }
+        }
+
+        public bool vertical
+        {
+            get { return m_Vertical; }
+            set { m_Vertical = value; }
+        }
+
+        public bool inertia
+        {
+            get { return m_Inertia; }
+            set { m_Inertia = value; }
+        }
+
+        public float decelerationRate
+        {
+            get { return m_DecelerationRate; }
+            set { m_DecelerationRate = value; }
+        }
+
+        public ScrollRectEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
+
+        public Vector2 velocity
+        {
+            get { return m_Velocity; }
+            set { m_Velocity = value; }
+        }
+
+        public Vector2 normalizedPosition
+        {
+            get { return m_NormalizedPosition; }
+            set { SetNormalizedPosition(value); }
+        }
+
+        public float horizontalNormalizedPosition
+        {
+            get { return m_NormalizedPosition.x; }
+            set { SetNormalizedPosition(new Vector2(value, m_NormalizedPosition.y)); }
+        }
+
+        public float verticalNormalizedPosition
+        {
+            get { return m_NormalizedPosition.y; }
+            set { SetNormalizedPosition(new Vector2(m_NormalizedPosition.x, value)); }
+        }
+
+        /// <summary>The rect the content scrolls in: the viewport, or this object's rect.</summary>
+        private RectTransform viewRect
+        {
+            get { return m_Viewport != null ? m_Viewport : transform as RectTransform; }
+        }
+
+        public virtual void StopMovement()
+        {
+            m_Velocity = Vector2.zero;
+        }
+
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            if (!IsDragAllowed(eventData))
+            {
+                return;
+            }
+            m_Velocity = Vector2.zero;
+            m_PointerStartPosition = eventData.position;
+            m_LastPointerPosition = eventData.position;
+            m_DragStartNormalizedPosition = m_NormalizedPosition;
+            m_Dragging = true;
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (!m_Dragging || !IsDragAllowed(eventData))
+            {
+                return;
+            }
+            Vector2 length = GetScrollableLength();
+            Vector2 travel = eventData.position - m_PointerStartPosition;
+            Vector2 target = m_DragStartNormalizedPosition;
+            Vector2 moved = Vector2.zero;
+            if (m_Horizontal && length.x > 0f)
+            {
+                target.x = Mathf.Clamp01(m_DragStartNormalizedPosition.x - travel.x / length.x);
+                moved.x = eventData.position.x - m_LastPointerPosition.x;
+            }
+            if (m_Vertical && length.y > 0f)
+            {
+                target.y = Mathf.Clamp01(m_DragStartNormalizedPosition.y - travel.y / length.y);
+                moved.y = eventData.position.y - m_LastPointerPosition.y;
+            }
+            float deltaTime = Time.unscaledDeltaTime;
+            m_Velocity = deltaTime > 0f ? moved / deltaTime : Vector2.zero;
+            m_LastPointerPosition = eventData.position;
+            SetNormalizedPosition(target);
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData)
+        {
+            if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
+            {
+                return;
+            }
+            m_Dragging = false;
+        }
+
+        /// <summary>Carries an inertial movement on after a drag.</summary>
+        protected virtual void LateUpdate()
+        {
+            if (m_Dragging || m_Velocity == Vector2.zero)
+            {
+                return;
+            }
+            float deltaTime = Time.unscaledDeltaTime;
+            if (!m_Inertia)
+            {
+                m_Velocity = Vector2.zero;
+                return;
+            }
+            if (deltaTime <= 0f)
+            {
+                return;
+            }
+            Vector2 length = GetScrollableLength();
+            Vector2 target = m_NormalizedPosition;
+            Vector2 nextVelocity = m_Velocity * Mathf.Pow(m_DecelerationRate, deltaTime);
+            if (m_Horizontal && length.x > 0f)
+            {
+                target.x = m_NormalizedPosition.x - m_Velocity.x * deltaTime / length.x;
+                if (target.x < 0f || target.x > 1f)
+                {
+                    target.x = Mathf.Clamp01(target.x);
+                    nextVelocity.x = 0f;
+                }
+            }
+            else
+            {
+                nextVelocity.x = 0f;
+            }
+            if (m_Vertical && length.y > 0f)
+            {
+                target.y = m_NormalizedPosition.y - m_Velocity.y * deltaTime / length.y;
+                if (target.y < 0f || target.y > 1f)
+                {
+                    target.y = Mathf.Clamp01(target.y);
+                    nextVelocity.y = 0f;
+                }
+            }
+            else
+            {
+                nextVelocity.y = 0f;
+            }
+            if (Mathf.Abs(nextVelocity.x) < k_stopSpeed)
+            {
+                nextVelocity.x = 0f;
+            }
+            if (Mathf.Abs(nextVelocity.y) < k_stopSpeed)
+            {
+                nextVelocity.y = 0f;
+            }
+            m_Velocity = nextVelocity;
+            SetNormalizedPosition(target);
+        }
+
+        private bool IsDragAllowed(PointerEventData eventData)
+        {
+            return eventData != null && eventData.button == PointerEventData.InputButton.Left && IsActive();
+        }
+
+        /// <summary>How far the content can move on each axis: its size less the view's, or 0.</summary>
+        private Vector2 GetScrollableLength()
+        {
+            RectTransform view = viewRect;
+            if (m_Content == null || view == null)
+            {
+                return Vector2.zero;
+            }
+            Vector2 contentSize = m_Content.rect.size;
+            Vector2 viewSize = view.rect.size;
+            return new Vector2(Mathf.Max(0f, contentSize.x - viewSize.x), Mathf.Max(0f, contentSize.y - viewSize.y));
+        }
+
+        private void SetNormalizedPosition(Vector2 value)
+        {
+            if (value == m_NormalizedPosition)
+            {
+                return;
+            }
+            m_NormalizedPosition = value;
+            MoveContent();
+            m_OnValueChanged.Invoke(m_NormalizedPosition);
+        }
+
+        /// <summary>Puts the content where the normalised position says, on the axes it can scroll.</summary>
+        private void MoveContent()
+        {
+            Vector2 length = GetScrollableLength();
+            RectTransform view = viewRect;
+            if (m_Content == null || view == null)
+            {
+                return;
+            }
+            Rect viewBounds = view.rect;
+            Rect contentBounds = m_Content.rect;
+            Vector3 position = m_Content.localPosition;
+            if (length.x > 0f)
+            {
+                position.x = viewBounds.xMin - m_NormalizedPosition.x * length.x - contentBounds.xMin;
+            }
+            if (length.y > 0f)
+            {
+                position.y = viewBounds.yMin - m_NormalizedPosition.y * length.y - contentBounds.yMin;
+            }
+            if (position != m_Content.localPosition)
+            {
+                m_Content.localPosition = position;
+            }
+        }
+    }
+}
