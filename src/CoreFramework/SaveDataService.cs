@@ -28,6 +28,17 @@ namespace CoreFramework
         {
 			m_saveHandler.Update();
 		}
+
+        /// <summary>
+        /// The save thread ends with the service, as it does with the process: queued writes are dropped.
+        /// </summary>
+        public override void OnUnregister()
+        {
+			if (m_saveHandler != null)
+			{
+				m_saveHandler.Stop();
+			}
+		}
         
         /// <summary>
         /// Pause and quit save every savable with immediate set, so the writes finish before the
@@ -119,6 +130,7 @@ namespace CoreFramework
 			Queue<SaveJob>	m_saveJobs { get; set; }
 
 			void OnApplicationPause();
+			void Stop();
 			void Update();
 			void AddSaveJob(string fileName, object data, bool encrypt = false);
 		}
@@ -153,6 +165,11 @@ namespace CoreFramework
 						saveJob.ExecuteSave();
 					}
 				}
+			}
+
+			public void Stop()
+			{
+				m_saveThreadActive = false;
 			}
 
 			public void AddSaveJob(string fileName, object data, bool encrypt = false)
@@ -230,6 +247,9 @@ namespace CoreFramework
 
 			public Queue<SaveJob> m_saveJobs { get; set; }
 			public void OnApplicationPause()
+			{ }
+
+			public void Stop()
 			{ }
 
 			public void AddSaveJob(string fileName, object data, bool encrypt = false)

@@ -414,6 +414,12 @@ namespace UnityEngine
 
         public static ScriptableObject CreateInstance(Type type)
         {
+            return CreateInstance(type, null);
+        }
+
+        /// <summary>As CreateInstance, with <paramref name="fill"/> setting the fields before Awake and OnEnable (a loaded asset).</summary>
+        internal static ScriptableObject CreateInstance(Type type, Action<ScriptableObject> fill)
+        {
             if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract)
             {
                 Debug.LogErrorFormat("Instance of {0} couldn't be created because it is not a ScriptableObject or is abstract.", type);
@@ -422,6 +428,10 @@ namespace UnityEngine
             var instance = (ScriptableObject)Activator.CreateInstance(type, true);
             instance.name = string.Empty;
             Cloner.FillSerializedDefaults(instance);
+            if (fill != null)
+            {
+                fill(instance);
+            }
             Engine.InvokeMessage(instance, "Awake");
             Engine.InvokeMessage(instance, "OnEnable");
             return instance;

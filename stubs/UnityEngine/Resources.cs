@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Resources, loading the project's text assets and blank art.
+// Stand-in for the Unity engine (UnityEngine): Resources, loading the project's text assets, prefabs, ScriptableObject assets and blank art.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,16 +12,25 @@ namespace UnityEngine
     /// <item>text files (.json .txt .csv .bytes .xml ...) come back as TextAssets;</item>
     /// <item>art (Sprite, Texture2D, Texture, AudioClip, Font, Material, TMPro.TMP_FontAsset) comes back as a blank
     /// placeholder named after the path's last part, since the project holds no art;</item>
-    /// <item>anything else (prefabs, ScriptableObjects) has no file here and comes back null.</item>
+    /// <item>a prefab file (<c>&lt;path&gt;.prefab</c>) comes back as its GameObject (or, asked for a
+    /// component type, that component of its root), outside every scene: Object.Instantiate copies it;</item>
+    /// <item>a ScriptableObject asset (<c>&lt;path&gt;.asset</c>, or a .json file whose "$type" names a
+    /// ScriptableObject type, when asked for that type or untyped) comes back as that object;</item>
+    /// <item>anything else has no file here and comes back null.</item>
     /// </list>
-    /// A path loads to the same object each time until Engine.Reset().
+    /// The file formats are described on AssetFiles. A path loads to the same object each time until Engine.Reset().
     /// </summary>
     public static class Resources
     {
         private const string k_folderName = "Resources";
         private static readonly string[] k_textExtensions = { ".json", ".txt", ".csv", ".bytes", ".xml", ".html", ".htm", ".yaml", ".yml", ".fnt" };
 
+        private const string k_prefabExtension = ".prefab";
+        private const string k_assetExtension = ".asset";
+
         private static Dictionary<string, string> s_textFiles;
+        private static Dictionary<string, string> s_assetFiles;
+        private static Dictionary<string, Type> s_scriptableObjectTypes = new Dictionary<string, Type>();
         private static Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
 
         /// <summary>The folder assets are read from.</summary>
@@ -47,6 +56,11 @@ namespace UnityEngine
                 return null;
             }
             string key = Normalise(path);
+            Object asset = LoadAssetFile(key, systemTypeInstance);
+            if (asset != null)
+            {
+                return asset;
+            }
             string file;
             bool isText = systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) && TextFiles.TryGetValue(key, out file);
             // A text file is one asset whatever type it is asked as; each art type has its own placeholder.
@@ -166,6 +180,80 @@ namespace UnityEngine
         {
             s_cache = new Dictionary<string, Object>();
             s_textFiles = null;
+            s_assetFiles = null;
+            s_scriptableObjectTypes = new Dictionary<string, Type>();
+        }
+
+        /// <summary>The prefab or ScriptableObject asset at the path when it is of the type asked, else null.</summary>
+        private static Object LoadAssetFile(string key, Type type)
+        {
+            string file;
+            if (type == typeof(TextAsset))
+            {
+                return null;
+            }
+            string cacheKey = "asset|" + key;
+            if (AssetFileIndex.TryGetValue(key, out file) && file.EndsWith(k_prefabExtension, StringComparison.OrdinalIgnoreCase))
+            {
+                bool isComponent = typeof(Component).IsAssignableFrom(type);
+                if (!isComponent && !type.IsAssignableFrom(typeof(GameObject)))
+                {
+                    return null;
+                }
+                Object cached;
+                GameObject prefab;
+                if (s_cache.TryGetValue(cacheKey, out cached) && cached != null)
+                {
+                    prefab = (GameObject)cached;
+                }
+                else
+                {
+                    prefab = AssetFiles.ReadPrefab(file, root => s_cache[cacheKey] = root);
+                }
+                if (prefab == null)
+                {
+                    return null;
+                }
+                return isComponent ? prefab.GetComponent(type) : prefab;
+            }
+
+            // A .asset file, or a JSON text naming a ScriptableObject type.
+            if (!AssetFileIndex.TryGetValue(key, out file) && !TextFiles.TryGetValue(key, out file))
+            {
+                return null;
+            }
+            Type assetType;
+            if (!s_scriptableObjectTypes.TryGetValue(file, out assetType))
+            {
+                assetType = AssetFiles.ScriptableObjectTypeOf(file);
+                s_scriptableObjectTypes[file] = assetType;
+            }
+            if (assetType == null || !type.IsAssignableFrom(assetType))
+            {
+                return null;
+            }
+            Object loaded;
+            if (!s_cache.TryGetValue(cacheKey, out loaded) || loaded == null)
+            {
+                loaded = AssetFiles.ReadScriptableObject(file);
+                if (loaded != null)
+                {
+                    s_cache[cacheKey] = loaded;
+                }
+            }
+            return loaded;
+        }
+
+        private static Dictionary<string, string> AssetFileIndex
+        {
+            get
+            {
+                if (s_assetFiles == null)
+                {
+                    s_assetFiles = IndexFiles(new[] { k_prefabExtension, k_assetExtension });
+                }
+                return s_assetFiles;
+            }
         }
 
         private static Dictionary<string, string> TextFiles
@@ -174,13 +262,14 @@ namespace UnityEngine
             {
                 if (s_textFiles == null)
                 {
-                    s_textFiles = IndexTextFiles();
+                    s_textFiles = IndexFiles(k_textExtensions);
                 }
                 return s_textFiles;
             }
         }
 
-        private static Dictionary<string, string> IndexTextFiles()
+        /// <summary>Path (lower case, no extension) to file, the extensions' order deciding between files of one name.</summary>
+        private static Dictionary<string, string> IndexFiles(string[] extensions)
         {
             var files = new Dictionary<string, string>();
             string root = RootFolder;
@@ -190,7 +279,7 @@ namespace UnityEngine
             }
             var found = new List<string>(Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories));
             found.Sort(StringComparer.Ordinal);
-            foreach (string extension in k_textExtensions)
+            foreach (string extension in extensions)
             {
                 foreach (string file in found)
                 {

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using CoreFramework;
+using Goth;
+using UnityEngine;
+
+namespace Goth.Tests
+{
+    /// <summary>
+    /// Boots the game the way the example does (GothGlobalDirector on a GameObject, frames through
+    /// the engine stand-in) on a save folder of its own, and records what the game logs.
+    /// </summary>
+    public sealed class GameHost
+    {
+        public const float k_frameTime = 1f / 30f;
+        private const int k_maxBootFrames = 900;
+
+        public readonly string m_saveFolder;
+        public readonly List<string> m_errors = new List<string>();
+        public readonly List<string> m_warnings = new List<string>();
+
+        private GameHost(string saveFolder)
+        {
+            m_saveFolder = saveFolder;
+        }
+
+        /// <summary>Boots on a fresh, empty save folder.</summary>
+        public static GameHost Boot()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "GothTests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            GameHost host = new GameHost(folder);
+            host.BootOnFolder();
+            return host;
+        }
+
+        /// <summary>Quits the game (it saves), tears the world down and boots again on the same folder.</summary>
+        public void Restart()
+        {
+            Application.Quit();
+            BootOnFolder();
+        }
+
+        public static T Service<T>() where T : Service
+        {
+            return GlobalDirector.Service<T>();
+        }
+
+        /// <summary>Runs frames of <paramref name="frameTime"/> seconds each.</summary>
+        public void Frames(int count, float frameTime = k_frameTime)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                Engine.RunFrame(frameTime);
+            }
+        }
+
+        /// <summary>Runs frames until the condition holds; false if it never did.</summary>
+        public bool RunUntil(Func<bool> condition, int maxFrames = 600, float frameTime = k_frameTime)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++)
+            {
+                Engine.RunFrame(frameTime);
+            }
+            return condition();
+        }
+
+        private void BootOnFolder()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_saveFolder);
+            Engine.Reset();
+            m_errors.Clear();
+            m_warnings.Clear();
+            Application.logMessageReceived += OnLog;
+
+            new GameObject("GothGlobalDirector").AddComponent<GothGlobalDirector>();
+            if (!RunUntil(GlobalDirector.IsGlobalDirectorReady, k_maxBootFrames))
+            {
+                throw new InvalidOperationException("GothGlobalDirector did not initialise: " + string.Join("\n", m_errors));
+            }
+            // Lets the publisher's SDK answer and the first saves go out.
+            Frames(10);
+        }
+
+        private void OnLog(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Warning)
+            {
+                m_warnings.Add(condition);
+            }
+            else if (type != LogType.Log)
+            {
+                m_errors.Add(condition);
+            }
+        }
+    }
+}
