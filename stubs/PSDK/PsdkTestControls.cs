@@ -81,6 +81,20 @@ namespace TabTale.Plugins.PSDK
         }
 
         /// <summary>
+        /// Billing reports its init result again (onBillingInit), as when the store connection comes
+        /// back; the game then reads the products described since it first started.
+        /// </summary>
+        public static void RaiseBillingInit()
+        {
+            PsdkStandIn.Post(() =>
+            {
+                PsdkState state = PsdkStandIn.State;
+                state.BillingInitialised = state.BillingInitResult == TabTale.BillerErrors.NO_ERROR;
+                PsdkEventSystem.Instance.RaiseBillingInit(state.BillingInitResult);
+            });
+        }
+
+        /// <summary>
         /// Describes a store product (unknown products have price 0 and empty strings).
         /// </summary>
         public static void SetProduct(string productId, decimal price, string localizedPrice, string isoCurrency, bool consumable = false, bool noAds = false)
