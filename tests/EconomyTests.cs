@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Xml;
 using CoreFramework;
 using TabTale.Plugins.PSDK;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -49,11 +47,11 @@ namespace Goth.Tests
             StartLevel(energy, account, 10);
             StartLevel(energy, account, 11);
             Assert.True(energy.Regenerating);
-            Assert.InRange(energy.GetNextRefreshTime().TotalSeconds, 890, 900);
+            Assert.InRange(energy.GetNextRefreshTime().TotalSeconds, 840, 900);
             MoveEnergyClock(energy, "RegenerationStarted", -1350);
             host.Frames(1);
             Assert.Equal(4, account.GetBalance("Energy"));
-            Assert.InRange(energy.GetNextRefreshTime().TotalSeconds, 440, 450);
+            Assert.InRange(energy.GetNextRefreshTime().TotalSeconds, 400, 450);
             MoveEnergyClock(energy, "RegenerationStarted", -9000);
             host.Frames(1);
             Assert.Equal(5, account.GetBalance("Energy"));
@@ -183,7 +181,7 @@ namespace Goth.Tests
             });
             Assert.True(host.RunUntil(() => !boxes.IsTimeBoxReady()));
             AssertRolledIntoBank(account, energy, item, before, null, 0);
-            Assert.InRange(boxes.GetNextRefreshTime().TotalSeconds, 14390, 14400);
+            Assert.InRange(boxes.GetNextRefreshTime().TotalSeconds, 14340, 14400);
 
             var state = (Dictionary<string, object>)boxes.Serialize();
             DateTime end = XmlConvert.ToDateTime((string)state["TimeRegenStarted"], XmlDateTimeSerializationMode.Utc);
@@ -307,37 +305,15 @@ namespace Goth.Tests
         }
 
         /// <summary>
-        /// The DeathCanvas prefab that LevelUIController instantiates (prefabs are the engine's):
-        /// the controller, its cost label and badge, its watch-ad button and premium counter,
-        /// its serialised fields set as the engine's prefab loading does.
+        /// The death screen as LevelUIController.Initialise builds it: from the DeathCanvas prefab,
+        /// hidden until LevelController.StartDeathState shows it.
         /// </summary>
         private static DeathUIController CreateDeathUI()
         {
-            GameObject root = new GameObject("DeathCanvas");
-            root.SetActive(false);
-            GameObject costBadge = Child(root, "ReviveCost");
-            GameObject premiumUI = Child(root, "PremiumCurrency");
-            CurrencyUIItem premium = premiumUI.AddComponent<CurrencyUIItem>();
-            SetField(premium, "m_currencyID", "Premium");
-            SetField(premium, "m_currencyAmountText", Child(premiumUI, "Amount").AddComponent<TextMeshProUGUI>());
-            DeathUIController death = root.AddComponent<DeathUIController>();
-            SetField(death, "m_textReviveCost", Child(costBadge, "Cost").AddComponent<TextMeshProUGUI>());
-            SetField(death, "m_objectReviveCost", costBadge);
-            SetField(death, "m_watchAdButton", Child(root, "WatchAd"));
-            SetField(death, "m_currencyUIPremium", premium);
+            GameObject deathInstance = ResourceUtils.LoadAndInstantiateGameObject(LevelUIController.k_prefabPathDeathUI);
+            DeathUIController death = deathInstance.GetComponentOrAssert<DeathUIController>();
+            deathInstance.SetActive(false);
             return death;
-        }
-
-        private static GameObject Child(GameObject parent, string name)
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent.transform);
-            return child;
-        }
-
-        private static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
     }
 }

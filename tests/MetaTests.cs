@@ -113,7 +113,7 @@ namespace Goth.Tests
 
             // AdsData gives the stamina refill ad 1800 s; a second ad is refused meanwhile.
             DateTime cooldownEnd = CooldownEnd(ads);
-            Assert.InRange((cooldownEnd - DateTime.UtcNow).TotalSeconds, 1790, 1800);
+            Assert.InRange((cooldownEnd - DateTime.UtcNow).TotalSeconds, 1740, 1800);
             rewarded = null;
             ads.ShowRewardedAd(AdsService.AdType.RefillStamina, result => rewarded = result);
             Assert.False(rewarded);

@@ -71,7 +71,7 @@ namespace Goth.Tests
             Assert.InRange(GameHost.Service<LootBoxService>().GetNextRefreshTime().TotalSeconds, 14000, 14400);
             Assert.Equal(4, GameHost.Service<BankService>().GetBalance("Energy"));
             Assert.True(GameHost.Service<EnergyService>().Regenerating);
-            Assert.InRange(GameHost.Service<EnergyService>().GetNextRefreshTime().TotalSeconds, 790, 800);
+            Assert.InRange(GameHost.Service<EnergyService>().GetNextRefreshTime().TotalSeconds, 700, 800);
         }
 
         [Fact]

@@ -54,7 +54,7 @@ namespace Goth
                 for (int i = 0; i < importData.m_waypoints.Length; ++i)
                 {
                     //if path did not start at 0, 0 we need to add a little offset
-                    if (importData.m_spawnTime == SpawnTime.OnLevelReady)
+                    if (importData.m_spawnTime == SpawnTimeType.OnCreation)
                     {
                         // Enemies spawned at level ready take their waypoints relative to the
                         // spawn point, so the spawn position is subtracted; e.g. a waypoint (12,3)
@@ -85,7 +85,7 @@ namespace Goth
 
             // Enemies spawned at level ready skip this call; the others initialise the path
             // component here. On the static branch this runs after the Destroy call above.
-            if (importData.m_spawnTime != SpawnTime.OnLevelReady)
+            if (importData.m_spawnTime != SpawnTimeType.OnCreation)
             {
                 patrolComponent.Initialization();
             }

@@ -22,30 +22,22 @@ namespace DG.Tweening
 
         public static Sequence Sequence()
         {
-            var sequence = new Sequence();
-            Register(sequence);
-            return sequence;
+            return Register(new Sequence());
         }
 
         public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            var tween = new TweenerCore<float, float, FloatOptions>(getter, setter, endValue, duration, LerpFloat);
-            Register(tween);
-            return tween;
+            return Register(new TweenerCore<float, float, FloatOptions>(getter, setter, endValue, duration, LerpFloat));
         }
 
         public static TweenerCore<int, int, NoOptions> To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
         {
-            var tween = new TweenerCore<int, int, NoOptions>(getter, setter, endValue, duration, LerpInt);
-            Register(tween);
-            return tween;
+            return Register(new TweenerCore<int, int, NoOptions>(getter, setter, endValue, duration, LerpInt));
         }
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
-            var tween = new TweenerCore<Vector3, Vector3, VectorOptions>(getter, setter, endValue, duration, LerpVector3);
-            Register(tween);
-            return tween;
+            return Register(new TweenerCore<Vector3, Vector3, VectorOptions>(getter, setter, endValue, duration, LerpVector3));
         }
 
         #endregion
@@ -83,11 +75,13 @@ namespace DG.Tweening
 
         #region Ticking
 
-        internal static void Register(Tween tween)
+        /// <summary>Puts the new tween on the runner's list; it starts on the next frame.</summary>
+        internal static T Register<T>(T tween) where T : Tween
         {
             EnsureRunner();
             tween.m_creationFrame = Time.frameCount;
             s_tweens.Add(tween);
+            return tween;
         }
 
         private static void EnsureRunner()

@@ -43,8 +43,6 @@ namespace DG.Tweening
     public enum RotateMode
     {
         Fast = 0,
-        FastBeyond360 = 1,
-        WorldAxisAdd = 2,
         LocalAxisAdd = 3,
     }
 

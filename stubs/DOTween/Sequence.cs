@@ -59,14 +59,7 @@ namespace DG.Tweening
             }
 
             float start = atPosition + t.m_delay;
-            float end = start + t.FullDuration;
-            m_items.Add(new Item { m_start = start, m_end = end, m_tween = t });
-            m_lastInsertPosition = atPosition;
-            if (end > m_duration)
-            {
-                m_duration = end;
-            }
-            return this;
+            return AddItem(new Item { m_start = start, m_end = start + t.FullDuration, m_tween = t }, atPosition);
         }
 
         public Sequence AppendCallback(TweenCallback callback)
@@ -81,11 +74,17 @@ namespace DG.Tweening
                 return this;
             }
 
-            m_items.Add(new Item { m_start = atPosition, m_end = atPosition, m_callback = callback });
+            return AddItem(new Item { m_start = atPosition, m_end = atPosition, m_callback = callback }, atPosition);
+        }
+
+        /// <summary>Puts the item on the timeline, which grows to its end; Join then inserts at atPosition.</summary>
+        private Sequence AddItem(Item item, float atPosition)
+        {
+            m_items.Add(item);
             m_lastInsertPosition = atPosition;
-            if (atPosition > m_duration)
+            if (item.m_end > m_duration)
             {
-                m_duration = atPosition;
+                m_duration = item.m_end;
             }
             return this;
         }

@@ -10,75 +10,52 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            if (t != null)
-            {
-                t.m_ease = ease;
-            }
-            return t;
+            return Apply(t, false, tween => tween.m_ease = ease);
         }
 
         /// <summary>Time before the tween starts; in a sequence it is part of the tween's span.</summary>
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {
-            if (t != null && t.m_parent == null)
-            {
-                t.m_delay = delay > 0f ? delay : 0f;
-            }
-            return t;
+            return Apply(t, true, tween => tween.m_delay = delay > 0f ? delay : 0f);
         }
 
         /// <summary>-1 loops for ever (not inside a sequence).</summary>
         public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
-            if (t != null && t.m_parent == null)
-            {
-                t.m_loops = loops == 0 ? 1 : (loops < -1 ? -1 : loops);
-            }
-            return t;
+            return Apply(t, true, tween => tween.m_loops = loops == 0 ? 1 : (loops < -1 ? -1 : loops));
         }
 
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
-            if (t != null && t.m_parent == null)
-            {
-                t.m_loops = loops == 0 ? 1 : (loops < -1 ? -1 : loops);
-                t.m_loopType = loopType;
-            }
-            return t;
+            return Apply(t.SetLoops(loops), true, tween => tween.m_loopType = loopType);
         }
 
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
         {
-            if (t != null)
-            {
-                t.m_onStart = action;
-            }
-            return t;
+            return Apply(t, false, tween => tween.m_onStart = action);
         }
 
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
         {
-            if (t != null)
-            {
-                t.m_onUpdate = action;
-            }
-            return t;
+            return Apply(t, false, tween => tween.m_onUpdate = action);
         }
 
         public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
         {
-            if (t != null)
-            {
-                t.m_onStepComplete = action;
-            }
-            return t;
+            return Apply(t, false, tween => tween.m_onStepComplete = action);
         }
 
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
-            if (t != null)
+            return Apply(t, false, tween => tween.m_onComplete = action);
+        }
+
+        /// <summary>Applies a setting to the tween (when rootOnly, only outside a sequence) and returns it.</summary>
+        private static T Apply<T>(T t, bool rootOnly, System.Action<T> setting) where T : Tween
+        {
+            if (t != null && (!rootOnly || t.m_parent == null))
             {
-                t.m_onComplete = action;
+                setting(t);
             }
             return t;
         }
@@ -90,18 +67,20 @@ namespace DG.Tweening
         /// <summary>Resumes a paused tween (tweens play by themselves when created).</summary>
         public static T Play<T>(this T t) where T : Tween
         {
-            if (t != null && t.m_active && t.m_parent == null)
-            {
-                t.m_playing = true;
-            }
-            return t;
+            return SetPlaying(t, true);
         }
 
         public static T Pause<T>(this T t) where T : Tween
         {
+            return SetPlaying(t, false);
+        }
+
+        /// <summary>Plays or pauses a live tween outside a sequence.</summary>
+        private static T SetPlaying<T>(T t, bool playing) where T : Tween
+        {
             if (t != null && t.m_active && t.m_parent == null)
             {
-                t.m_playing = false;
+                t.m_playing = playing;
             }
             return t;
         }
@@ -137,28 +116,10 @@ namespace DG.Tweening
             }
         }
 
-        /// <summary>Jumps to the end, fires OnComplete, and kills the tween.</summary>
-        public static void Complete(this Tween t)
-        {
-            if (t != null)
-            {
-                t.DoComplete();
-            }
-        }
-
         /// <summary>False once the tween was killed or has finished.</summary>
         public static bool IsActive(this Tween t)
         {
             return t != null && t.m_active;
-        }
-
-        public static bool IsPlaying(this Tween t)
-        {
-            if (t == null || !t.m_active || t.m_complete)
-            {
-                return false;
-            }
-            return t.m_parent != null ? t.m_parent.m_playing : t.m_playing;
         }
 
         /// <summary>Length without the delay; infinity when it loops for ever.</summary>
@@ -178,8 +139,7 @@ namespace DG.Tweening
         private static T Target<T>(T tween, Object target) where T : Tween
         {
             tween.SetTarget(target);
-            DOTween.Register(tween);
-            return tween;
+            return DOTween.Register(tween);
         }
 
         private static Tweener FloatTween(Object target, DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
@@ -190,6 +150,17 @@ namespace DG.Tweening
         private static Tweener VectorTween(Object target, DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
             return Target(new TweenerCore<Vector3, Vector3, VectorOptions>(getter, setter, endValue, duration, DOTween.LerpVector3), target);
+        }
+
+        /// <summary>Tweens the alpha of a colour the target holds, leaving red, green and blue as they are.</summary>
+        private static Tweener AlphaTween(Object target, DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)
+        {
+            return FloatTween(target, () => getter().a, x =>
+            {
+                Color color = getter();
+                color.a = x;
+                setter(color);
+            }, endValue, duration);
         }
 
         #region Transform
@@ -304,12 +275,7 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this UnityEngine.UI.Image target, float endValue, float duration)
         {
-            return FloatTween(target, () => target.color.a, x =>
-            {
-                Color color = target.color;
-                color.a = x;
-                target.color = color;
-            }, endValue, duration);
+            return AlphaTween(target, () => target.color, x => target.color = x, endValue, duration);
         }
 
         public static Tweener DOColor(this UnityEngine.UI.Image target, Color endValue, float duration)
@@ -319,12 +285,7 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            return FloatTween(target, () => target.color.a, x =>
-            {
-                Color color = target.color;
-                color.a = x;
-                target.color = color;
-            }, endValue, duration);
+            return AlphaTween(target, () => target.color, x => target.color = x, endValue, duration);
         }
 
         /// <summary>Tweens a named float of the material.</summary>

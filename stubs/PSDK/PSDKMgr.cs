@@ -53,11 +53,10 @@ namespace TabTale.Plugins.PSDK
                 PsdkStandIn.EnsureRunner();
                 PsdkStandIn.Post(() =>
                 {
-                    PsdkStandIn.State.IsReady = true;
                     PsdkEventSystem events = PsdkEventSystem.Instance;
                     events.RaiseSplashRemoved();
                     events.RaisePsdkReady();
-                    events.RaiseRemoteConsentModeReady(PsdkStandIn.State.ConsentFormType);
+                    events.RaiseRemoteConsentModeReady(ConsentFormType.NO_FORM);
                     events.RaiseConfigurationLoaded();
                 });
             }
@@ -66,7 +65,6 @@ namespace TabTale.Plugins.PSDK
 
         public void AppIsReady()
         {
-            PsdkStandIn.State.AppIsReadyCalls++;
         }
 
         /// <summary>
@@ -74,7 +72,6 @@ namespace TabTale.Plugins.PSDK
         /// </summary>
         public bool OnBackPressed()
         {
-            PsdkStandIn.State.BackPressedCalls++;
             return false;
         }
 

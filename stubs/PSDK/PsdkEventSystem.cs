@@ -46,8 +46,6 @@ namespace TabTale.Plugins.PSDK
         internal void RaiseRewardedAdIsNotReady() { onRewardedAdIsNotReadyEvent?.Invoke(); }
         internal void RaiseRewardedAdClosed(bool rewardEarned) { onRewardedAdDidClosedWithResultEvent?.Invoke(rewardEarned); }
         internal void RaisePauseGameMusic(bool mute) { pauseGameMusicEvent?.Invoke(mute); }
-
-        internal void RaiseBannerShown() { onBannerShownEvent?.Invoke(); }
         internal void RaiseBannerFailed() { onBannerFailedEvent?.Invoke(); }
 
         internal void RaiseLocationLoaded(string location) { onLocationLoadedEvent?.Invoke(location, 0L); }

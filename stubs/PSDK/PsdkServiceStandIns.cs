@@ -54,43 +54,27 @@ namespace TabTale.Plugins.PSDK
     {
         public void SetBirthYear(int birthYear)
         {
-            PsdkStandIn.State.BirthYearsSet.Add(birthYear);
         }
     }
 
     /// <summary>
-    /// No banner fills: Show is answered by onBannerFailedEvent, unless a test made banners available.
+    /// No banner fills: Show is answered by onBannerFailedEvent.
     /// </summary>
     internal sealed class PsdkBannersStandIn : IPsdkBanners
     {
         public void Show()
         {
-            PsdkStandIn.State.BannerShowCalls++;
-            PsdkStandIn.Post(() =>
-            {
-                PsdkState state = PsdkStandIn.State;
-                if (state.BannersAvailable)
-                {
-                    state.BannerVisible = true;
-                    PsdkEventSystem.Instance.RaiseBannerShown();
-                }
-                else
-                {
-                    PsdkEventSystem.Instance.RaiseBannerFailed();
-                }
-            });
+            PsdkStandIn.Post(() => PsdkEventSystem.Instance.RaiseBannerFailed());
         }
 
         public void Hide()
         {
-            PsdkStandIn.State.BannerHideCalls++;
-            PsdkStandIn.State.BannerVisible = false;
         }
     }
 
     /// <summary>
     /// Not ready: ShowAd closes with false on the next frame. When a test made ads ready, the ad
-    /// plays for one frame (game music paused) and then closes with the test's result.
+    /// plays for one frame (game music paused) and then closes with the reward earned.
     /// </summary>
     internal sealed class PsdkRewardedAdsStandIn : IPsdkRewardedAds
     {
@@ -101,16 +85,10 @@ namespace TabTale.Plugins.PSDK
             if (state.RewardedAdsReady && !state.RewardedAdPlaying)
             {
                 state.RewardedAdPlaying = true;
-                PsdkStandIn.Post(() =>
-                {
-                    PsdkEventSystem.Instance.RaisePauseGameMusic(true);
-                    PsdkStandIn.Post(() =>
-                    {
-                        PsdkStandIn.State.RewardedAdPlaying = false;
-                        PsdkEventSystem.Instance.RaisePauseGameMusic(false);
-                        PsdkEventSystem.Instance.RaiseRewardedAdClosed(PsdkStandIn.State.RewardedAdResult);
-                    });
-                });
+                PsdkStandIn.PlayForOneFrame(
+                    () => { },
+                    () => PsdkStandIn.State.RewardedAdPlaying = false,
+                    () => PsdkEventSystem.Instance.RaiseRewardedAdClosed(true));
             }
             else
             {
@@ -128,25 +106,28 @@ namespace TabTale.Plugins.PSDK
     {
         public void AddBreadCrumb(string message)
         {
-            PsdkStandIn.State.Breadcrumbs.Add(message);
         }
     }
 
     /// <summary>
     /// Billing opens (onBillingInit with NO_ERROR) but nothing gets paid: PurchaseItem is answered
     /// by a Failed result (PURCHASING_UNAVAILABLE) unless a test set the next result. Products are
-    /// unknown (no price) and nothing is owned unless a test says so.
+    /// unknown (no price) unless a test describes them, and only a successful purchase makes one owned.
     /// </summary>
     internal sealed class PsdkBillingStandIn : IPsdkBilling
     {
         public void InitBilling()
         {
-            PsdkStandIn.State.BillingInitCalls++;
+            PostBillingInit();
+        }
+
+        /// <summary>Billing opens on the next frame: onBillingInit with NO_ERROR.</summary>
+        internal static void PostBillingInit()
+        {
             PsdkStandIn.Post(() =>
             {
-                PsdkState state = PsdkStandIn.State;
-                state.BillingInitialised = state.BillingInitResult == TabTale.BillerErrors.NO_ERROR;
-                PsdkEventSystem.Instance.RaiseBillingInit(state.BillingInitResult);
+                PsdkStandIn.State.BillingInitialised = true;
+                PsdkEventSystem.Instance.RaiseBillingInit(TabTale.BillerErrors.NO_ERROR);
             });
         }
 
@@ -209,7 +190,6 @@ namespace TabTale.Plugins.PSDK
         /// </summary>
         public void RestorePurchases()
         {
-            PsdkStandIn.State.RestorePurchasesCalls++;
             PsdkStandIn.Post(() =>
             {
                 List<string> owned = new List<string>(PsdkStandIn.State.OwnedProducts);
@@ -227,7 +207,6 @@ namespace TabTale.Plugins.PSDK
 
         public void ClearTransactions()
         {
-            PsdkStandIn.State.ClearTransactionsCalls++;
         }
 
         public string GetLocalizedPriceString(string productId)
@@ -294,12 +273,11 @@ namespace TabTale.Plugins.PSDK
 
         public void ForgetUser()
         {
-            PsdkStandIn.State.ForgetUserCalls++;
         }
 
         public bool ShouldShowPrivacyPolicyOption()
         {
-            return PsdkStandIn.State.ShowPrivacyPolicyOption;
+            return false;
         }
     }
 
@@ -326,17 +304,10 @@ namespace TabTale.Plugins.PSDK
             if (IsLocationReady(location) && !state.InterstitialVisible)
             {
                 state.InterstitialVisible = true;
-                PsdkStandIn.Post(() =>
-                {
-                    PsdkEventSystem.Instance.RaisePauseGameMusic(true);
-                    PsdkEventSystem.Instance.RaiseShown(location);
-                    PsdkStandIn.Post(() =>
-                    {
-                        PsdkStandIn.State.InterstitialVisible = false;
-                        PsdkEventSystem.Instance.RaisePauseGameMusic(false);
-                        PsdkEventSystem.Instance.RaiseClosed(location);
-                    });
-                });
+                PsdkStandIn.PlayForOneFrame(
+                    () => PsdkEventSystem.Instance.RaiseShown(location),
+                    () => PsdkStandIn.State.InterstitialVisible = false,
+                    () => PsdkEventSystem.Instance.RaiseClosed(location));
             }
             else
             {
@@ -346,7 +317,6 @@ namespace TabTale.Plugins.PSDK
 
         public void ReportLocation(string location)
         {
-            PsdkStandIn.State.ReportedLocations.Add(location);
         }
     }
 
@@ -368,12 +338,10 @@ namespace TabTale.Plugins.PSDK
 
         public void SmallSatisfactionPointReached()
         {
-            PsdkStandIn.State.SmallSatisfactionPoints++;
         }
 
         public void LargeSatisfactionPointReached()
         {
-            PsdkStandIn.State.LargeSatisfactionPoints++;
         }
     }
 }

@@ -13,26 +13,19 @@ namespace TabTale.Plugins.PSDK
     {
         // Answers.
         public bool RewardedAdsReady;
-        public bool RewardedAdResult = true;
-        public bool BannersAvailable;
         public readonly HashSet<string> ReadyLocations = new HashSet<string>();
-        public TabTale.BillerErrors BillingInitResult = TabTale.BillerErrors.NO_ERROR;
         public readonly Dictionary<string, PsdkProduct> Products = new Dictionary<string, PsdkProduct>();
         public readonly HashSet<string> OwnedProducts = new HashSet<string>();
         public bool HasNextPurchaseResult;
         public TabTale.PurchaseIAPResultCode NextPurchaseResult;
         public TabTale.BillerErrors NextPurchaseError;
         public bool ShouldShowRateUs;
-        public bool ShowPrivacyPolicyOption;
-        public ConsentFormType ConsentFormType = ConsentFormType.NO_FORM;
         public ConsentType Consent = ConsentType.PA;
 
         // Live status.
-        public bool IsReady;
         public bool BillingInitialised;
         public bool PurchaseInProgress;
         public bool RewardedAdPlaying;
-        public bool BannerVisible;
         public bool InterstitialVisible;
         public bool RateUsNeverShow;
         public int SessionDurationSeconds = int.MaxValue;
@@ -42,27 +35,14 @@ namespace TabTale.Plugins.PSDK
 
         // Records.
         public int SetupCalls;
-        public int AppIsReadyCalls;
-        public int BackPressedCalls;
         public readonly List<PsdkLoggedEvent> LoggedEvents = new List<PsdkLoggedEvent>();
         public readonly List<PsdkLoggedEvent> EndedEvents = new List<PsdkLoggedEvent>();
         public readonly List<PsdkReportedPurchase> ReportedPurchases = new List<PsdkReportedPurchase>();
         public readonly List<PsdkEngagementRequest> EngagementRequests = new List<PsdkEngagementRequest>();
         public readonly List<ConsentType> ConsentsSet = new List<ConsentType>();
-        public int ForgetUserCalls;
-        public readonly List<string> Breadcrumbs = new List<string>();
-        public readonly List<int> BirthYearsSet = new List<int>();
         public int RewardedAdShowCalls;
-        public int BannerShowCalls;
-        public int BannerHideCalls;
         public readonly List<string> LocationShowCalls = new List<string>();
-        public readonly List<string> ReportedLocations = new List<string>();
-        public int BillingInitCalls;
         public readonly List<string> PurchaseCalls = new List<string>();
-        public int RestorePurchasesCalls;
-        public int ClearTransactionsCalls;
-        public int SmallSatisfactionPoints;
-        public int LargeSatisfactionPoints;
     }
 
     /// <summary>
@@ -134,6 +114,25 @@ namespace TabTale.Plugins.PSDK
         {
             EnsureRunner();
             s_pending.Add(new PendingEvent { PostedFrame = Time.frameCount, Raise = raise });
+        }
+
+        /// <summary>
+        /// Plays a full-screen ad for one frame: on the next frame game music pauses and shown
+        /// runs; on the frame after, ended runs, game music resumes and closed runs.
+        /// </summary>
+        public static void PlayForOneFrame(Action shown, Action ended, Action closed)
+        {
+            Post(() =>
+            {
+                PsdkEventSystem.Instance.RaisePauseGameMusic(true);
+                shown();
+                Post(() =>
+                {
+                    ended();
+                    PsdkEventSystem.Instance.RaisePauseGameMusic(false);
+                    closed();
+                });
+            });
         }
 
         /// <summary>

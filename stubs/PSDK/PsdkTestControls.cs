@@ -4,21 +4,14 @@ using System.Collections.Generic;
 namespace TabTale.Plugins.PSDK
 {
     /// <summary>
-    /// The only way to make the stand-in give another answer than its plain one (no ads, no banner,
-    /// unpaid purchases, no rate-us, no engagement answer), and to read what it was told. Events a
+    /// The only way to make the stand-in give another answer than its plain one (no ads, unpaid
+    /// purchases, no rate-us, no engagement answer), and to read what it was told. Events a
     /// control causes are delivered on the next Engine.RunFrame, like the SDK's own. Engine.Reset()
-    /// (or Reset()) puts every answer back and forgets every record.
+    /// puts every answer back and forgets every record.
     /// </summary>
     public static class PsdkTestControls
     {
         #region Answers
-        /// <summary>
-        /// Forgets every answer, record, listener and pending event (Engine.Reset() does this too).
-        /// </summary>
-        public static void Reset()
-        {
-            PsdkStandIn.Reset();
-        }
 
         /// <summary>
         /// Rewarded ads become (not) ready; raises onRewardedAdIsReadyEvent or
@@ -41,22 +34,6 @@ namespace TabTale.Plugins.PSDK
         }
 
         /// <summary>
-        /// What a rewarded ad that was ready reports when it closes (default true: reward earned).
-        /// </summary>
-        public static void SetRewardedAdResult(bool rewardEarned)
-        {
-            PsdkStandIn.State.RewardedAdResult = rewardEarned;
-        }
-
-        /// <summary>
-        /// Banner Show answers onBannerShownEvent instead of onBannerFailedEvent.
-        /// </summary>
-        public static void SetBannersAvailable(bool available)
-        {
-            PsdkStandIn.State.BannersAvailable = available;
-        }
-
-        /// <summary>
         /// An interstitial location becomes (not) ready; becoming ready raises onLocationLoadedEvent.
         /// </summary>
         public static void SetLocationReady(string location, bool ready)
@@ -73,25 +50,12 @@ namespace TabTale.Plugins.PSDK
         }
 
         /// <summary>
-        /// The error InitBilling reports (default NO_ERROR).
-        /// </summary>
-        public static void SetBillingInitResult(TabTale.BillerErrors error)
-        {
-            PsdkStandIn.State.BillingInitResult = error;
-        }
-
-        /// <summary>
         /// Billing reports its init result again (onBillingInit), as when the store connection comes
         /// back; the game then reads the products described since it first started.
         /// </summary>
         public static void RaiseBillingInit()
         {
-            PsdkStandIn.Post(() =>
-            {
-                PsdkState state = PsdkStandIn.State;
-                state.BillingInitialised = state.BillingInitResult == TabTale.BillerErrors.NO_ERROR;
-                PsdkEventSystem.Instance.RaiseBillingInit(state.BillingInitResult);
-            });
+            PsdkBillingStandIn.PostBillingInit();
         }
 
         /// <summary>
@@ -107,21 +71,6 @@ namespace TabTale.Plugins.PSDK
                 Consumable = consumable,
                 NoAds = noAds,
             };
-        }
-
-        /// <summary>
-        /// Marks a product as (not) owned, for IsPurchased and RestorePurchases.
-        /// </summary>
-        public static void SetPurchased(string productId, bool purchased)
-        {
-            if (purchased)
-            {
-                PsdkStandIn.State.OwnedProducts.Add(productId);
-            }
-            else
-            {
-                PsdkStandIn.State.OwnedProducts.Remove(productId);
-            }
         }
 
         /// <summary>
@@ -141,19 +90,6 @@ namespace TabTale.Plugins.PSDK
             PsdkStandIn.State.ShouldShowRateUs = shouldShow;
         }
 
-        public static void SetShowPrivacyPolicyOption(bool show)
-        {
-            PsdkStandIn.State.ShowPrivacyPolicyOption = show;
-        }
-
-        /// <summary>
-        /// The form OnRemoteConsentModeReadyEvent reports after Setup (default NO_FORM).
-        /// </summary>
-        public static void SetConsentFormType(ConsentFormType formType)
-        {
-            PsdkStandIn.State.ConsentFormType = formType;
-        }
-
         /// <summary>
         /// Answers an engagement request: raises OnRequestEngagementCompleteEvent.
         /// </summary>
@@ -161,40 +97,17 @@ namespace TabTale.Plugins.PSDK
         {
             PsdkStandIn.Post(() => PsdkEventSystem.Instance.RaiseRequestEngagementComplete(decisionPoint, response));
         }
-
-        /// <summary>
-        /// Raises onResumeEvent with the given state.
-        /// </summary>
-        public static void RaiseResume(AppLifeCycleResumeState resumeState)
-        {
-            PsdkStandIn.Post(() => PsdkEventSystem.Instance.RaiseResume(resumeState));
-        }
         #endregion
 
         #region Records
-        public static int SetupCalls { get { return PsdkStandIn.State.SetupCalls; } }
-        public static int AppIsReadyCalls { get { return PsdkStandIn.State.AppIsReadyCalls; } }
-        public static int BackPressedCalls { get { return PsdkStandIn.State.BackPressedCalls; } }
         public static IReadOnlyList<PsdkLoggedEvent> LoggedEvents { get { return PsdkStandIn.State.LoggedEvents; } }
         public static IReadOnlyList<PsdkLoggedEvent> EndedEvents { get { return PsdkStandIn.State.EndedEvents; } }
         public static IReadOnlyList<PsdkReportedPurchase> ReportedPurchases { get { return PsdkStandIn.State.ReportedPurchases; } }
         public static IReadOnlyList<PsdkEngagementRequest> EngagementRequests { get { return PsdkStandIn.State.EngagementRequests; } }
         public static IReadOnlyList<ConsentType> ConsentsSet { get { return PsdkStandIn.State.ConsentsSet; } }
-        public static int ForgetUserCalls { get { return PsdkStandIn.State.ForgetUserCalls; } }
-        public static IReadOnlyList<string> Breadcrumbs { get { return PsdkStandIn.State.Breadcrumbs; } }
-        public static IReadOnlyList<int> BirthYearsSet { get { return PsdkStandIn.State.BirthYearsSet; } }
         public static int RewardedAdShowCalls { get { return PsdkStandIn.State.RewardedAdShowCalls; } }
-        public static int BannerShowCalls { get { return PsdkStandIn.State.BannerShowCalls; } }
-        public static int BannerHideCalls { get { return PsdkStandIn.State.BannerHideCalls; } }
         public static IReadOnlyList<string> LocationShowCalls { get { return PsdkStandIn.State.LocationShowCalls; } }
-        public static IReadOnlyList<string> ReportedLocations { get { return PsdkStandIn.State.ReportedLocations; } }
-        public static int BillingInitCalls { get { return PsdkStandIn.State.BillingInitCalls; } }
         public static IReadOnlyList<string> PurchaseCalls { get { return PsdkStandIn.State.PurchaseCalls; } }
-        public static int RestorePurchasesCalls { get { return PsdkStandIn.State.RestorePurchasesCalls; } }
-        public static int ClearTransactionsCalls { get { return PsdkStandIn.State.ClearTransactionsCalls; } }
-        public static bool RateUsNeverShow { get { return PsdkStandIn.State.RateUsNeverShow; } }
-        public static int SmallSatisfactionPoints { get { return PsdkStandIn.State.SmallSatisfactionPoints; } }
-        public static int LargeSatisfactionPoints { get { return PsdkStandIn.State.LargeSatisfactionPoints; } }
         #endregion
     }
 

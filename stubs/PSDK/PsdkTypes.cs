@@ -26,8 +26,7 @@ namespace TabTale.Plugins.PSDK
     /// </summary>
     public enum ConsentFormType
     {
-        NO_FORM,
-        CONSENT_FORM
+        NO_FORM
     }
 }
 

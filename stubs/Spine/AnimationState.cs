@@ -17,11 +17,8 @@ namespace Spine
         internal float delay;
         internal float trackTime;
         internal float trackEnd = float.MaxValue;
-        internal float mixDuration;
-        internal float timeScale = 1f;
 
-        // Stand-in bookkeeping: whether the entry was advanced yet, and its one-shot Complete.
-        internal bool applied;
+        // Stand-in bookkeeping: whether a one-shot entry raised its Complete.
         internal bool completeFired;
 
         public Animation Animation
@@ -47,13 +44,6 @@ namespace Spine
             get { return trackIndex; }
         }
 
-        /// <summary>Multiplies the time this entry advances by (after the state's TimeScale).</summary>
-        public float TimeScale
-        {
-            get { return timeScale; }
-            set { timeScale = value; }
-        }
-
         public override string ToString()
         {
             return animation == null ? "<none>" : animation.Name;
@@ -61,13 +51,13 @@ namespace Spine
     }
 
     /// <summary>
-    /// Plays animations on tracks. Update advances each track's current entry and raises, in
-    /// order, the Spine events it crosses, Complete at the end of each loop of a looping entry (once
-    /// for a one-shot entry), then moves on to the queued Next entry when its delay is reached (End
-    /// for the old entry, Start for the new). The empty animation ("&lt;empty&gt;", 0 seconds) added by
-    /// AddEmptyAnimation stays for its mix duration and then clears the track (End). There is no
-    /// mixing: a replaced entry ends at once. Events queued during an update are delivered at its
-    /// end; SetAnimation / AddAnimation / ClearTracks deliver theirs at once.
+    /// Plays animations on tracks. Update advances each track's current entry and raises Complete
+    /// at the end of each loop of a looping entry (once for a one-shot entry), then moves on to the
+    /// queued Next entry when its delay is reached (Start for the new one). The empty animation
+    /// ("&lt;empty&gt;", 0 seconds) added by AddEmptyAnimation stays for its mix duration and then
+    /// clears the track. There is no mixing: a replaced entry ends at once. No animation carries
+    /// Spine events here, so Event is never raised. Events queued during an update are delivered
+    /// at its end; SetAnimation / AddAnimation deliver theirs at once.
     /// </summary>
     public class AnimationState
     {
@@ -78,16 +68,13 @@ namespace Spine
         private enum EventType
         {
             Start,
-            End,
             Complete,
-            Event,
         }
 
         private struct QueuedEvent
         {
             public EventType m_type;
             public TrackEntry m_entry;
-            public Spine.Event m_event;
         }
 
         internal const float k_epsilon = 0.00001f;
@@ -101,7 +88,6 @@ namespace Spine
         private bool m_drainDisabled;
 
         public event TrackEntryDelegate Start;
-        public event TrackEntryDelegate End;
         public event TrackEntryDelegate Complete;
         public event TrackEntryEventDelegate Event;
 
@@ -112,11 +98,7 @@ namespace Spine
                 throw new ArgumentNullException("data", "data cannot be null.");
             }
             m_data = data;
-            TimeScale = 1f;
         }
-
-        /// <summary>Multiplies the time every track advances by.</summary>
-        public float TimeScale { get; set; }
 
         /// <summary>The current entry of each track (null for an empty track), indexed by track.</summary>
         public ExposedList<TrackEntry> Tracks
@@ -143,7 +125,6 @@ namespace Spine
             if (current != null)
             {
                 current.next = null;
-                Queue(EventType.End, current, null);
             }
 
             TrackEntry entry = NewTrackEntry(trackIndex, animation, loop);
@@ -224,7 +205,6 @@ namespace Spine
                 delay -= mixDuration;
             }
             TrackEntry entry = AddAnimation(trackIndex, s_emptyAnimation, false, delay);
-            entry.mixDuration = mixDuration;
             entry.trackEnd = mixDuration;
             return entry;
         }
@@ -239,46 +219,27 @@ namespace Spine
             return m_tracks.Items[trackIndex];
         }
 
-        /// <summary>Ends every track's current entry (End events) and empties the tracks.</summary>
+        /// <summary>Ends every track's current entry, drops what was queued after it and empties the tracks.</summary>
         public void ClearTracks()
         {
-            bool oldDrainDisabled = m_drainDisabled;
-            m_drainDisabled = true;
-            for (int i = 0, n = m_tracks.Count; i < n; i++)
+            for (int i = 0; i < m_tracks.Count; i++)
             {
-                ClearTrack(i);
+                TrackEntry current = m_tracks.Items[i];
+                if (current != null)
+                {
+                    current.next = null;
+                }
             }
             m_tracks.Clear();
-            m_drainDisabled = oldDrainDisabled;
-            Drain();
-        }
-
-        /// <summary>Ends the track's current entry (End event) and drops what was queued after it.</summary>
-        public void ClearTrack(int trackIndex)
-        {
-            if (trackIndex < 0 || trackIndex >= m_tracks.Count)
-            {
-                return;
-            }
-            TrackEntry current = m_tracks.Items[trackIndex];
-            if (current == null)
-            {
-                return;
-            }
-            Queue(EventType.End, current, null);
-            current.next = null;
-            m_tracks.Items[trackIndex] = null;
-            Drain();
         }
 
         #endregion
 
         #region Update
 
-        /// <summary>Advances every track by delta seconds (times TimeScale) and delivers the events raised.</summary>
+        /// <summary>Advances every track by delta seconds and delivers the events raised.</summary>
         public void Update(float delta)
         {
-            delta *= TimeScale;
             bool oldDrainDisabled = m_drainDisabled;
             m_drainDisabled = true;
             try
@@ -301,7 +262,7 @@ namespace Spine
 
         private void UpdateTrack(int trackIndex, TrackEntry current, float delta)
         {
-            float currentDelta = delta * current.timeScale;
+            float currentDelta = delta;
             if (current.delay > 0f)
             {
                 current.delay -= currentDelta;
@@ -328,81 +289,48 @@ namespace Spine
                     {
                         leftover = 0f;
                     }
-                    float scale = current.timeScale == 0f ? 0f : next.timeScale / current.timeScale;
                     next.delay = 0f;
-                    Queue(EventType.End, current, null);
                     SetCurrent(trackIndex, next);
-                    next.trackTime = leftover * scale;
+                    next.trackTime = leftover;
                     QueueTimeEvents(next, 0f, next.trackTime);
                 }
             }
             else if (current.trackTime >= current.trackEnd - k_epsilon)
             {
                 m_tracks.Items[trackIndex] = null;
-                Queue(EventType.End, current, null);
             }
         }
 
-        /// <summary>Queues the Spine events and Complete crossed when the entry moves from one track time to another.</summary>
+        /// <summary>Queues the Completes crossed when the entry moves from one track time to another.</summary>
         private void QueueTimeEvents(TrackEntry entry, float from, float to)
         {
-            bool first = !entry.applied;
-            entry.applied = true;
             float duration = entry.animation.Duration;
 
             if (duration <= 0f)
             {
-                if (first)
-                {
-                    QueueAnimationEvents(entry, 0f, 0f, true);
-                }
                 if (entry.loop || !entry.completeFired)
                 {
                     entry.completeFired = true;
-                    Queue(EventType.Complete, entry, null);
+                    Queue(EventType.Complete, entry);
                 }
                 return;
             }
 
             if (!entry.loop)
             {
-                if (from < duration)
-                {
-                    QueueAnimationEvents(entry, from, Math.Min(to, duration), first);
-                }
                 if (!entry.completeFired && to >= duration - k_epsilon)
                 {
                     entry.completeFired = true;
-                    Queue(EventType.Complete, entry, null);
+                    Queue(EventType.Complete, entry);
                 }
                 return;
             }
 
             int fromLoop = (int)Math.Floor((from + k_epsilon) / duration);
             int toLoop = (int)Math.Floor((to + k_epsilon) / duration);
-            for (int loop = fromLoop; loop <= toLoop; loop++)
+            for (int loop = fromLoop; loop < toLoop; loop++)
             {
-                float start = loop == fromLoop ? from - loop * duration : 0f;
-                float end = loop == toLoop ? to - loop * duration : duration;
-                QueueAnimationEvents(entry, start, end, first || loop > fromLoop);
-                if (loop < toLoop)
-                {
-                    Queue(EventType.Complete, entry, null);
-                }
-            }
-        }
-
-        private void QueueAnimationEvents(TrackEntry entry, float from, float to, bool inclusiveStart)
-        {
-            List<Spine.Event> events = entry.animation.Events;
-            for (int i = 0; i < events.Count; i++)
-            {
-                float time = events[i].Time;
-                bool after = time > from + k_epsilon || (inclusiveStart && time >= from - k_epsilon);
-                if (after && time <= to + k_epsilon)
-                {
-                    Queue(EventType.Event, entry, events[i]);
-                }
+                Queue(EventType.Complete, entry);
             }
         }
 
@@ -438,12 +366,12 @@ namespace Spine
         private void SetCurrent(int trackIndex, TrackEntry entry)
         {
             m_tracks.Items[trackIndex] = entry;
-            Queue(EventType.Start, entry, null);
+            Queue(EventType.Start, entry);
         }
 
-        private void Queue(EventType type, TrackEntry entry, Spine.Event e)
+        private void Queue(EventType type, TrackEntry entry)
         {
-            m_queue.Add(new QueuedEvent { m_type = type, m_entry = entry, m_event = e });
+            m_queue.Add(new QueuedEvent { m_type = type, m_entry = entry });
         }
 
         /// <summary>Delivers the queued events; handlers may play animations, whose events follow.</summary>
@@ -467,22 +395,10 @@ namespace Spine
                                 Start(queued.m_entry);
                             }
                             break;
-                        case EventType.End:
-                            if (End != null)
-                            {
-                                End(queued.m_entry);
-                            }
-                            break;
                         case EventType.Complete:
                             if (Complete != null)
                             {
                                 Complete(queued.m_entry);
-                            }
-                            break;
-                        case EventType.Event:
-                            if (Event != null)
-                            {
-                                Event(queued.m_entry, queued.m_event);
                             }
                             break;
                     }

@@ -89,7 +89,7 @@ namespace Spine.Unity
                 skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
             }
             SkeletonData data = skeletonDataAsset.GetSkeletonData(false);
-            skeleton = new Skeleton(data);
+            skeleton = new Skeleton();
             state = new AnimationState(data);
             m_stateData = data;
         }

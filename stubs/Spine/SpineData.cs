@@ -1,6 +1,5 @@
 // Stand-in for the Spine runtime (Spine, Spine.Unity): skeleton data, animations, events and the skeleton.
 using System;
-using System.Collections.Generic;
 
 namespace Spine
 {
@@ -13,11 +12,6 @@ namespace Spine
         public ExposedList()
         {
             Items = new T[4];
-        }
-
-        public ExposedList(int capacity)
-        {
-            Items = new T[capacity > 0 ? capacity : 4];
         }
 
         public void Add(T item)
@@ -45,15 +39,14 @@ namespace Spine
     }
 
     /// <summary>
-    /// An animation known by name. No skeleton data exists, so it has no timelines: it lasts
-    /// Duration seconds (1 unless set) and may carry Events, raised when play crosses their Time.
+    /// An animation known by name. No skeleton data exists, so it has no timelines and no events:
+    /// it lasts Duration seconds.
     /// </summary>
     public class Animation
     {
         internal const float k_defaultDuration = 1f;
 
         private readonly string m_name;
-        private readonly List<Event> m_events = new List<Event>();
 
         public Animation(string name, float duration)
         {
@@ -72,12 +65,6 @@ namespace Spine
 
         public float Duration { get; set; }
 
-        /// <summary>Events keyed in this animation (stand-in: what its event timeline would hold).</summary>
-        public List<Event> Events
-        {
-            get { return m_events; }
-        }
-
         public override string ToString()
         {
             return m_name;
@@ -87,64 +74,15 @@ namespace Spine
     /// <summary>The setup values of an event.</summary>
     public class EventData
     {
-        private readonly string m_name;
-
-        public EventData(string name)
-        {
-            if (name == null)
-            {
-                throw new ArgumentNullException("name", "name cannot be null.");
-            }
-            m_name = name;
-        }
-
-        public string Name
-        {
-            get { return m_name; }
-        }
-
         public int Int { get; set; }
         public string String { get; set; }
-
-        public override string ToString()
-        {
-            return m_name;
-        }
     }
 
-    /// <summary>An event fired at Time during an animation; its values start as the data's.</summary>
+    /// <summary>An event fired during an animation. No animation carries one here, so none is made.</summary>
     public class Event
     {
-        private readonly EventData m_data;
-        private readonly float m_time;
-
-        public Event(float time, EventData data)
-        {
-            if (data == null)
-            {
-                throw new ArgumentNullException("data", "data cannot be null.");
-            }
-            m_time = time;
-            m_data = data;
-            String = data.String;
-        }
-
-        public EventData Data
-        {
-            get { return m_data; }
-        }
-
-        public float Time
-        {
-            get { return m_time; }
-        }
-
+        public EventData Data { get; set; }
         public string String { get; set; }
-
-        public override string ToString()
-        {
-            return m_data.Name;
-        }
     }
 
     /// <summary>
@@ -180,19 +118,7 @@ namespace Spine
     /// <summary>A posed instance of skeleton data; here only its alpha (A, 1 = opaque) is kept.</summary>
     public class Skeleton
     {
-        private readonly SkeletonData m_data;
-
-        public Skeleton(SkeletonData data)
-        {
-            if (data == null)
-            {
-                throw new ArgumentNullException("data", "data cannot be null.");
-            }
-            m_data = data;
-            A = 1f;
-        }
-
-        public float A { get; set; }
+        public float A { get; set; } = 1f;
     }
 
     /// <summary>An atlas texture page, passed to TextureLoader.Load; nothing is loaded here.</summary>

@@ -14,8 +14,6 @@ namespace TMPro
     /// <summary>A link found in a text: <c>&lt;link="id"&gt;shown text&lt;/link&gt;</c>.</summary>
     public struct TMP_LinkInfo
     {
-        public TMP_Text textComponent;
-
         /// <summary>Index of the link's first shown character (markup removed).</summary>
         public int linkTextfirstCharacterIndex;
 
@@ -23,36 +21,20 @@ namespace TMPro
         public int linkTextLength;
 
         internal string m_linkId;
-        internal string m_linkText;
 
         public string GetLinkID()
         {
             return m_linkId ?? string.Empty;
-        }
-
-        public string GetLinkText()
-        {
-            return m_linkText ?? string.Empty;
         }
     }
 
     /// <summary>What the text shows once its markup is read: the characters, lines and links.</summary>
     public class TMP_TextInfo
     {
-        public TMP_Text textComponent;
         public int characterCount;
         public int lineCount;
         public int linkCount;
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
-
-        public TMP_TextInfo()
-        {
-        }
-
-        public TMP_TextInfo(TMP_Text textComponent)
-        {
-            this.textComponent = textComponent;
-        }
     }
 
     /// <summary>
@@ -71,11 +53,11 @@ namespace TMPro
         /// <summary>Height of one line, in font sizes.</summary>
         public const float k_lineHeight = 1.2f;
 
+        /// <summary>The font size of every text (nothing sets another).</summary>
         private const float k_defaultFontSize = 36f;
 
         [SerializeField] protected string m_text = string.Empty;
         [SerializeField] protected TMP_FontAsset m_fontAsset;
-        [SerializeField] protected float m_fontSize = k_defaultFontSize;
 
         [System.NonSerialized] private TMP_TextInfo m_textInfo;
         [System.NonSerialized] private string[] m_lines = new string[0];
@@ -93,36 +75,13 @@ namespace TMPro
                 }
                 m_text = newText;
                 m_textInfoDirty = true;
-                SetVerticesDirty();
             }
         }
 
         public TMP_FontAsset font
         {
             get { return m_fontAsset; }
-            set
-            {
-                if (m_fontAsset == value)
-                {
-                    return;
-                }
-                m_fontAsset = value;
-                SetAllDirty();
-            }
-        }
-
-        public float fontSize
-        {
-            get { return m_fontSize; }
-            set
-            {
-                if (m_fontSize == value)
-                {
-                    return;
-                }
-                m_fontSize = value;
-                SetVerticesDirty();
-            }
+            set { m_fontAsset = value; }
         }
 
         /// <summary>The shown characters, lines and links of the current text.</summary>
@@ -149,14 +108,14 @@ namespace TMPro
                 {
                     longest = Mathf.Max(longest, line.Length);
                 }
-                return info.characterCount > 0 ? longest * m_fontSize * k_characterAdvance : 0f;
+                return info.characterCount > 0 ? longest * k_defaultFontSize * k_characterAdvance : 0f;
             }
         }
 
         /// <summary>Height of all the lines.</summary>
         public float preferredHeight
         {
-            get { return textInfo.lineCount * m_fontSize * k_lineHeight; }
+            get { return textInfo.lineCount * k_defaultFontSize * k_lineHeight; }
         }
 
         /// <summary>The size the text needs: (preferredWidth, preferredHeight).</summary>
@@ -173,13 +132,13 @@ namespace TMPro
         {
             TMP_TextInfo info = textInfo;
             RectTransform rt = rectTransform;
-            if (info.characterCount == 0 || rt == null || m_fontSize <= 0f)
+            if (info.characterCount == 0 || rt == null)
             {
                 return -1;
             }
             Rect bounds = rt.rect;
-            float lineHeight = m_fontSize * k_lineHeight;
-            float advance = m_fontSize * k_characterAdvance;
+            float lineHeight = k_defaultFontSize * k_lineHeight;
+            float advance = k_defaultFontSize * k_characterAdvance;
             float fromTop = bounds.yMax - localPoint.y;
             float fromLeft = localPoint.x - bounds.xMin;
             if (fromTop < 0f || fromLeft < 0f)
@@ -236,7 +195,7 @@ namespace TMPro
 
             string shownText = shown.ToString();
             m_lines = shownText.Length > 0 ? shownText.Split('\n') : new string[0];
-            m_textInfo = new TMP_TextInfo(this)
+            m_textInfo = new TMP_TextInfo
             {
                 characterCount = shownText.Length,
                 lineCount = m_lines.Length,
@@ -284,11 +243,9 @@ namespace TMPro
             int start = open.Value;
             links.Add(new TMP_LinkInfo
             {
-                textComponent = this,
                 linkTextfirstCharacterIndex = start,
                 linkTextLength = shown.Length - start,
-                m_linkId = open.Key,
-                m_linkText = shown.ToString(start, shown.Length - start)
+                m_linkId = open.Key
             });
         }
     }

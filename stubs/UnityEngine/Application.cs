@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         OSXPlayer = 1,
         WindowsPlayer = 2,
-        IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13
     }
@@ -19,9 +18,7 @@ namespace UnityEngine
     /// <summary>How the device reaches the internet.</summary>
     public enum NetworkReachability
     {
-        NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
-        ReachableViaLocalAreaNetwork = 2
+        NotReachable = 0
     }
 
     /// <summary>The languages a device may be set to.</summary>
@@ -33,7 +30,6 @@ namespace UnityEngine
         Belarusian = 3,
         Bulgarian = 4,
         Catalan = 5,
-        Chinese = 6,
         Czech = 7,
         Danish = 8,
         Dutch = 9,
@@ -93,12 +89,6 @@ namespace UnityEngine
             get { return false; }
         }
 
-        /// <summary>True: the game is running.</summary>
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
         /// <summary>The machine's operating system as a player platform.</summary>
         public static RuntimePlatform platform
         {
@@ -145,25 +135,18 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The folder the program runs from.</summary>
-        public static string dataPath
-        {
-            get { return AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar); }
-        }
-
         /// <summary>The language of the machine's culture.</summary>
         public static SystemLanguage systemLanguage
         {
             get { return LanguageOf(CultureInfo.CurrentUICulture); }
         }
 
-        /// <summary>Records the address (Engine.LastOpenedUrl); nothing is opened.</summary>
+        /// <summary>Nothing is opened.</summary>
         public static void OpenURL(string url)
         {
-            Engine.LastOpenedUrl = url;
         }
 
-        /// <summary>Sends OnApplicationQuit to the live MonoBehaviours and sets Engine.QuitRequested.</summary>
+        /// <summary>Sends OnApplicationQuit to the live MonoBehaviours.</summary>
         public static void Quit()
         {
             Engine.SendApplicationQuit();

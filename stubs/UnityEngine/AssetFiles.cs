@@ -162,12 +162,10 @@ namespace UnityEngine
         {
             foreach (RequireComponent requirement in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { requirement.m_Type0, requirement.m_Type1, requirement.m_Type2 })
+                Type required = requirement.m_Type0;
+                if (required != null && !required.IsAbstract && !typeof(Transform).IsAssignableFrom(required) && gameObject.FirstComponentOf(required) == null)
                 {
-                    if (required != null && !required.IsAbstract && !typeof(Transform).IsAssignableFrom(required) && gameObject.FirstComponentOf(required) == null)
-                    {
-                        AddTemplateComponent(gameObject, required);
-                    }
+                    AddTemplateComponent(gameObject, required);
                 }
             }
             return NewComponent(type, gameObject);
@@ -195,7 +193,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent requirement in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                if (requirement.m_Type0 == required || requirement.m_Type1 == required || requirement.m_Type2 == required)
+                if (requirement.m_Type0 == required)
                 {
                     return true;
                 }

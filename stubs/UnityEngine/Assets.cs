@@ -12,16 +12,6 @@ namespace UnityEngine
         private readonly byte[] m_bytes;
         private string m_text;
 
-        public TextAsset() : this(string.Empty)
-        {
-        }
-
-        public TextAsset(string text)
-        {
-            m_text = text ?? string.Empty;
-            m_bytes = Encoding.UTF8.GetBytes(m_text);
-        }
-
         internal TextAsset(string name, byte[] bytes)
         {
             this.name = name;
@@ -44,24 +34,17 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes
-        {
-            get { return m_bytes; }
-        }
-
         public override string ToString()
         {
             return text;
         }
     }
 
-    /// <summary>Pixel formats (recorded only).</summary>
+    /// <summary>Pixel formats (not kept).</summary>
     public enum TextureFormat
     {
-        Alpha8 = 1,
         RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGBA32 = 4
     }
 
     /// <summary>Base of textures: a size.</summary>
@@ -83,11 +66,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A texture whose pixels are kept in memory (nothing is drawn).</summary>
+    /// <summary>A texture of a size; nothing is drawn, so its pixels are not kept.</summary>
     public class Texture2D : Texture
     {
-        private Color[] m_pixels;
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
         }
@@ -96,45 +77,15 @@ namespace UnityEngine
         {
             m_width = Math.Max(0, width);
             m_height = Math.Max(0, height);
-            format = textureFormat;
-            m_pixels = new Color[m_width * m_height];
         }
-
-        public TextureFormat format { get; private set; }
 
         public void SetPixel(int x, int y, Color color)
         {
-            if (x >= 0 && y >= 0 && x < m_width && y < m_height)
-            {
-                m_pixels[y * m_width + x] = color;
-            }
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            if (m_pixels.Length == 0)
-            {
-                return Color.clear;
-            }
-            x = Math.Min(Math.Max(x, 0), m_width - 1);
-            y = Math.Min(Math.Max(y, 0), m_height - 1);
-            return m_pixels[y * m_width + x];
         }
 
         /// <summary>Uploads pixel changes to the GPU: nothing to do here.</summary>
         public void Apply()
         {
-        }
-
-        public void Apply(bool updateMipmaps)
-        {
-        }
-
-        internal override Object CloneAsset()
-        {
-            var copy = (Texture2D)base.CloneAsset();
-            copy.m_pixels = (Color[])m_pixels.Clone();
-            return copy;
         }
     }
 
@@ -143,10 +94,8 @@ namespace UnityEngine
     {
         private const float k_defaultPixelsPerUnit = 100f;
 
-        private Texture2D m_texture;
         private Rect m_rect;
         private Vector2 m_pivot;
-        private float m_pixelsPerUnit = k_defaultPixelsPerUnit;
 
         private Sprite()
         {
@@ -155,39 +104,11 @@ namespace UnityEngine
         /// <summary>A sprite from <paramref name="rect"/> of the texture; pivot is a fraction of the rect.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return Create(texture, rect, pivot, k_defaultPixelsPerUnit);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
             var sprite = new Sprite();
-            sprite.m_texture = texture;
             sprite.m_rect = rect;
             sprite.m_pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
-            sprite.m_pixelsPerUnit = pixelsPerUnit > 0f ? pixelsPerUnit : k_defaultPixelsPerUnit;
             sprite.name = string.Empty;
             return sprite;
-        }
-
-        public Texture2D texture
-        {
-            get { return m_texture; }
-        }
-
-        public Rect rect
-        {
-            get { return m_rect; }
-        }
-
-        /// <summary>The pivot in pixels from the rect's lower-left corner.</summary>
-        public Vector2 pivot
-        {
-            get { return m_pivot; }
-        }
-
-        public float pixelsPerUnit
-        {
-            get { return m_pixelsPerUnit; }
         }
 
         /// <summary>The sprite's extent in world units around its pivot.</summary>
@@ -195,9 +116,9 @@ namespace UnityEngine
         {
             get
             {
-                float width = m_rect.width / m_pixelsPerUnit;
-                float height = m_rect.height / m_pixelsPerUnit;
-                Vector3 center = new Vector3(width * 0.5f - m_pivot.x / m_pixelsPerUnit, height * 0.5f - m_pivot.y / m_pixelsPerUnit, 0f);
+                float width = m_rect.width / k_defaultPixelsPerUnit;
+                float height = m_rect.height / k_defaultPixelsPerUnit;
+                Vector3 center = new Vector3(width * 0.5f - m_pivot.x / k_defaultPixelsPerUnit, height * 0.5f - m_pivot.y / k_defaultPixelsPerUnit, 0f);
                 return new Bounds(center, new Vector3(width, height, 0f));
             }
         }
@@ -215,25 +136,14 @@ namespace UnityEngine
             return new AudioClip { name = name };
         }
 
-        public float length
-        {
-            get { return frequency > 0 ? (float)samples / frequency : 0f; }
-        }
+        public int samples { get; }
 
-        public int samples { get; private set; }
-
-        public int frequency { get; private set; } = 44100;
-
-        public int channels { get; private set; } = 1;
+        public int frequency { get; } = 44100;
     }
 
     /// <summary>A font (a name only).</summary>
     public class Font : Object
     {
-        public Font()
-        {
-        }
-
         public Font(string name)
         {
             this.name = name;
@@ -312,27 +222,11 @@ namespace UnityEngine
             }
         }
 
-        public Shader shader
-        {
-            get { return m_shader; }
-            set { m_shader = value; }
-        }
-
         /// <summary>The "_Color" property (white until set).</summary>
         public Color color
         {
             get { return GetColor(k_colorProperty); }
             set { SetColor(k_colorProperty, value); }
-        }
-
-        public bool HasProperty(string propertyName)
-        {
-            return HasProperty(Shader.PropertyToID(propertyName));
-        }
-
-        public bool HasProperty(int nameID)
-        {
-            return m_floats.ContainsKey(nameID) || m_colors.ContainsKey(nameID) || m_textureOffsets.ContainsKey(nameID);
         }
 
         public void SetFloat(string propertyName, float value)
@@ -352,8 +246,7 @@ namespace UnityEngine
 
         public float GetFloat(int nameID)
         {
-            float value;
-            return m_floats.TryGetValue(nameID, out value) ? value : 0f;
+            return Read(m_floats, nameID, 0f);
         }
 
         public void SetColor(string propertyName, Color value)
@@ -373,8 +266,7 @@ namespace UnityEngine
 
         public Color GetColor(int nameID)
         {
-            Color value;
-            return m_colors.TryGetValue(nameID, out value) ? value : Color.white;
+            return Read(m_colors, nameID, Color.white);
         }
 
         public void SetTextureOffset(string propertyName, Vector2 value)
@@ -384,8 +276,14 @@ namespace UnityEngine
 
         public Vector2 GetTextureOffset(string propertyName)
         {
-            Vector2 value;
-            return m_textureOffsets.TryGetValue(Shader.PropertyToID(propertyName), out value) ? value : Vector2.zero;
+            return Read(m_textureOffsets, Shader.PropertyToID(propertyName), Vector2.zero);
+        }
+
+        /// <summary>The property's value, or the fallback when it was never set.</summary>
+        private static T Read<T>(Dictionary<int, T> values, int nameID, T fallback)
+        {
+            T value;
+            return values.TryGetValue(nameID, out value) ? value : fallback;
         }
 
         internal override Object CloneAsset()

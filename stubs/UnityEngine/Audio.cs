@@ -4,16 +4,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Plays nothing aloud. It records each clip it starts (playedClips, and the shared
-    /// log AudioSource.playLog) and keeps the playback position on Time.unscaledTime, scaled by
-    /// pitch, as audio is not slowed by Time.timeScale. A clip that does not loop stops after
-    /// its length. Deactivating the object or disabling the source stops it, as in the engine.</summary>
+    /// <summary>Plays nothing aloud. It records each clip it starts (the shared log
+    /// AudioSource.playLog) and keeps the playback position on Time.unscaledTime, scaled by
+    /// pitch, as audio is not slowed by Time.timeScale. The clips are blank (no length), so one
+    /// that does not loop stops at once. Deactivating the object or disabling the source stops
+    /// it, as in the engine.</summary>
     public class AudioSource : Behaviour
     {
         private static readonly List<AudioClip> s_playLog = new List<AudioClip>();
 
-        [NonSerialized]
-        private readonly List<AudioClip> m_playedClips = new List<AudioClip>();
         private AudioClip m_clip;
         [NonSerialized]
         private bool m_isPlaying;
@@ -38,15 +37,9 @@ namespace UnityEngine
             get { return s_playLog; }
         }
 
-        public static void ClearPlayLog()
+        private static void ClearPlayLog()
         {
             s_playLog.Clear();
-        }
-
-        /// <summary>Clips this source started, oldest first.</summary>
-        public IReadOnlyList<AudioClip> playedClips
-        {
-            get { return m_playedClips; }
         }
 
         public AudioClip clip
@@ -114,7 +107,7 @@ namespace UnityEngine
             }
             m_isPlaying = true;
             m_position = 0f;
-            Record(m_clip);
+            s_playLog.Add(m_clip);
         }
 
         public void Stop()
@@ -122,12 +115,6 @@ namespace UnityEngine
             Sync();
             m_isPlaying = false;
             m_position = 0f;
-        }
-
-        private void Record(AudioClip played)
-        {
-            m_playedClips.Add(played);
-            s_playLog.Add(played);
         }
 
         private float Frequency()
@@ -151,28 +138,11 @@ namespace UnityEngine
                 m_position = 0f;
                 return;
             }
-            float length = m_clip.length;
             m_position += elapsed * Math.Abs(m_pitch);
-            if (length <= 0f)
+            if (!loop)
             {
-                if (!loop)
-                {
-                    m_isPlaying = false;
-                    m_position = 0f;
-                }
-                return;
-            }
-            if (m_position >= length)
-            {
-                if (loop)
-                {
-                    m_position %= length;
-                }
-                else
-                {
-                    m_isPlaying = false;
-                    m_position = 0f;
-                }
+                m_isPlaying = false;
+                m_position = 0f;
             }
         }
     }

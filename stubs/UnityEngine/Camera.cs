@@ -10,19 +10,12 @@ namespace UnityEngine
     {
         private const string k_mainCameraTag = "MainCamera";
 
-        private float m_aspect = -1f;
-
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-        public int cullingMask { get; set; } = -1;
         public float depth { get; set; }
-
-        /// <summary>The normalised part of the screen the camera draws to.</summary>
-        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         /// <summary>The first enabled camera tagged "MainCamera"; when none is tagged (objects
         /// built in code rather than loaded from scenes), the first enabled camera.</summary>
@@ -50,35 +43,32 @@ namespace UnityEngine
 
         public int pixelWidth
         {
-            get { return Math.Max(1, (int)Math.Round(Screen.width * rect.width)); }
+            get { return Math.Max(1, Screen.width); }
         }
 
         public int pixelHeight
         {
-            get { return Math.Max(1, (int)Math.Round(Screen.height * rect.height)); }
+            get { return Math.Max(1, Screen.height); }
         }
 
-        /// <summary>Width over height: pixelWidth / pixelHeight unless set.</summary>
+        /// <summary>Width over height: pixelWidth / pixelHeight (the camera draws to the whole screen).</summary>
         public float aspect
         {
-            get { return m_aspect > 0f ? m_aspect : (float)pixelWidth / pixelHeight; }
-            set { m_aspect = value; }
+            get { return (float)pixelWidth / pixelHeight; }
         }
 
         #region Conversions
 
+        /// <summary>Half the height of the view at a distance along the camera's forward axis.</summary>
+        private float HalfHeightAt(float distance)
+        {
+            return orthographic ? orthographicSize : distance * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+        }
+
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float halfHeight;
-            if (orthographic)
-            {
-                halfHeight = orthographicSize;
-            }
-            else
-            {
-                halfHeight = local.z * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            }
+            float halfHeight = HalfHeightAt(local.z);
             float halfWidth = halfHeight * aspect;
             if (halfHeight == 0f)
             {
@@ -91,15 +81,7 @@ namespace UnityEngine
         /// forward axis) to world space.</summary>
         public Vector3 ViewportToWorldPoint(Vector3 position)
         {
-            float halfHeight;
-            if (orthographic)
-            {
-                halfHeight = orthographicSize;
-            }
-            else
-            {
-                halfHeight = position.z * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            }
+            float halfHeight = HalfHeightAt(position.z);
             float halfWidth = halfHeight * aspect;
             Vector3 local = new Vector3((position.x - 0.5f) * 2f * halfWidth, (position.y - 0.5f) * 2f * halfHeight, position.z);
             return transform.position + transform.rotation * local;
@@ -107,22 +89,17 @@ namespace UnityEngine
 
         public Vector3 ViewportToScreenPoint(Vector3 position)
         {
-            return new Vector3(position.x * pixelWidth + rect.x * Screen.width, position.y * pixelHeight + rect.y * Screen.height, position.z);
+            return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
         }
 
         public Vector3 ScreenToViewportPoint(Vector3 position)
         {
-            return new Vector3((position.x - rect.x * Screen.width) / pixelWidth, (position.y - rect.y * Screen.height) / pixelHeight, position.z);
+            return new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             return ViewportToScreenPoint(WorldToViewportPoint(position));
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
         }
 
         /// <summary>A ray from the near plane through the screen point.</summary>

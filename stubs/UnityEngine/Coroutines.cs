@@ -101,22 +101,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Waits while the predicate is true.</summary>
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return m_predicate(); }
-        }
-    }
-
     /// <summary>Waits the given unscaled seconds of Time.realtimeSinceStartup.</summary>
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
@@ -124,11 +108,8 @@ namespace UnityEngine
 
         public WaitForSecondsRealtime(float time)
         {
-            waitTime = time;
             m_waitUntil = Time.realtimeSinceStartup + time;
         }
-
-        public float waitTime { get; set; }
 
         public override bool keepWaiting
         {
@@ -157,33 +138,11 @@ namespace UnityEngine
 
         public float progress { get; internal set; }
 
-        public int priority { get; set; }
-
         /// <summary>While false, a scene load stops at progress 0.9 and does not switch scenes.</summary>
         public bool allowSceneActivation
         {
             get { return m_allowSceneActivation; }
             set { m_allowSceneActivation = value; }
-        }
-
-        /// <summary>Raised when the operation is done (at once if it already is).</summary>
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    m_completed += value;
-                }
-            }
-            remove
-            {
-                m_completed -= value;
-            }
         }
 
         internal void Complete()
@@ -210,19 +169,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>An asynchronous Resources load; the asset is there once isDone.</summary>
+    /// <summary>An asynchronous Resources load; the asset is loaded (and kept by Resources) once isDone.</summary>
     public class ResourceRequest : AsyncOperation
     {
-        internal Object m_asset;
-
-        internal ResourceRequest(Object asset)
+        internal ResourceRequest()
         {
-            m_asset = asset;
-        }
-
-        public Object asset
-        {
-            get { return m_asset; }
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Debug logging, LogType and UnityEngine.Assertions.Assert.
+// Stand-in for the Unity engine (UnityEngine): Debug logging, LogType and the UnityEngine.Assertions namespace.
 using System;
 
 namespace UnityEngine
@@ -14,8 +14,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Writes messages to the console (Log to standard output, the rest to standard error,
-    /// unless Engine.LogToConsole is off) and reports each one to Application.logMessageReceived.
+    /// Writes messages to the console (Log to standard output, the rest to standard error) and
+    /// reports each one to Application.logMessageReceived.
     /// </summary>
     public static class Debug
     {
@@ -24,17 +24,7 @@ namespace UnityEngine
             Write(LogType.Log, Describe(message), string.Empty);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(LogType.Log, Describe(message), string.Empty);
-        }
-
         public static void LogFormat(string format, params object[] args)
-        {
-            Write(LogType.Log, string.Format(format, args), string.Empty);
-        }
-
-        public static void LogFormat(Object context, string format, params object[] args)
         {
             Write(LogType.Log, string.Format(format, args), string.Empty);
         }
@@ -54,17 +44,7 @@ namespace UnityEngine
             Write(LogType.Warning, string.Format(format, args), string.Empty);
         }
 
-        public static void LogWarningFormat(Object context, string format, params object[] args)
-        {
-            Write(LogType.Warning, string.Format(format, args), string.Empty);
-        }
-
         public static void LogError(object message)
-        {
-            Write(LogType.Error, Describe(message), string.Empty);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write(LogType.Error, Describe(message), string.Empty);
         }
@@ -104,23 +84,20 @@ namespace UnityEngine
 
         internal static void Write(LogType type, string condition, string stackTrace)
         {
-            if (Engine.LogToConsole)
+            switch (type)
             {
-                switch (type)
-                {
-                    case LogType.Log:
-                        Console.Out.WriteLine(condition);
-                        break;
-                    case LogType.Warning:
-                        Console.Error.WriteLine("Warning: " + condition);
-                        break;
-                    case LogType.Exception:
-                        Console.Error.WriteLine("Exception: " + stackTrace);
-                        break;
-                    default:
-                        Console.Error.WriteLine("Error: " + condition);
-                        break;
-                }
+                case LogType.Log:
+                    Console.Out.WriteLine(condition);
+                    break;
+                case LogType.Warning:
+                    Console.Error.WriteLine("Warning: " + condition);
+                    break;
+                case LogType.Exception:
+                    Console.Error.WriteLine("Exception: " + stackTrace);
+                    break;
+                default:
+                    Console.Error.WriteLine("Error: " + condition);
+                    break;
             }
 
             // A handler that logs is not reported to itself again.
@@ -141,46 +118,7 @@ namespace UnityEngine
     }
 }
 
+// The game's files name this namespace (using) but call nothing in it.
 namespace UnityEngine.Assertions
 {
-    /// <summary>Assertions; a failed one logs an error (LogType.Assert) and execution goes on.</summary>
-    public static class Assert
-    {
-        public static void IsTrue(bool condition)
-        {
-            IsTrue(condition, null);
-        }
-
-        public static void IsTrue(bool condition, string message)
-        {
-            if (!condition)
-            {
-                Fail("Value was False", message);
-            }
-        }
-
-        public static void IsNotNull(object value)
-        {
-            IsNotNull(value, null);
-        }
-
-        public static void IsNotNull(object value, string message)
-        {
-            bool isNull = value == null || (value is Object && (Object)value == null);
-            if (isNull)
-            {
-                Fail("Value was Null", message);
-            }
-        }
-
-        private static void Fail(string what, string message)
-        {
-            string text = "Assertion failed. " + what;
-            if (!string.IsNullOrEmpty(message))
-            {
-                text += "\n" + message;
-            }
-            Debug.Write(LogType.Assert, text, Environment.StackTrace);
-        }
-    }
 }

@@ -47,7 +47,6 @@ namespace UnityEngine
         private static List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         private static List<MonoBehaviour> s_pendingStarts = new List<MonoBehaviour>();
         private static List<Object> s_destroyQueue = new List<Object>();
-        private static List<KeyValuePair<float, Object>> s_delayedDestroys = new List<KeyValuePair<float, Object>>();
         private static List<AsyncOperation> s_asyncOperations = new List<AsyncOperation>();
         private static bool s_gameObjectsDirty;
         private static bool s_behavioursDirty;
@@ -55,15 +54,6 @@ namespace UnityEngine
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_messageCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
         #region Public API
-
-        /// <summary>Write Debug messages to the console (they always reach Application.logMessageReceived).</summary>
-        public static bool LogToConsole { get; set; } = true;
-
-        /// <summary>The last address given to Application.OpenURL (null when none).</summary>
-        public static string LastOpenedUrl { get; internal set; }
-
-        /// <summary>True once Application.Quit() has been called.</summary>
-        public static bool QuitRequested { get; private set; }
 
         /// <summary>Raised at the end of Reset(); its subscribers survive the reset.</summary>
         public static event Action ResetCompleted;
@@ -89,7 +79,6 @@ namespace UnityEngine
                 Time.unscaledTime += deltaTime;
                 Time.realtimeSinceStartup += deltaTime;
                 Time.time += Time.deltaTime;
-                Time.timeSinceLevelLoad += Time.deltaTime;
 
                 s_phase = Phase.Start;
                 RunPendingStarts();
@@ -157,7 +146,6 @@ namespace UnityEngine
             s_behaviours = new List<MonoBehaviour>();
             s_pendingStarts = new List<MonoBehaviour>();
             s_destroyQueue = new List<Object>();
-            s_delayedDestroys = new List<KeyValuePair<float, Object>>();
             s_asyncOperations = new List<AsyncOperation>();
             s_gameObjectsDirty = false;
             s_behavioursDirty = false;
@@ -172,8 +160,6 @@ namespace UnityEngine
             Resources.ClearCache();
             Application.ResetState();
             PlayerPrefs.Reload();
-            LastOpenedUrl = null;
-            QuitRequested = false;
 
             Action handler = ResetCompleted;
             if (handler != null)
@@ -229,32 +215,6 @@ namespace UnityEngine
                 Debug.LogException(exception, target);
             }
             return null;
-        }
-
-        /// <summary>
-        /// Sends a message (e.g. OnTriggerEnter2D) to every live MonoBehaviour on the GameObject, as
-        /// the engine does for physics and renderer callbacks.
-        /// </summary>
-        internal static void SendMessageToGameObject(GameObject gameObject, string message, object argument)
-        {
-            if ((object)gameObject == null || gameObject.m_isDestroyed)
-            {
-                return;
-            }
-            Type argumentType = argument != null ? argument.GetType() : null;
-            foreach (Component component in gameObject.m_components.ToArray())
-            {
-                MonoBehaviour behaviour = component as MonoBehaviour;
-                if (behaviour != null && behaviour.m_awoken)
-                {
-                    InvokeMessage(behaviour, message, argument, argumentType);
-                }
-            }
-        }
-
-        internal static bool HasMessage(Type type, string message)
-        {
-            return FindMessage(type, message, null) != null;
         }
 
         private static MethodInfo FindMessage(Type type, string message, Type argumentType)
@@ -425,8 +385,6 @@ namespace UnityEngine
             foreach (RequireComponent requirement in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 AddRequired(gameObject, requirement.m_Type0);
-                AddRequired(gameObject, requirement.m_Type1);
-                AddRequired(gameObject, requirement.m_Type2);
             }
 
             Component component;
@@ -737,17 +695,13 @@ namespace UnityEngine
 
         #region Destroy
 
-        internal static void ScheduleDestroy(Object target, float delay)
+        internal static void ScheduleDestroy(Object target)
         {
             if ((object)target == null || target.m_isDestroyed)
             {
                 return;
             }
-            if (delay > 0f)
-            {
-                s_delayedDestroys.Add(new KeyValuePair<float, Object>(Time.time + delay, target));
-            }
-            else if (!s_destroyQueue.Contains(target))
+            if (!s_destroyQueue.Contains(target))
             {
                 s_destroyQueue.Add(target);
             }
@@ -887,22 +841,6 @@ namespace UnityEngine
             {
                 var batch = new List<Object>(s_destroyQueue);
                 s_destroyQueue.Clear();
-                if (s_delayedDestroys.Count > 0)
-                {
-                    var waiting = new List<KeyValuePair<float, Object>>();
-                    foreach (KeyValuePair<float, Object> entry in s_delayedDestroys)
-                    {
-                        if (entry.Key <= Time.time)
-                        {
-                            batch.Add(entry.Value);
-                        }
-                        else
-                        {
-                            waiting.Add(entry);
-                        }
-                    }
-                    s_delayedDestroys = waiting;
-                }
                 if (batch.Count == 0)
                 {
                     break;
@@ -969,7 +907,6 @@ namespace UnityEngine
             {
                 s_fixedAccumulator -= step;
                 s_fixedStepCount++;
-                Time.fixedTime += step;
                 Time.deltaTime = step;
                 CallOnBehaviours("FixedUpdate");
                 Coroutines.ResumeAfterFixedUpdate(s_fixedStepCount);
@@ -1033,7 +970,6 @@ namespace UnityEngine
                     InvokeMessage(behaviour, "OnApplicationQuit");
                 }
             }
-            QuitRequested = true;
         }
 
         #endregion
@@ -1042,10 +978,6 @@ namespace UnityEngine
     /// <summary>Raised when a destroyed object is used.</summary>
     public class MissingReferenceException : Exception
     {
-        public MissingReferenceException()
-        {
-        }
-
         public MissingReferenceException(string message) : base(message)
         {
         }

@@ -30,26 +30,11 @@ namespace UnityEngine
         private string m_tag = k_untagged;
         private int m_layer;
 
-        public GameObject() : this(k_defaultName)
-        {
-        }
-
         public GameObject(string name)
         {
             base.SetObjectName(name ?? string.Empty);
             Engine.AttachComponent(this, new Transform());
             Engine.RegisterGameObject(this, null);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            if (components != null)
-            {
-                foreach (Type type in components)
-                {
-                    AddComponent(type);
-                }
-            }
         }
 
         /// <summary>A GameObject without a Transform or registration, for Instantiate.</summary>
@@ -101,12 +86,6 @@ namespace UnityEngine
         {
             get { return m_layer; }
             set { m_layer = value; }
-        }
-
-        /// <summary>The scene the object belongs to.</summary>
-        public Scene scene
-        {
-            get { return m_scene != null ? new Scene(m_scene.m_handle) : default(Scene); }
         }
 
         public bool CompareTag(string tag)
@@ -175,25 +154,6 @@ namespace UnityEngine
             return results.ToArray();
         }
 
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var results = new List<Component>();
-            foreach (Component component in m_components)
-            {
-                if (type.IsInstanceOfType(component) && !component.m_isDestroyed)
-                {
-                    results.Add(component);
-                }
-            }
-            return results.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -204,16 +164,6 @@ namespace UnityEngine
         {
             Component found = FindInChildren(typeof(T), includeInactive);
             return found != null ? (T)(object)found : default(T);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return FindInChildren(type, false);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            return FindInChildren(type, includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -233,28 +183,10 @@ namespace UnityEngine
             return results;
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var found = new List<Component>();
-            CollectInChildren(type, includeInactive, found);
-            return found.ToArray();
-        }
-
         public T GetComponentInParent<T>()
         {
             Component found = FindInParent(typeof(T));
             return found != null ? (T)(object)found : default(T);
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return FindInParent(type);
         }
 
         internal Component FirstComponentOf(Type type)

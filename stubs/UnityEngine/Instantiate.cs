@@ -24,7 +24,9 @@ namespace UnityEngine
 
         private static readonly Dictionary<Type, FieldInfo[]> s_fieldCache = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldSpace, bool setPose, Vector3 position, Quaternion rotation)
+        /// <summary>The copy keeps the original's local pose under the parent, or takes its world
+        /// pose as its own without one.</summary>
+        internal static Object Instantiate(Object original, Transform parent)
         {
             if ((object)original == null || original.m_isDestroyed)
             {
@@ -67,21 +69,6 @@ namespace UnityEngine
                 transform.m_parent = parent;
                 parent.m_children.Add(transform);
                 scene = parent.m_gameObject.m_scene;
-                if (setPose)
-                {
-                    transform.position = position;
-                    transform.rotation = rotation;
-                }
-                else if (worldSpace)
-                {
-                    transform.position = sourceTransform.position;
-                    transform.rotation = sourceTransform.rotation;
-                }
-            }
-            else if (setPose)
-            {
-                transform.m_localPosition = position;
-                transform.m_localRotation = rotation;
             }
             else
             {

@@ -15,7 +15,6 @@ namespace UnityEngine
         public int value
         {
             get { return m_Mask; }
-            set { m_Mask = value; }
         }
 
         private static string[] BuildLayerNames()
@@ -50,30 +49,6 @@ namespace UnityEngine
                 }
             }
             return -1;
-        }
-
-        /// <summary>The name of the layer, or "" when the layer has none.</summary>
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= s_layerNames.Length)
-            {
-                return string.Empty;
-            }
-            return s_layerNames[layer] ?? string.Empty;
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string layerName in layerNames)
-            {
-                int layer = NameToLayer(layerName);
-                if (layer != -1)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
         }
 
         public static implicit operator int(LayerMask mask)

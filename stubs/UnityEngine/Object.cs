@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Object, the base of everything the engine owns (Destroy, Instantiate, Find).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -42,11 +41,6 @@ namespace UnityEngine
             m_name = value;
         }
 
-        public int GetInstanceID()
-        {
-            return m_instanceId;
-        }
-
         public override int GetHashCode()
         {
             return m_instanceId;
@@ -77,12 +71,6 @@ namespace UnityEngine
             return !Compare(x, y);
         }
 
-        /// <summary>True when the object exists and is not destroyed.</summary>
-        public static implicit operator bool(Object exists)
-        {
-            return !Compare(exists, null);
-        }
-
         private static bool Compare(Object x, Object y)
         {
             bool xNull = (object)x == null;
@@ -107,22 +95,11 @@ namespace UnityEngine
         /// <summary>Destroys the object at the end of the current frame.</summary>
         public static void Destroy(Object obj)
         {
-            Engine.ScheduleDestroy(obj, 0f);
-        }
-
-        /// <summary>Destroys the object at the end of the frame once t seconds (scaled) have passed.</summary>
-        public static void Destroy(Object obj, float t)
-        {
-            Engine.ScheduleDestroy(obj, t);
+            Engine.ScheduleDestroy(obj);
         }
 
         /// <summary>Destroys the object now.</summary>
         public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             Engine.DestroyNow(obj);
         }
@@ -139,52 +116,17 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Cloner.Instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Instantiate(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, null, true, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, true, true, position, rotation);
+            return Cloner.Instantiate(original, null);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
+            return (T)Cloner.Instantiate(original, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Cloner.Instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, parent, worldPositionStays, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, null, true, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, parent, true, true, position, rotation);
+            return (T)Cloner.Instantiate(original, parent);
         }
 
         #endregion

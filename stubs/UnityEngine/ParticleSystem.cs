@@ -1,16 +1,10 @@
-// Stand-in for the Unity engine (UnityEngine): ParticleSystem and ParticleSystemRenderer; no particles are drawn, the play state is kept against Time.time.
+// Stand-in for the Unity engine (UnityEngine): ParticleSystem; no particles are drawn, the play state is kept against Time.time.
 using System;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemStopBehavior
-    {
-        StopEmittingAndClear = 0,
-        StopEmitting = 1
-    }
-
     /// <summary>Plays, pauses and stops like the engine's particle system, without particles.
-    /// Its own clock runs on Time.time times main.simulationSpeed unless paused; a system that
+    /// Its own clock runs on Time.time unless paused; a system that
     /// does not loop stops emitting after main.duration, and stays alive while emitted particles
     /// last (a fixed lifetime of main.startLifetime seconds). The calls act on the child systems
     /// too unless withChildren is false.</summary>
@@ -31,7 +25,6 @@ namespace UnityEngine
 
         internal float m_duration = 5f;
         internal bool m_loop = true;
-        internal float m_simulationSpeed = 1f;
         internal float m_startLifetime = 5f;
         internal MinMaxGradient m_startColor = new MinMaxGradient(Color.white);
         internal Vector3 m_shapeScale = Vector3.one;
@@ -57,16 +50,6 @@ namespace UnityEngine
             {
                 get { return m_system.m_loop; }
                 set { m_system.m_loop = value; }
-            }
-
-            public float simulationSpeed
-            {
-                get { return m_system.m_simulationSpeed; }
-                set
-                {
-                    m_system.Sync();
-                    m_system.m_simulationSpeed = value;
-                }
             }
 
             /// <summary>How long each particle lives (seconds).</summary>
@@ -120,16 +103,6 @@ namespace UnityEngine
                 colorMax = max;
             }
 
-            public Color color
-            {
-                get { return colorMax; }
-                set
-                {
-                    colorMin = value;
-                    colorMax = value;
-                }
-            }
-
             public static implicit operator MinMaxGradient(Color color)
             {
                 return new MinMaxGradient(color);
@@ -160,78 +133,35 @@ namespace UnityEngine
             }
         }
 
-        public bool isPaused
-        {
-            get { return m_isPaused; }
-        }
-
-        public bool isStopped
-        {
-            get
-            {
-                Sync();
-                return !m_isEmitting && !m_isPaused && !HasParticles();
-            }
-        }
-
         #endregion
 
         #region Control
 
         public void Play()
         {
-            Play(true);
-        }
-
-        public void Play(bool withChildren)
-        {
-            ForEach(withChildren, ps => ps.PlaySelf());
-        }
-
-        public void Pause()
-        {
-            Pause(true);
-        }
-
-        public void Pause(bool withChildren)
-        {
-            ForEach(withChildren, ps => ps.PauseSelf());
+            ForEach(true, ps => ps.PlaySelf());
         }
 
         public void Stop()
         {
-            Stop(true, ParticleSystemStopBehavior.StopEmitting);
+            Stop(true);
         }
 
+        /// <summary>Stops emitting; the particles already out live on.</summary>
         public void Stop(bool withChildren)
         {
-            Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
-        }
-
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
-        {
-            ForEach(withChildren, ps => ps.StopSelf(stopBehavior));
+            ForEach(withChildren, ps => ps.StopSelf());
         }
 
         public void Clear()
         {
-            Clear(true);
-        }
-
-        public void Clear(bool withChildren)
-        {
-            ForEach(withChildren, ps => ps.ClearSelf());
+            ForEach(true, ps => ps.ClearSelf());
         }
 
         public bool IsAlive()
         {
-            return IsAlive(true);
-        }
-
-        public bool IsAlive(bool withChildren)
-        {
             bool alive = false;
-            ForEach(withChildren, ps => alive |= ps.IsAliveSelf());
+            ForEach(true, ps => alive |= ps.IsAliveSelf());
             return alive;
         }
 
@@ -254,17 +184,7 @@ namespace UnityEngine
         /// <summary>Fast-forwards the clock by t seconds and leaves the system paused, as the engine does.</summary>
         public void Simulate(float t)
         {
-            Simulate(t, true, true);
-        }
-
-        public void Simulate(float t, bool withChildren)
-        {
-            Simulate(t, withChildren, true);
-        }
-
-        public void Simulate(float t, bool withChildren, bool restart)
-        {
-            ForEach(withChildren, ps => ps.SimulateSelf(t, restart));
+            ForEach(true, ps => ps.SimulateSelf(t));
         }
 
         #endregion
@@ -297,7 +217,7 @@ namespace UnityEngine
         private void Sync()
         {
             float now = Now();
-            float elapsed = Math.Max(0f, now - m_lastSyncTime) * m_simulationSpeed;
+            float elapsed = Math.Max(0f, now - m_lastSyncTime);
             m_lastSyncTime = now;
             if (m_isPaused)
             {
@@ -364,24 +284,11 @@ namespace UnityEngine
             m_particlesEndTime = Math.Max(m_particlesEndTime, m_startLifetime);
         }
 
-        private void PauseSelf()
-        {
-            Sync();
-            if (m_isEmitting || HasParticles())
-            {
-                m_isPaused = true;
-            }
-        }
-
-        private void StopSelf(ParticleSystemStopBehavior stopBehavior)
+        private void StopSelf()
         {
             Sync();
             m_isEmitting = false;
             m_isPaused = false;
-            if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear)
-            {
-                ClearSelf();
-            }
         }
 
         private void ClearSelf()
@@ -397,24 +304,15 @@ namespace UnityEngine
             return m_isEmitting || HasParticles();
         }
 
-        private void SimulateSelf(float t, bool restart)
+        /// <summary>Restarts and runs the clock t seconds.</summary>
+        private void SimulateSelf(float t)
         {
             Sync();
-            if (restart)
-            {
-                m_systemTime = 0f;
-                m_particleCount = 0;
-                m_particlesEndTime = float.NegativeInfinity;
-                m_isEmitting = true;
-            }
-            if (m_isEmitting)
-            {
-                AdvanceEmitting(Math.Max(0f, t));
-            }
-            else
-            {
-                m_systemTime += Math.Max(0f, t);
-            }
+            m_systemTime = 0f;
+            m_particleCount = 0;
+            m_particlesEndTime = float.NegativeInfinity;
+            m_isEmitting = true;
+            AdvanceEmitting(Math.Max(0f, t));
             m_isPaused = m_isEmitting || HasParticles();
         }
 
@@ -424,13 +322,6 @@ namespace UnityEngine
     public enum ParticleSystemGradientMode
     {
         Color = 0,
-        Gradient = 1,
-        TwoColors = 2,
-        TwoGradients = 3,
-        RandomColor = 4
-    }
-
-    public class ParticleSystemRenderer : Renderer
-    {
+        TwoColors = 2
     }
 }

@@ -5,7 +5,6 @@ namespace UnityEngine
     /// 3D shape exists in the stand-in.</summary>
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
     }
 
     public struct RaycastHit

@@ -4,13 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D
-    {
-        Dynamic = 0,
-        Kinematic = 1,
-        Static = 2
-    }
-
     public enum ForceMode2D
     {
         Force = 0,
@@ -23,9 +16,7 @@ namespace UnityEngine
         None = 0,
         FreezePositionX = 1,
         FreezePositionY = 2,
-        FreezeRotation = 4,
-        FreezePosition = 3,
-        FreezeAll = 7
+        FreezeRotation = 4
     }
 
     /// <summary>A 2D body that is not simulated: it holds its velocity and settings; forces
@@ -34,31 +25,13 @@ namespace UnityEngine
     {
         public Vector2 velocity { get; set; }
         public float gravityScale { get; set; } = 1f;
-        public float mass { get; set; } = 1f;
-        public RigidbodyType2D bodyType { get; set; } = RigidbodyType2D.Dynamic;
         public RigidbodyConstraints2D constraints { get; set; } = RigidbodyConstraints2D.None;
 
-        public bool isKinematic
-        {
-            get { return bodyType == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
-
-        public Vector2 position
-        {
-            get { return transform.position; }
-            set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        }
-
-        /// <summary>An impulse changes the velocity at once by force / mass; a force acts for one
-        /// physics step (Time.fixedDeltaTime). Only dynamic bodies respond.</summary>
+        /// <summary>An impulse changes the velocity at once by force / mass (a mass of 1); a force
+        /// acts for one physics step (Time.fixedDeltaTime).</summary>
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
-            if (bodyType != RigidbodyType2D.Dynamic || mass <= 0f)
-            {
-                return;
-            }
-            Vector2 change = force / mass;
+            Vector2 change = force;
             if (mode == ForceMode2D.Force)
             {
                 change *= Time.fixedDeltaTime;
@@ -72,16 +45,6 @@ namespace UnityEngine
                 change.y = 0f;
             }
             velocity += change;
-        }
-
-        public void AddForce(Vector2 force)
-        {
-            AddForce(force, ForceMode2D.Force);
-        }
-
-        public void MovePosition(Vector2 position)
-        {
-            this.position = position;
         }
     }
 

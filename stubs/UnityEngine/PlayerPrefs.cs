@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         private const string k_fileName = "PlayerPrefs.json";
         private const string k_typeInt = "int";
-        private const string k_typeFloat = "float";
         private const string k_typeString = "string";
 
         private sealed class Entry
@@ -32,37 +31,11 @@ namespace UnityEngine
             Set(key, k_typeInt, value.ToString(CultureInfo.InvariantCulture));
         }
 
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
         public static int GetInt(string key, int defaultValue)
         {
             Entry entry = Find(key, k_typeInt);
             int value;
             if (entry != null && int.TryParse(entry.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
-            {
-                return value;
-            }
-            return defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, k_typeFloat, value.ToString("R", CultureInfo.InvariantCulture));
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            Entry entry = Find(key, k_typeFloat);
-            float value;
-            if (entry != null && float.TryParse(entry.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 return value;
             }
@@ -96,12 +69,6 @@ namespace UnityEngine
             {
                 Save();
             }
-        }
-
-        public static void DeleteAll()
-        {
-            Entries.Clear();
-            Save();
         }
 
         /// <summary>Writes the file (it is also written on every change).</summary>

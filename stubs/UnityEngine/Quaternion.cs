@@ -73,10 +73,6 @@ namespace UnityEngine
                 }
                 return new Vector3(NormalizeAngle((float)(ex * 180.0 / Math.PI)), NormalizeAngle((float)(ey * 180.0 / Math.PI)), NormalizeAngle((float)(ez * 180.0 / Math.PI)));
             }
-            set
-            {
-                this = Euler(value);
-            }
         }
 
         private static float NormalizeAngle(float angle)
@@ -146,16 +142,6 @@ namespace UnityEngine
             result.y = (xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z;
             result.z = (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z;
             return result;
-        }
-
-        public static bool operator ==(Quaternion lhs, Quaternion rhs)
-        {
-            return Dot(lhs, rhs) > 0.999999f;
-        }
-
-        public static bool operator !=(Quaternion lhs, Quaternion rhs)
-        {
-            return !(lhs == rhs);
         }
 
         public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }

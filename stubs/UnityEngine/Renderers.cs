@@ -1,44 +1,12 @@
 // Stand-in for the Unity engine (UnityEngine): Renderer, SpriteRenderer, MeshRenderer, TextMesh and MaterialPropertyBlock; they draw nothing and hold their state.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SpriteDrawMode
-    {
-        Simple = 0,
-        Sliced = 1,
-        Tiled = 2
-    }
-
-    /// <summary>Per-renderer material values kept by name.</summary>
+    /// <summary>Per-renderer material values; nothing is drawn, so nothing reads them.</summary>
     public sealed class MaterialPropertyBlock
     {
-        private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
-
         public void SetColor(string name, Color value)
         {
-            m_values[name] = value;
-        }
-
-        public Color GetColor(string name)
-        {
-            object value;
-            return m_values.TryGetValue(name, out value) && value is Color ? (Color)value : new Color(0f, 0f, 0f, 0f);
-        }
-
-        public void Clear()
-        {
-            m_values.Clear();
-        }
-
-        internal void CopyTo(MaterialPropertyBlock other)
-        {
-            other.m_values.Clear();
-            foreach (KeyValuePair<string, object> pair in m_values)
-            {
-                other.m_values[pair.Key] = pair.Value;
-            }
         }
     }
 
@@ -47,7 +15,6 @@ namespace UnityEngine
     {
         private Material m_sharedMaterial;
         private bool m_materialIsInstance;
-        private readonly MaterialPropertyBlock m_propertyBlock = new MaterialPropertyBlock();
 
         public bool enabled { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
@@ -60,11 +27,6 @@ namespace UnityEngine
         public Material sharedMaterial
         {
             get { return m_sharedMaterial; }
-            set
-            {
-                m_sharedMaterial = value;
-                m_materialIsInstance = false;
-            }
         }
 
         /// <summary>This renderer's own material: the shared one is copied on first use, as the engine does.</summary>
@@ -86,21 +48,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Nothing is drawn: the values have no reader.</summary>
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
-            if (properties == null)
-            {
-                m_propertyBlock.Clear();
-            }
-            else
-            {
-                properties.CopyTo(m_propertyBlock);
-            }
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            m_propertyBlock.CopyTo(dest);
         }
 
         /// <summary>The world-space box around what the renderer draws.</summary>
@@ -133,67 +83,26 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        private Sprite m_sprite;
-        private Vector2 m_size;
-        private bool m_sizeSet;
-
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public SpriteDrawMode drawMode { get; set; } = SpriteDrawMode.Simple;
+        public Sprite sprite { get; set; }
 
-        public Sprite sprite
-        {
-            get { return m_sprite; }
-            set { m_sprite = value; }
-        }
-
-        /// <summary>The drawn size in local units for sliced and tiled sprites; by default the sprite's size.</summary>
-        public Vector2 size
-        {
-            get
-            {
-                if (m_sizeSet)
-                {
-                    return m_size;
-                }
-                return m_sprite != null ? (Vector2)m_sprite.bounds.size : Vector2.zero;
-            }
-            set
-            {
-                m_size = value;
-                m_sizeSet = true;
-            }
-        }
+        /// <summary>The drawn size of sliced and tiled sprites (the sprites here are drawn simple, so it is only kept).</summary>
+        public Vector2 size { get; set; }
 
         protected override Bounds GetLocalBounds()
         {
-            if (m_sprite == null)
+            if (sprite == null)
             {
                 return new Bounds(Vector3.zero, Vector3.zero);
             }
-            Bounds spriteBounds = m_sprite.bounds;
-            if (drawMode != SpriteDrawMode.Simple && m_sizeSet)
-            {
-                Vector3 spriteSize = spriteBounds.size;
-                // The sprite's pivot keeps its place in the resized rectangle.
-                float pivotX = spriteSize.x != 0f ? (0f - spriteBounds.min.x) / spriteSize.x : 0.5f;
-                float pivotY = spriteSize.y != 0f ? (0f - spriteBounds.min.y) / spriteSize.y : 0.5f;
-                Vector3 min = new Vector3(-pivotX * m_size.x, -pivotY * m_size.y, 0f);
-                Bounds sized = new Bounds(Vector3.zero, Vector3.zero);
-                sized.SetMinMax(min, min + new Vector3(m_size.x, m_size.y, 0f));
-                spriteBounds = sized;
-            }
-            Vector3 center = spriteBounds.center;
+            Bounds spriteBounds = sprite.bounds;
             if (flipX)
             {
+                Vector3 center = spriteBounds.center;
                 center.x = -center.x;
+                spriteBounds.center = center;
             }
-            if (flipY)
-            {
-                center.y = -center.y;
-            }
-            spriteBounds.center = center;
             return spriteBounds;
         }
     }
@@ -215,24 +124,19 @@ namespace UnityEngine.Rendering
     public enum ShadowCastingMode
     {
         Off = 0,
-        On = 1,
-        TwoSided = 2,
-        ShadowsOnly = 3
+        On = 1
     }
 
     public enum LightProbeUsage
     {
         Off = 0,
-        BlendProbes = 1,
-        UseProxyVolume = 4
+        BlendProbes = 1
     }
 
     public enum ReflectionProbeUsage
     {
         Off = 0,
-        BlendProbes = 1,
-        BlendProbesAndSkybox = 2,
-        Simple = 3
+        BlendProbes = 1
     }
 }
 

@@ -129,20 +129,11 @@ namespace UnityEngine
             return results.ToArray();
         }
 
+        /// <summary>Loads now; the request is done at the end of the next frame Engine.RunFrame runs.</summary>
         public static ResourceRequest LoadAsync(string path)
         {
-            return LoadAsync(path, typeof(Object));
-        }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object
-        {
-            return LoadAsync(path, typeof(T));
-        }
-
-        /// <summary>The request is done at the end of the next frame Engine.RunFrame runs.</summary>
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var request = new ResourceRequest(Load(path, type));
+            Load(path, typeof(Object));
+            var request = new ResourceRequest();
             Engine.TrackAsyncOperation(request);
             return request;
         }
@@ -166,14 +157,6 @@ namespace UnityEngine
             {
                 s_cache.Remove(key);
             }
-        }
-
-        /// <summary>Done at the end of the next frame; nothing to free here.</summary>
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var operation = new AsyncOperation();
-            Engine.TrackAsyncOperation(operation);
-            return operation;
         }
 
         internal static void ClearCache()

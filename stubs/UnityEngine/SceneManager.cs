@@ -45,15 +45,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public int buildIndex
-        {
-            get
-            {
-                SceneData data = SceneManager.DataOf(m_handle);
-                return data != null ? data.m_buildIndex : -1;
-            }
-        }
-
         public bool isLoaded
         {
             get
@@ -61,28 +52,6 @@ namespace UnityEngine.SceneManagement
                 SceneData data = SceneManager.DataOf(m_handle);
                 return data != null && data.m_isLoaded;
             }
-        }
-
-        public bool IsValid()
-        {
-            return SceneManager.DataOf(m_handle) != null;
-        }
-
-        /// <summary>The scene's live root objects.</summary>
-        public GameObject[] GetRootGameObjects()
-        {
-            SceneData data = SceneManager.DataOf(m_handle);
-            return data != null ? Engine.RootsOf(data) : new GameObject[0];
-        }
-
-        public static bool operator ==(Scene lhs, Scene rhs)
-        {
-            return lhs.m_handle == rhs.m_handle;
-        }
-
-        public static bool operator !=(Scene lhs, Scene rhs)
-        {
-            return lhs.m_handle != rhs.m_handle;
         }
 
         public bool Equals(Scene other)
@@ -122,41 +91,12 @@ namespace UnityEngine.SceneManagement
         private static int s_nextHandle;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-
-        /// <summary>Number of loaded scenes.</summary>
-        public static int sceneCount
-        {
-            get
-            {
-                EnsureInitialised();
-                return s_loaded.Count;
-            }
-        }
 
         public static Scene GetActiveScene()
         {
             EnsureInitialised();
             return new Scene(s_active.m_handle);
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            EnsureInitialised();
-            SceneData data = DataOf(scene.handle);
-            if (data == null || !data.m_isLoaded || data == s_dontDestroyOnLoad)
-            {
-                Debug.LogError("SceneManager.SetActiveScene failed; the scene is not loaded and therefore cannot be set active.");
-                return false;
-            }
-            if (data != s_active)
-            {
-                Scene previous = new Scene(s_active.m_handle);
-                s_active = data;
-                RaiseActiveSceneChanged(previous, scene);
-            }
-            return true;
         }
 
         /// <summary>The loaded scene with this name (an invalid scene when none).</summary>
@@ -244,16 +184,6 @@ namespace UnityEngine.SceneManagement
             return operation;
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return UnloadSceneAsync(GetSceneByName(sceneName));
-        }
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
-        {
-            return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
-        }
-
         #region Engine side
 
         internal static SceneData ActiveSceneData
@@ -286,7 +216,6 @@ namespace UnityEngine.SceneManagement
         {
             s_scenes = null;
             sceneLoaded = null;
-            sceneUnloaded = null;
             activeSceneChanged = null;
             EnsureInitialised();
         }
@@ -375,11 +304,6 @@ namespace UnityEngine.SceneManagement
                 scene.m_isLoaded = true;
                 s_loaded.Add(scene);
                 s_active = scene;
-                Time.timeSinceLevelLoad = 0f;
-                foreach (SceneData data in old)
-                {
-                    RaiseSceneUnloaded(new Scene(data.m_handle));
-                }
                 RaiseActiveSceneChanged(previous, new Scene(scene.m_handle));
                 RaiseSceneLoaded(new Scene(scene.m_handle), mode);
                 foreach (SceneData data in old)
@@ -408,7 +332,6 @@ namespace UnityEngine.SceneManagement
                 s_active = s_loaded[0];
                 RaiseActiveSceneChanged(new Scene(data.m_handle), new Scene(s_active.m_handle));
             }
-            RaiseSceneUnloaded(new Scene(data.m_handle));
             s_scenes.Remove(data.m_handle);
         }
 
@@ -425,56 +348,26 @@ namespace UnityEngine.SceneManagement
 
         private static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode)
         {
-            UnityAction<Scene, LoadSceneMode> handler = sceneLoaded;
-            if (handler == null)
-            {
-                return;
-            }
-            foreach (UnityAction<Scene, LoadSceneMode> each in handler.GetInvocationList())
-            {
-                try
-                {
-                    each(scene, mode);
-                }
-                catch (Exception exception)
-                {
-                    Debug.LogException(exception);
-                }
-            }
-        }
-
-        private static void RaiseSceneUnloaded(Scene scene)
-        {
-            UnityAction<Scene> handler = sceneUnloaded;
-            if (handler == null)
-            {
-                return;
-            }
-            foreach (UnityAction<Scene> each in handler.GetInvocationList())
-            {
-                try
-                {
-                    each(scene);
-                }
-                catch (Exception exception)
-                {
-                    Debug.LogException(exception);
-                }
-            }
+            RaiseEach(sceneLoaded, each => ((UnityAction<Scene, LoadSceneMode>)each)(scene, mode));
         }
 
         private static void RaiseActiveSceneChanged(Scene previous, Scene next)
         {
-            UnityAction<Scene, Scene> handler = activeSceneChanged;
+            RaiseEach(activeSceneChanged, each => ((UnityAction<Scene, Scene>)each)(previous, next));
+        }
+
+        /// <summary>Calls each subscriber in turn; one that throws is logged and the rest still run.</summary>
+        private static void RaiseEach(Delegate handler, Action<Delegate> call)
+        {
             if (handler == null)
             {
                 return;
             }
-            foreach (UnityAction<Scene, Scene> each in handler.GetInvocationList())
+            foreach (Delegate each in handler.GetInvocationList())
             {
                 try
                 {
-                    each(previous, next);
+                    call(each);
                 }
                 catch (Exception exception)
                 {

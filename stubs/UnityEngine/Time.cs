@@ -11,7 +11,6 @@ namespace UnityEngine
         internal const float k_defaultMaximumDeltaTime = 1f / 3f;
 
         private static float s_timeScale = 1f;
-        private static float s_fixedDeltaTime = k_defaultFixedDeltaTime;
 
         /// <summary>Scaled seconds since start-up, at the start of this frame.</summary>
         public static float time { get; internal set; }
@@ -28,12 +27,6 @@ namespace UnityEngine
         /// <summary>Seconds since start-up; here the sum of the frame steps, like unscaledTime.</summary>
         public static float realtimeSinceStartup { get; internal set; }
 
-        /// <summary>Scaled seconds since the last scene load.</summary>
-        public static float timeSinceLevelLoad { get; internal set; }
-
-        /// <summary>Scaled time of the last fixed step.</summary>
-        public static float fixedTime { get; internal set; }
-
         /// <summary>Number of frames run.</summary>
         public static int frameCount { get; internal set; }
 
@@ -47,12 +40,14 @@ namespace UnityEngine
         /// <summary>Length of a FixedUpdate step.</summary>
         public static float fixedDeltaTime
         {
-            get { return s_fixedDeltaTime; }
-            set { s_fixedDeltaTime = value > 0.0001f ? value : 0.0001f; }
+            get { return k_defaultFixedDeltaTime; }
         }
 
         /// <summary>Most scaled time one frame's fixed steps may cover.</summary>
-        public static float maximumDeltaTime { get; set; } = k_defaultMaximumDeltaTime;
+        public static float maximumDeltaTime
+        {
+            get { return k_defaultMaximumDeltaTime; }
+        }
 
         internal static void ResetClock()
         {
@@ -61,12 +56,8 @@ namespace UnityEngine
             unscaledTime = 0f;
             unscaledDeltaTime = 0f;
             realtimeSinceStartup = 0f;
-            timeSinceLevelLoad = 0f;
-            fixedTime = 0f;
             frameCount = 0;
             s_timeScale = 1f;
-            s_fixedDeltaTime = k_defaultFixedDeltaTime;
-            maximumDeltaTime = k_defaultMaximumDeltaTime;
         }
     }
 }

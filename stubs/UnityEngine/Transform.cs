@@ -137,19 +137,6 @@ namespace UnityEngine
             return current;
         }
 
-        public Transform root
-        {
-            get
-            {
-                Transform current = this;
-                while (current.m_parent != null)
-                {
-                    current = current.m_parent;
-                }
-                return current;
-            }
-        }
-
         public int GetSiblingIndex()
         {
             if (m_parent != null)
@@ -159,33 +146,14 @@ namespace UnityEngine
             return Engine.RootSiblingIndex(m_gameObject);
         }
 
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
             if (m_parent == null)
             {
                 return;
             }
-            List<Transform> siblings = m_parent.m_children;
-            siblings.Remove(this);
-            if (index < 0)
-            {
-                index = 0;
-            }
-            if (index > siblings.Count)
-            {
-                index = siblings.Count;
-            }
-            siblings.Insert(index, this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
+            m_parent.m_children.Remove(this);
+            m_parent.m_children.Add(this);
         }
 
         /// <summary>Enumerates the children (a copy, so the loop may reparent or destroy them).</summary>
@@ -236,12 +204,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         /// <summary>The world scale (the product of the local scales up the chain).</summary>
         public Vector3 lossyScale
         {
@@ -264,11 +226,6 @@ namespace UnityEngine
         public Vector3 up
         {
             get { return rotation * Vector3.up; }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
         }
 
         /// <summary>A point from this transform's local space to world space.</summary>
@@ -405,7 +362,6 @@ namespace UnityEngine
     {
         public enum Edge
         {
-            Left = 0,
             Right = 1,
             Top = 2,
             Bottom = 3
@@ -431,7 +387,6 @@ namespace UnityEngine
         public Vector2 pivot
         {
             get { return m_pivot; }
-            set { m_pivot = value; }
         }
 
         public Vector2 sizeDelta
@@ -518,21 +473,6 @@ namespace UnityEngine
             anchoredPosition = position;
         }
 
-        /// <summary>The four corners of the rectangle in world space (lower-left first, clockwise).</summary>
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            if (fourCornersArray == null || fourCornersArray.Length < 4)
-            {
-                Debug.LogError("Calling GetWorldCorners with an array that is null or has less than 4 elements.");
-                return;
-            }
-            Rect r = rect;
-            fourCornersArray[0] = TransformPoint(new Vector3(r.x, r.y, 0f));
-            fourCornersArray[1] = TransformPoint(new Vector3(r.x, r.y + r.height, 0f));
-            fourCornersArray[2] = TransformPoint(new Vector3(r.x + r.width, r.y + r.height, 0f));
-            fourCornersArray[3] = TransformPoint(new Vector3(r.x + r.width, r.y, 0f));
-        }
-
         internal override void CopyPoseFrom(Transform other)
         {
             base.CopyPoseFrom(other);
@@ -566,10 +506,6 @@ namespace UnityEngine
         }
 
         public UnityException(string message) : base(message)
-        {
-        }
-
-        public UnityException(string message, Exception innerException) : base(message, innerException)
         {
         }
     }

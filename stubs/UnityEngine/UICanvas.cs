@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): the UI-side types Canvas, RenderMode, CanvasGroup and RectTransformUtility.
-using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -78,8 +77,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sizes the root screen-space canvases to the screen, then rebuilds now the mesh
-        /// of every graphic marked dirty.</summary>
+        /// <summary>Sizes the root screen-space canvases to the screen.</summary>
         public static void ForceUpdateCanvases()
         {
             foreach (Canvas canvas in FindObjectsOfType<Canvas>())
@@ -87,13 +85,6 @@ namespace UnityEngine
                 if (canvas != null)
                 {
                     canvas.UpdateScreenRect();
-                }
-            }
-            foreach (Graphic graphic in FindObjectsOfType<Graphic>())
-            {
-                if (graphic != null)
-                {
-                    graphic.Rebuild();
                 }
             }
         }

@@ -5,22 +5,14 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    /// <summary>The base of the interactive controls: the interactable switch, which canvas groups
-    /// on the object or above it can also turn off.</summary>
+    /// <summary>The base of the interactive controls: interactable unless a canvas group on the
+    /// object or above it turns that off.</summary>
     public class Selectable : UIBehaviour
     {
-        [SerializeField] private bool m_Interactable = true;
-
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
-
-        /// <summary>Interactable itself and allowed by every canvas group above it.</summary>
+        /// <summary>Allowed by every canvas group above it.</summary>
         public virtual bool IsInteractable()
         {
-            return m_Interactable && CanvasGroup.AllGroupsAllow(transform, group => group.interactable);
+            return CanvasGroup.AllGroupsAllow(transform, group => group.interactable);
         }
     }
 
@@ -56,53 +48,15 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>A slider: its value is kept within [minValue, maxValue] and a change invokes
-    /// <see cref="onValueChanged"/>.</summary>
+    /// <summary>A slider: its value is kept within [0, 1].</summary>
     public class Slider : Selectable
     {
-        [Serializable]
-        public class SliderEvent : UnityEvent<float>
-        {
-        }
-
-        [SerializeField] private float m_MinValue = 0f;
-        [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private float m_Value;
-        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value); }
-        }
 
         public virtual float value
         {
             get { return m_Value; }
-            set { Set(value); }
-        }
-
-        public SliderEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
-        private void Set(float input)
-        {
-            float clamped = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-            if (m_Value == clamped)
-            {
-                return;
-            }
-            m_Value = clamped;
-            m_OnValueChanged.Invoke(clamped);
+            set { m_Value = Mathf.Clamp01(value); }
         }
     }
 
@@ -111,9 +65,9 @@ namespace UnityEngine.UI
     /// held as set, and moves the content when the content is larger than the view on that axis
     /// (content laid out as a direct child of the view). A drag (OnBeginDrag, OnDrag, OnEndDrag,
     /// left button only) scrolls by the pointer's travel over the scrollable length, clamped to
-    /// 0..1, and sets <see cref="velocity"/> (units per second); after the drag, with inertia on,
-    /// LateUpdate carries the movement on and slows it by <see cref="decelerationRate"/> per
-    /// second. Each change of position invokes <see cref="onValueChanged"/>.
+    /// 0..1, and sets <see cref="velocity"/> (units per second); after the drag, LateUpdate carries
+    /// the movement on and slows it by <see cref="k_decelerationRate"/> per second. Each change
+    /// of position invokes <see cref="onValueChanged"/>.
     /// </summary>
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
@@ -123,13 +77,12 @@ namespace UnityEngine.UI
         }
 
         private const float k_stopSpeed = 1f;
+        private const float k_decelerationRate = 0.135f;
 
         [SerializeField] private RectTransform m_Content;
         [SerializeField] private RectTransform m_Viewport;
         [SerializeField] private bool m_Horizontal = true;
         [SerializeField] private bool m_Vertical = true;
-        [SerializeField] private bool m_Inertia = true;
-        [SerializeField] private float m_DecelerationRate = 0.135f;
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
@@ -138,12 +91,6 @@ namespace UnityEngine.UI
         [NonSerialized] private Vector2 m_PointerStartPosition;
         [NonSerialized] private Vector2 m_DragStartNormalizedPosition;
         [NonSerialized] private Vector2 m_LastPointerPosition;
-
-        public RectTransform content
-        {
-            get { return m_Content; }
-            set { m_Content = value; }
-        }
 
         public RectTransform viewport
         {
@@ -157,24 +104,6 @@ namespace UnityEngine.UI
             set { m_Horizontal = value; }
         }
 
-        public bool vertical
-        {
-            get { return m_Vertical; }
-            set { m_Vertical = value; }
-        }
-
-        public bool inertia
-        {
-            get { return m_Inertia; }
-            set { m_Inertia = value; }
-        }
-
-        public float decelerationRate
-        {
-            get { return m_DecelerationRate; }
-            set { m_DecelerationRate = value; }
-        }
-
         public ScrollRectEvent onValueChanged
         {
             get { return m_OnValueChanged; }
@@ -185,12 +114,6 @@ namespace UnityEngine.UI
         {
             get { return m_Velocity; }
             set { m_Velocity = value; }
-        }
-
-        public Vector2 normalizedPosition
-        {
-            get { return m_NormalizedPosition; }
-            set { SetNormalizedPosition(value); }
         }
 
         public float horizontalNormalizedPosition
@@ -272,18 +195,13 @@ namespace UnityEngine.UI
                 return;
             }
             float deltaTime = Time.unscaledDeltaTime;
-            if (!m_Inertia)
-            {
-                m_Velocity = Vector2.zero;
-                return;
-            }
             if (deltaTime <= 0f)
             {
                 return;
             }
             Vector2 length = GetScrollableLength();
             Vector2 target = m_NormalizedPosition;
-            Vector2 nextVelocity = m_Velocity * Mathf.Pow(m_DecelerationRate, deltaTime);
+            Vector2 nextVelocity = m_Velocity * Mathf.Pow(k_decelerationRate, deltaTime);
             if (m_Horizontal && length.x > 0f)
             {
                 target.x = m_NormalizedPosition.x - m_Velocity.x * deltaTime / length.x;

@@ -35,11 +35,6 @@ namespace UnityEngine.Events
             m_listeners.RemoveAll(existing => existing.Equals(listener));
         }
 
-        public void RemoveAllListeners()
-        {
-            m_listeners.Clear();
-        }
-
         /// <summary>The listeners to call now: a copy, without those on destroyed objects.</summary>
         protected List<Delegate> GetCallsToInvoke()
         {
@@ -63,11 +58,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveDelegate(call);
         }
 
         public void Invoke()
@@ -97,28 +87,6 @@ namespace UnityEngine.Events
             foreach (Delegate call in GetCallsToInvoke())
             {
                 ((UnityAction<T0>)call)(arg0);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call)
-        {
-            AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            RemoveDelegate(call);
-        }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (Delegate call in GetCallsToInvoke())
-            {
-                ((UnityAction<T0, T1>)call)(arg0, arg1);
             }
         }
     }

@@ -5,53 +5,19 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     /// <summary>
-    /// The vertices and triangles a graphic emits for its mesh. Nothing is drawn; the mesh is kept
-    /// so its size can be read.
+    /// The mesh a graphic emits. Nothing is drawn, so nothing is kept.
     /// </summary>
     public class VertexHelper
     {
-        private readonly List<Vector3> m_positions = new List<Vector3>();
-        private readonly List<Color32> m_colors = new List<Color32>();
-        private readonly List<Vector2> m_uvs = new List<Vector2>();
-        private readonly List<int> m_indices = new List<int>();
-
-        public int currentVertCount
-        {
-            get { return m_positions.Count; }
-        }
-
-        public int currentIndexCount
-        {
-            get { return m_indices.Count; }
-        }
-
         public void Clear()
         {
-            m_positions.Clear();
-            m_colors.Clear();
-            m_uvs.Clear();
-            m_indices.Clear();
-        }
-
-        public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
-        {
-            m_positions.Add(position);
-            m_colors.Add(color);
-            m_uvs.Add(uv0);
-        }
-
-        public void AddTriangle(int idx0, int idx1, int idx2)
-        {
-            m_indices.Add(idx0);
-            m_indices.Add(idx1);
-            m_indices.Add(idx2);
         }
     }
 
     /// <summary>
     /// The base of everything the UI draws. Colour, material and the raycast-target switch are
-    /// kept; changing them marks the graphic dirty, and dirty graphics rebuild their mesh through
-    /// <see cref="OnPopulateMesh"/> when <see cref="Canvas.ForceUpdateCanvases"/> runs.
+    /// kept. Nothing is drawn, so no mesh is built: the dirty marks and
+    /// <see cref="OnPopulateMesh"/> are there for the graphics that override them.
     /// </summary>
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
@@ -61,10 +27,6 @@ namespace UnityEngine.UI
         [SerializeField] protected Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_RaycastTarget = true;
-
-        private bool m_VertsDirty = true;
-        private bool m_MaterialDirty = true;
-        private int m_VertexCount;
 
         /// <summary>The material graphics use when none is set.</summary>
         public static Material defaultGraphicMaterial
@@ -83,29 +45,13 @@ namespace UnityEngine.UI
         public virtual Color color
         {
             get { return m_Color; }
-            set
-            {
-                if (m_Color == value)
-                {
-                    return;
-                }
-                m_Color = value;
-                SetVerticesDirty();
-            }
+            set { m_Color = value; }
         }
 
         public virtual Material material
         {
             get { return m_Material != null ? m_Material : defaultGraphicMaterial; }
-            set
-            {
-                if (m_Material == value)
-                {
-                    return;
-                }
-                m_Material = value;
-                SetMaterialDirty();
-            }
+            set { m_Material = value; }
         }
 
         public virtual bool raycastTarget
@@ -141,54 +87,16 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>The vertex count of the mesh built at the last rebuild.</summary>
-        public int vertexCount
-        {
-            get { return m_VertexCount; }
-        }
-
-        public virtual void SetAllDirty()
-        {
-            SetVerticesDirty();
-            SetMaterialDirty();
-        }
-
         public virtual void SetVerticesDirty()
         {
-            m_VertsDirty = true;
         }
 
         public virtual void SetMaterialDirty()
         {
-            m_MaterialDirty = true;
         }
 
-        /// <summary>Rebuilds the mesh if the vertices were marked dirty, and clears the marks.</summary>
-        internal void Rebuild()
-        {
-            if (m_VertsDirty)
-            {
-                VertexHelper vertexHelper = new VertexHelper();
-                OnPopulateMesh(vertexHelper);
-                m_VertexCount = vertexHelper.currentVertCount;
-                m_VertsDirty = false;
-            }
-            m_MaterialDirty = false;
-        }
-
-        /// <summary>Fills the mesh: by default one quad over the rect in the graphic's colour.</summary>
         protected virtual void OnPopulateMesh(VertexHelper vh)
         {
-            vh.Clear();
-            RectTransform rt = rectTransform;
-            Rect r = rt != null ? rt.rect : new Rect(0f, 0f, 0f, 0f);
-            Color32 colour = color;
-            vh.AddVert(new Vector3(r.xMin, r.yMin), colour, new Vector2(0f, 0f));
-            vh.AddVert(new Vector3(r.xMin, r.yMax), colour, new Vector2(0f, 1f));
-            vh.AddVert(new Vector3(r.xMax, r.yMax), colour, new Vector2(1f, 1f));
-            vh.AddVert(new Vector3(r.xMax, r.yMin), colour, new Vector2(1f, 0f));
-            vh.AddTriangle(0, 1, 2);
-            vh.AddTriangle(2, 3, 0);
         }
 
         /// <summary>Whether the graphic takes a raycast at the point: not when a canvas group on it
@@ -223,13 +131,6 @@ namespace UnityEngine.UI
     /// <summary>A graphic that masks may clip.</summary>
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set { m_Maskable = value; }
-        }
     }
 
     /// <summary>Shows a sprite (kept, not drawn).</summary>
@@ -240,15 +141,7 @@ namespace UnityEngine.UI
         public Sprite sprite
         {
             get { return m_Sprite; }
-            set
-            {
-                if (m_Sprite == value)
-                {
-                    return;
-                }
-                m_Sprite = value;
-                SetAllDirty();
-            }
+            set { m_Sprite = value; }
         }
     }
 
@@ -261,30 +154,13 @@ namespace UnityEngine.UI
         public Font font
         {
             get { return m_Font; }
-            set
-            {
-                if (m_Font == value)
-                {
-                    return;
-                }
-                m_Font = value;
-                SetAllDirty();
-            }
+            set { m_Font = value; }
         }
 
         public virtual string text
         {
             get { return m_Text; }
-            set
-            {
-                string newText = value ?? string.Empty;
-                if (m_Text == newText)
-                {
-                    return;
-                }
-                m_Text = newText;
-                SetVerticesDirty();
-            }
+            set { m_Text = value ?? string.Empty; }
         }
     }
 
@@ -370,9 +246,7 @@ namespace UnityEngine.UI
                     distance = distance,
                     index = resultAppendList.Count,
                     depth = depths[i],
-                    sortingOrder = sortingOrder,
-                    worldPosition = graphic.transform.position,
-                    screenPosition = eventData.position
+                    sortingOrder = sortingOrder
                 });
             }
         }

@@ -7,35 +7,21 @@ namespace MoreMountains.CorgiEngine
     /// An object reset by its checkpoint when the player respawns (LevelManager finds it as a
     /// Respawnable). The first TriggerRespawn, sent when the level starts and the player first
     /// spawns, is skipped; later ones Revive the object: it is reactivated and its Health, if any,
-    /// revived. When AutoRespawnDuration is above zero, a dead object also revives by itself after
-    /// that many seconds.
+    /// revived.
     /// </summary>
     public class AutoRespawn : MonoBehaviour, Respawnable
     {
-        /// seconds after death before reviving by itself (0 for never)
-        public float AutoRespawnDuration = 0f;
-
         protected Health _health;
         protected bool _firstRespawn = true;
-        protected float _timeOfDeath;
-        protected bool _waitingForAutoRespawn;
 
         protected virtual void Start()
         {
             _firstRespawn = true;
             _health = GetComponent<Health>();
-            if (_health != null)
-            {
-                _health.OnDeath += OnDeath;
-            }
         }
 
         protected virtual void Update()
         {
-            if (_waitingForAutoRespawn && AutoRespawnDuration > 0f && Time.time - _timeOfDeath >= AutoRespawnDuration)
-            {
-                Revive();
-            }
         }
 
         /// <summary>
@@ -57,8 +43,6 @@ namespace MoreMountains.CorgiEngine
         /// </summary>
         public virtual void Revive()
         {
-            _waitingForAutoRespawn = false;
-
             if (!gameObject.activeSelf)
             {
                 gameObject.SetActive(true);
@@ -72,12 +56,6 @@ namespace MoreMountains.CorgiEngine
             {
                 _health.Revive();
             }
-        }
-
-        protected virtual void OnDeath(Health.CauseOfDeath causeOfDeath)
-        {
-            _timeOfDeath = Time.time;
-            _waitingForAutoRespawn = AutoRespawnDuration > 0f;
         }
     }
 }

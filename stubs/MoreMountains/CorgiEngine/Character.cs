@@ -28,8 +28,6 @@ namespace MoreMountains.CorgiEngine
         public CharacterTypes CharacterType = CharacterTypes.AI;
         /// the direction the character faces when it is initialised
         public FacingDirections InitialFacingDirection = FacingDirections.Right;
-        /// whether the state machines raise MMStateChangeEvent
-        public bool SendStateChangeEvents = true;
 
         public CorgiController _controller;
         public Health _health;
@@ -217,11 +215,11 @@ namespace MoreMountains.CorgiEngine
             GameObject target = _characterModel != null ? _characterModel : gameObject;
             if (MovementState == null)
             {
-                MovementState = new MMStateMachine<CharacterStates.MovementStates>(target, SendStateChangeEvents);
+                MovementState = new MMStateMachine<CharacterStates.MovementStates>(target, true);
             }
             if (ConditionState == null)
             {
-                ConditionState = new MMStateMachine<CharacterStates.CharacterConditions>(target, SendStateChangeEvents);
+                ConditionState = new MMStateMachine<CharacterStates.CharacterConditions>(target, true);
             }
         }
 

@@ -158,7 +158,7 @@ namespace MoreMountains.CorgiEngine
             {
                 _movement.ChangeState(firstJump ? CharacterStates.MovementStates.Jumping : CharacterStates.MovementStates.DoubleJumping);
             }
-            MMEventManager.TriggerEvent(new MMCharacterEvent(_character, MMCharacterEventTypes.Jump));
+            MMEventManager.TriggerEvent(new MMCharacterEvent(MMCharacterEventTypes.Jump));
         }
 
         /// <summary>

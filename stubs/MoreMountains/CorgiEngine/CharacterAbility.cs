@@ -22,7 +22,6 @@ namespace MoreMountains.CorgiEngine
         protected CorgiController _controller;
         protected Health _health;
         protected InputManager _inputManager;
-        protected CharacterHorizontalMovement _characterHorizontalMovement;
         protected CharacterJump _characterJump;
         protected MMStateMachine<CharacterStates.CharacterConditions> _condition;
         protected MMStateMachine<CharacterStates.MovementStates> _movement;
@@ -104,7 +103,6 @@ namespace MoreMountains.CorgiEngine
             }
             _controller = GetComponent<CorgiController>();
             _health = GetComponent<Health>();
-            _characterHorizontalMovement = GetComponent<CharacterHorizontalMovement>();
             _characterJump = GetComponent<CharacterJump>();
             if (_character != null)
             {

@@ -1,6 +1,4 @@
 // Stand-in for the Corgi Engine platformer toolkit (MoreMountains.CorgiEngine): the character and damage events sent through MMEventManager.
-using UnityEngine;
-
 namespace MoreMountains.CorgiEngine
 {
     /// <summary>
@@ -8,12 +6,10 @@ namespace MoreMountains.CorgiEngine
     /// </summary>
     public struct MMCharacterEvent
     {
-        public Character TargetCharacter;
         public MMCharacterEventTypes EventType;
 
-        public MMCharacterEvent(Character character, MMCharacterEventTypes eventType)
+        public MMCharacterEvent(MMCharacterEventTypes eventType)
         {
-            TargetCharacter = character;
             EventType = eventType;
         }
     }
@@ -25,19 +21,15 @@ namespace MoreMountains.CorgiEngine
     {
         /// the character the damaged Health belongs to (null for objects that are not characters)
         public Character AffectedCharacter;
-        public GameObject Instigator;
         /// the health left after the hit
         public float CurrentHealth;
         public float DamageCaused;
-        public float PreviousHealth;
 
-        public MMDamageTakenEvent(Character affectedCharacter, GameObject instigator, float currentHealth, float damageCaused, float previousHealth)
+        public MMDamageTakenEvent(Character affectedCharacter, float currentHealth, float damageCaused)
         {
             AffectedCharacter = affectedCharacter;
-            Instigator = instigator;
             CurrentHealth = currentHealth;
             DamageCaused = damageCaused;
-            PreviousHealth = previousHealth;
         }
     }
 }

@@ -86,12 +86,11 @@ namespace MoreMountains.CorgiEngine
                 Initialization();
             }
 
-            int previousHealth = CurrentHealth;
             _healthSet = true;
             CurrentHealth = Mathf.Max(0, CurrentHealth - damage);
             RaiseHealthChanged();
 
-            MMEventManager.TriggerEvent(new MMDamageTakenEvent(_character, instigator, CurrentHealth, damage, previousHealth));
+            MMEventManager.TriggerEvent(new MMDamageTakenEvent(_character, CurrentHealth, damage));
 
             if (InvincibilityDuration > 0f && CurrentHealth > 0)
             {

@@ -1,14 +1,12 @@
 // Stand-in for the Corgi Engine platformer toolkit (MoreMountains.CorgiEngine): the input manager (control scheme, mobile/desktop mode, jump and shoot buttons).
 using MoreMountains.Tools;
-using UnityEngine;
 
 namespace MoreMountains.CorgiEngine
 {
     /// <summary>
     /// The player's input. It holds the control scheme and whether touch controls are in use
     /// (ControlsModeDetection decides, from AutoMobileDetection and ForcedMode), and the jump and
-    /// shoot buttons, which the on-screen buttons press and release. Button edges (ButtonDown,
-    /// ButtonUp) last one frame: they are cleared in LateUpdate.
+    /// shoot buttons, which no on-screen control presses here.
     /// </summary>
     public class InputManager : Singleton<InputManager>
     {
@@ -27,8 +25,6 @@ namespace MoreMountains.CorgiEngine
             Arrows
         }
 
-        /// the id that prefixes the button ids
-        public string PlayerID = "Player1";
         /// whether the platform decides the mode (this game runs on mobile, so detection says mobile)
         public bool AutoMobileDetection = true;
         public InputForcedMode ForcedMode = InputForcedMode.None;
@@ -85,62 +81,15 @@ namespace MoreMountains.CorgiEngine
             ControlsModeDetection();
         }
 
-        public virtual void JumpButtonDown()
-        {
-            InitializeButtons();
-            JumpButton.TriggerButtonDown();
-        }
-
-        public virtual void JumpButtonUp()
-        {
-            InitializeButtons();
-            JumpButton.TriggerButtonUp();
-        }
-
-        public virtual void ShootButtonDown()
-        {
-            InitializeButtons();
-            ShootButton.TriggerButtonDown();
-        }
-
-        public virtual void ShootButtonUp()
-        {
-            InitializeButtons();
-            ShootButton.TriggerButtonUp();
-        }
-
-        /// <summary>
-        /// Ends the one-frame edges once everything has read them this frame.
-        /// </summary>
-        protected virtual void LateUpdate()
-        {
-            if (JumpButton != null)
-            {
-                JumpButton.UpdateState();
-            }
-            if (ShootButton != null)
-            {
-                ShootButton.UpdateState();
-            }
-            if (ShootAxis == MMInput.ButtonStates.ButtonDown)
-            {
-                ShootAxis = MMInput.ButtonStates.ButtonPressed;
-            }
-            else if (ShootAxis == MMInput.ButtonStates.ButtonUp)
-            {
-                ShootAxis = MMInput.ButtonStates.Off;
-            }
-        }
-
         protected void InitializeButtons()
         {
             if (JumpButton == null)
             {
-                JumpButton = new MMInput.IMButton(PlayerID, "Jump");
+                JumpButton = new MMInput.IMButton();
             }
             if (ShootButton == null)
             {
-                ShootButton = new MMInput.IMButton(PlayerID, "Shoot");
+                ShootButton = new MMInput.IMButton();
             }
         }
     }

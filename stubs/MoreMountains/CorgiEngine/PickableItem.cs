@@ -9,9 +9,6 @@ namespace MoreMountains.CorgiEngine
     /// </summary>
     public class PickableItem : MonoBehaviour
     {
-        /// an effect object instantiated where the item is picked (optional)
-        public GameObject PickEffect;
-
         /// the object touching the item in the current OnTriggerEnter2D, else null
         protected GameObject _collidingObject;
 
@@ -76,14 +73,10 @@ namespace MoreMountains.CorgiEngine
         }
 
         /// <summary>
-        /// Shows the pick effect, if one is set, where the item is.
+        /// Shows the pick effect; none is set here.
         /// </summary>
         protected void Effects()
         {
-            if (PickEffect != null)
-            {
-                Instantiate(PickEffect, transform.position, transform.rotation);
-            }
         }
 
         /// <summary>

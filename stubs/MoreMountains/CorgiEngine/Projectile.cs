@@ -19,12 +19,6 @@ namespace MoreMountains.CorgiEngine
         /// Raised once when the lifetime runs out.
         public event Action OnExpired;
 
-        /// the object that fired it
-        public GameObject Owner { get; protected set; }
-        /// the name of the particle played where it dies
-        public string DeathParticle { get; protected set; }
-        public bool SpawnerIsFacingRight { get; protected set; }
-
         protected float _flightTime;
         protected bool _expired;
 
@@ -56,28 +50,20 @@ namespace MoreMountains.CorgiEngine
         }
 
         /// <summary>
-        /// Sets the shooter: the projectile's DamageOnTouch never damages it.
+        /// Sets the shooter; nothing touches here, so nothing keeps it.
         /// </summary>
         public virtual void SetOwner(GameObject newOwner)
         {
-            Owner = newOwner;
-            DamageOnTouch damageOnTouch = GetComponent<DamageOnTouch>();
-            if (damageOnTouch != null)
-            {
-                damageOnTouch.Owner = newOwner;
-            }
         }
 
         public virtual void SetDirection(Vector3 newDirection, Quaternion newRotation, bool spawnerIsFacingRight = true)
         {
             Direction = newDirection;
             transform.rotation = newRotation;
-            SpawnerIsFacingRight = spawnerIsFacingRight;
         }
 
         public virtual void SetDeathParticle(string particleName)
         {
-            DeathParticle = particleName;
         }
     }
 }

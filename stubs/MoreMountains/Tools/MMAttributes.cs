@@ -20,21 +20,11 @@ namespace MoreMountains.Tools
     {
         public enum InformationType
         {
-            Error,
-            Info,
-            None,
-            Warning
+            Info
         }
-
-        public string Message { get; private set; }
-        public InformationType Type { get; private set; }
-        public bool MessageAfterProperty { get; private set; }
 
         public InformationAttribute(string message, InformationType type, bool messageAfterProperty)
         {
-            Message = message;
-            Type = type;
-            MessageAfterProperty = messageAfterProperty;
         }
     }
 }

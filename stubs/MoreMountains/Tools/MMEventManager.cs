@@ -96,15 +96,6 @@ namespace MoreMountains.Tools
         }
 
         /// <summary>
-        /// True when the listener is registered for events of type T.
-        /// </summary>
-        public static bool IsListening<T>(MMEventListener<T> listener) where T : struct
-        {
-            List<MMEventListenerBase> listeners;
-            return listener != null && s_subscribersList.TryGetValue(typeof(T), out listeners) && listeners.Contains(listener);
-        }
-
-        /// <summary>
         /// Forgets every listener of every type.
         /// </summary>
         public static void Clear()

@@ -12,21 +12,17 @@ namespace MoreMountains.Tools
     {
         /// the object the state machine belongs to
         public GameObject Target;
-        public MMStateMachine<T> TargetStateMachine;
         public T NewState;
-        public T PreviousState;
 
         public MMStateChangeEvent(MMStateMachine<T> stateMachine)
         {
             Target = stateMachine.Target;
-            TargetStateMachine = stateMachine;
             NewState = stateMachine.CurrentState;
-            PreviousState = stateMachine.PreviousState;
         }
     }
 
     /// <summary>
-    /// Holds the current and previous state of an enum. ChangeState to a different state raises
+    /// Holds the current state of an enum. ChangeState to a different state raises
     /// MMStateChangeEvent&lt;T&gt; at once when TriggerEvents is on; changing to the current state
     /// does nothing.
     /// </summary>
@@ -37,7 +33,6 @@ namespace MoreMountains.Tools
         /// the object the state machine belongs to, sent as the event's Target
         public GameObject Target;
         public T CurrentState { get; protected set; }
-        public T PreviousState { get; protected set; }
 
         public MMStateMachine(GameObject target, bool triggerEvents)
         {
@@ -52,21 +47,12 @@ namespace MoreMountains.Tools
                 return;
             }
 
-            PreviousState = CurrentState;
             CurrentState = newState;
 
             if (TriggerEvents)
             {
                 MMEventManager.TriggerEvent(new MMStateChangeEvent<T>(this));
             }
-        }
-
-        /// <summary>
-        /// Goes back to the previous state, raising the event like ChangeState.
-        /// </summary>
-        public virtual void RestorePreviousState()
-        {
-            ChangeState(PreviousState);
         }
     }
 }

@@ -63,11 +63,6 @@ namespace MoreMountains.Tools
             return Mathf.Clamp01(Mathf.Abs(vectorPosition) / MaxRange) * Mathf.Sign(vectorPosition);
         }
 
-        void IDragHandler.OnDrag(PointerEventData eventData)
-        {
-            OnDrag(eventData);
-        }
-
         /// <summary>
         /// Moves the knob toward the pointer, at most MaxRange from neutral, and updates the value.
         /// </summary>

@@ -12,8 +12,6 @@ namespace MoreMountains.Tools
     public class PathMovementElement
     {
         public Vector3 PathElementPosition;
-        /// seconds to wait on reaching this point
-        public float Delay;
     }
 
     /// <summary>
@@ -41,7 +39,6 @@ namespace MoreMountains.Tools
         protected bool _initialized;
         protected bool _canMove = true;
         protected int _direction = 1;
-        protected float _waiting;
         protected bool _endReached;
 
         protected virtual void Start()
@@ -57,7 +54,6 @@ namespace MoreMountains.Tools
             _originalTransformPosition = transform.position;
             CurrentIndex = 0;
             _direction = 1;
-            _waiting = 0f;
             _endReached = false;
             _initialized = true;
         }
@@ -66,12 +62,6 @@ namespace MoreMountains.Tools
         {
             if (!_initialized || !_canMove || _endReached || PathElements == null || PathElements.Count == 0)
             {
-                return;
-            }
-
-            if (_waiting > 0f)
-            {
-                _waiting -= Time.deltaTime;
                 return;
             }
 
@@ -85,7 +75,6 @@ namespace MoreMountains.Tools
 
             if ((transform.position - target).sqrMagnitude < 0.0001f)
             {
-                _waiting = PathElements[CurrentIndex].Delay;
                 NextPoint();
             }
         }
