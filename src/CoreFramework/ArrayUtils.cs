@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System;
 
 namespace CoreFramework
 {
@@ -12,20 +12,7 @@ namespace CoreFramework
         /// </summary>
         public static bool Contains<T>(T[] array, T value)
         {
-            bool contains = false;
-            if (array != null)
-            {
-                EqualityComparer<T> comparer = EqualityComparer<T>.Default;
-                for (int i = 0; i < array.Length; ++i)
-                {
-                    if (comparer.Equals(array[i], value))
-                    {
-                        contains = true;
-                        break;
-                    }
-                }
-            }
-            return contains;
+            return array != null && Array.IndexOf(array, value) >= 0;
         }
     }
 }

@@ -19,6 +19,11 @@ namespace CoreFramework
 		/// creation tells whether the clip is still this handle's.
 		/// </summary>
 		private int m_playingId;
+		/// <summary>
+		/// The handle's own mute. The sound is silent while either this or its channel is muted, so
+		/// unmuting a sound does not make it heard on a muted channel.
+		/// </summary>
+		private bool m_isMuted;
 		#endregion
 
 		#region Constructor
@@ -28,17 +33,11 @@ namespace CoreFramework
 			m_loadedAudioClip = loadedAudioClip;
 			m_playingAudioClip = playingAudioClip;
 			m_playingId = playingAudioClip.m_id;
-			m_audioClipId = loadedAudioClip.m_id;
 		}
 		#endregion
 
 		#region Properties
-		public string m_audioClipId { get; private set; }
-		/// <summary>
-		/// The handle's own mute. The sound is silent while either this or its channel is muted, so
-		/// unmuting a sound does not make it heard on a muted channel.
-		/// </summary>
-		public bool m_isMuted { get; private set; }
+		public string m_audioClipId { get { return m_loadedAudioClip.m_id; } }
 		#endregion
 
 		#region Public Methods

@@ -21,15 +21,9 @@ namespace CoreFramework
 		#region ISerializable implementation
 		public object Serialize()
 		{
-			var sounds = new List<object>();
-			for (int i = 0; i < m_audioData.Length; ++i)
-			{
-				sounds.Add(m_audioData[i].Serialize());
-			}
-
 			return new JsonDictionary()
 			{
-				{ k_keySounds, sounds }
+				{ k_keySounds, JsonWrapper.SerializeListOfSerializables(m_audioData) }
 			};
 		}
 
@@ -40,8 +34,7 @@ namespace CoreFramework
 		{
 			Dictionary<string, object> dictionary = JsonWrapper.AsDictionary(data);
 
-			AudioData[] audioData = JsonWrapper.AsArrayOfSerializables<AudioData>(JsonWrapper.GetValueOrAssert(dictionary, k_keySounds));
-			m_audioData = audioData != null ? audioData : new AudioData[0];
+			m_audioData = JsonWrapper.AsArrayOfSerializables<AudioData>(JsonWrapper.GetValueOrAssert(dictionary, k_keySounds));
 		}
 		#endregion
 	}

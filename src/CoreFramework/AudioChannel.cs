@@ -147,7 +147,7 @@ namespace CoreFramework
 		{
 			for (int i = m_playingAdapters.Count - 1; i >= 0; --i)
 			{
-				if (i < m_playingAdapters.Count && m_playingAdapters[i].m_audioClipId == audioClipData.m_id)
+				if (m_playingAdapters[i].m_audioClipId == audioClipData.m_id)
 				{
 					ReleaseAudioAdapter(m_playingAdapters[i]);
 				}
@@ -166,10 +166,7 @@ namespace CoreFramework
 		{
 			for (int i = m_playingAdapters.Count - 1; i >= 0; --i)
 			{
-				if (i < m_playingAdapters.Count)
-				{
-					ReleaseAudioAdapter(m_playingAdapters[i]);
-				}
+				ReleaseAudioAdapter(m_playingAdapters[i]);
 			}
 		}
 

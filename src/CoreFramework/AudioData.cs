@@ -56,17 +56,11 @@ namespace CoreFramework
 		#region ISerializable implementation
 		public object Serialize()
 		{
-			var resourcePaths = new List<object>();
-			for (int i = 0; i < m_resourcePaths.Length; ++i)
-			{
-				resourcePaths.Add(m_resourcePaths[i]);
-			}
-
 			return new JsonDictionary()
 			{
 				{ k_keyId, m_id },
 				{ k_keyChannel, m_channelName },
-				{ k_keyResourcePaths, resourcePaths },
+				{ k_keyResourcePaths, JsonWrapper.SerializeArrayOfTypes(m_resourcePaths) },
 				{ k_keyLooping, m_looping },
 				{ k_keyPitchMode, m_pitchMode.ToString() },
 				{ k_keyRepeatMinTime, m_repeatMinTime },
@@ -86,8 +80,7 @@ namespace CoreFramework
 			m_id = JsonWrapper.AsString(JsonWrapper.GetValueOrAssert(dictionary, k_keyId));
 			m_channelName = JsonWrapper.AsString(JsonWrapper.GetValueOrAssert(dictionary, k_keyChannel));
 
-			List<string> resourcePaths = JsonWrapper.AsList<string>(JsonWrapper.GetValueOrAssert(dictionary, k_keyResourcePaths));
-			m_resourcePaths = resourcePaths != null ? resourcePaths.ToArray() : new string[0];
+			m_resourcePaths = JsonWrapper.AsArray<string>(JsonWrapper.GetValueOrAssert(dictionary, k_keyResourcePaths));
 
 			m_looping = JsonWrapper.AsBool(JsonWrapper.GetValueOrDefault(dictionary, k_keyLooping, false));
 			m_pitchMode = JsonWrapper.AsEnum<AudioClipPitchMode>(JsonWrapper.GetValueOrDefault(dictionary, k_keyPitchMode, AudioClipPitchMode.None.ToString()));

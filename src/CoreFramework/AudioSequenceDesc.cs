@@ -11,12 +11,6 @@ namespace CoreFramework
 		#region Types
 		public struct Step
 		{
-			public Step(string soundId, float delay)
-			{
-				m_soundId = soundId;
-				m_delay = delay;
-			}
-
 			public string m_soundId;
 			public float m_delay;
 		}
@@ -31,17 +25,6 @@ namespace CoreFramework
 
 		#region Properties
 		public List<Step> m_steps { get; private set; }
-		#endregion
-
-		#region Public Methods
-		/// <summary>
-		/// Returns the descriptor so steps can be chained.
-		/// </summary>
-		public AudioSequenceDesc AddStep(string soundId, float delay = 0f)
-		{
-			m_steps.Add(new Step(soundId, delay));
-			return this;
-		}
 		#endregion
 	}
 }

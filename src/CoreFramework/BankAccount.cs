@@ -128,7 +128,7 @@ namespace CoreFramework
             }
             else if (previousMaximum != currencyItem.m_maxValue)
             {
-                RaiseAccountChanged();
+                OnAccountChanged.SafeInvoke(this);
             }
         }
 
@@ -158,7 +158,7 @@ namespace CoreFramework
                 }
             }
 
-            RaiseAccountChanged();
+            OnAccountChanged.SafeInvoke(this);
         }
         #endregion
 
@@ -267,7 +267,7 @@ namespace CoreFramework
             {
                 currencyItem.SetValue(current);
                 NotifyListeners(currency, previous, current);
-                RaiseAccountChanged();
+                OnAccountChanged.SafeInvoke(this);
             }
         }
 
@@ -277,14 +277,6 @@ namespace CoreFramework
             if (m_listeners.TryGetValue(currency, out listeners) && listeners != null)
             {
                 listeners(m_id, currency, new BalanceValues(previous, current));
-            }
-        }
-
-        private void RaiseAccountChanged()
-        {
-            if (OnAccountChanged != null)
-            {
-                OnAccountChanged(this);
             }
         }
         #endregion

@@ -285,18 +285,8 @@ namespace CoreFramework
         /// </summary>
         private void ShowWaitingDialogs()
         {
-            RemoveDestroyedDialogs();
-
+            int displayedCount = GetNumberOfOpenDialogs();
             List<DialogEntry> entries = GetAllEntries();
-            int displayedCount = 0;
-            for (int i = 0; i < entries.Count; ++i)
-            {
-                if (entries[i].m_displayed)
-                {
-                    ++displayedCount;
-                }
-            }
-
             for (int i = 0; i < entries.Count; ++i)
             {
                 DialogEntry entry = entries[i];

@@ -114,11 +114,6 @@ namespace CoreFramework
             m_fsm.Start(DirectorFSM.State.AddServices);
         }
 
-        protected bool IsLifecycleStarted()
-        {
-            return m_lifecycleStarted;
-        }
-
         protected bool IsDirectorDisposed()
         {
             return m_disposed;

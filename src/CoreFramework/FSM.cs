@@ -133,10 +133,9 @@ namespace CoreFramework
                 return string.Empty;
             }
 
-            Type stateType = m_stateType ?? m_descriptor.GetStateType();
-            if (stateType != null && stateType.IsEnum)
+            if (m_stateType != null && m_stateType.IsEnum)
             {
-                return Enum.ToObject(stateType, state).ToString();
+                return Enum.ToObject(m_stateType, state).ToString();
             }
             return state.ToString();
         }

@@ -18,7 +18,6 @@ namespace CoreFramework
 
         #region Private
         private readonly Dictionary<long, int> m_transitions = new Dictionary<long, int>();
-        private Type m_stateType;
         #endregion
 
         #region Public
@@ -35,14 +34,6 @@ namespace CoreFramework
             }
             return k_undefinedState;
         }
-
-        /// <summary>
-        /// The enum type of the states named in the table, or null if the table is empty.
-        /// </summary>
-        public Type GetStateType()
-        {
-            return m_stateType;
-        }
         #endregion
 
         #region Protected
@@ -52,8 +43,6 @@ namespace CoreFramework
         /// </summary>
         protected void AddTransitionInfo<A, S>(A action, S fromState, S toState) where A : struct where S : struct
         {
-            m_stateType = typeof(S);
-
             long key = GetKey(ToInt(action), ToInt(fromState));
             if (m_transitions.ContainsKey(key))
             {

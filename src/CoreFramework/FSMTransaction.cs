@@ -26,31 +26,21 @@ namespace CoreFramework
 
         #region Constructors
         /// <summary>
-        /// A machine with no described states: no transition is possible until data is set.
+        /// Null data gives a machine with no described states, where no transition is possible.
         /// </summary>
-        public FSMTransaction()
+        public FSMTransaction(StatesDescriptionData statesDescriptionData)
         {
-            StatesDescriptionData emptyData = new StatesDescriptionData();
-            emptyData.Deserialize(new JsonDictionary());
-            m_statesDescriptionData = emptyData;
+            if (statesDescriptionData == null)
+            {
+                statesDescriptionData = new StatesDescriptionData();
+                statesDescriptionData.Deserialize(new JsonDictionary());
+            }
+            m_statesDescriptionData = statesDescriptionData;
             m_requisitesByState = new Dictionary<string, RequisiteContainer>();
-        }
-
-        public FSMTransaction(StatesDescriptionData statesDescriptionData) : this()
-        {
-            SetStatesDescriptionData(statesDescriptionData);
         }
         #endregion
 
         #region Public Methods
-        public void SetStatesDescriptionData(StatesDescriptionData statesDescriptionData)
-        {
-            if (statesDescriptionData != null)
-            {
-                m_statesDescriptionData = statesDescriptionData;
-            }
-        }
-
         /// <summary>
         /// True when the requisites for entering the named state are all complete, or when it has
         /// none from the current state.

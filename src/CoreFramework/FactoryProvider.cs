@@ -43,27 +43,13 @@ namespace CoreFramework
         }
 
         /// <summary>
-        /// The factory registered as T; failing that, the first registered factory that is a T.
-        /// Null when there is none.
+        /// The factory registered as T, or null when there is none.
         /// </summary>
         public T GetFactory<T>() where T : Factory
         {
             Factory factory;
-            if (m_factoriesByType.TryGetValue(typeof(T), out factory))
-            {
-                return factory as T;
-            }
-
-            foreach (Factory candidate in m_factories)
-            {
-                T typed = candidate as T;
-                if (typed != null)
-                {
-                    return typed;
-                }
-            }
-
-            return null;
+            m_factoriesByType.TryGetValue(typeof(T), out factory);
+            return factory as T;
         }
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace CoreFramework
         /// </summary>
         public static Coroutine ExecuteCoroutine(IEnumerator routine)
         {
-            if (s_instance == null || s_instance.IsDirectorDisposed())
+            if (IsDisposed())
             {
                 Debug.LogError("GlobalDirector: no global director to run a coroutine on");
                 return null;

@@ -8,10 +8,6 @@ namespace CoreFramework.Json
     /// </summary>
     public class JsonDictionary : Dictionary<string, object>
     {
-        public JsonDictionary()
-        {
-        }
-
         /// <summary>
         /// Copies every entry of another dictionary into this one; keys already present take the
         /// other dictionary's value.

@@ -142,12 +142,7 @@ namespace CoreFramework.Json
         /// </summary>
         public static object GetValue(this Dictionary<string, object> dictionary, string key)
         {
-            object value;
-            if (dictionary != null && key != null && dictionary.TryGetValue(key, out value))
-            {
-                return value;
-            }
-            return null;
+            return DictionaryUtils.GetValueOrDefault(dictionary, key);
         }
 
         /// <summary>
@@ -155,14 +150,7 @@ namespace CoreFramework.Json
         /// </summary>
         public static object GetValueOrAssert(this Dictionary<string, object> dictionary, string key)
         {
-            object value;
-            if (dictionary != null && key != null && dictionary.TryGetValue(key, out value))
-            {
-                return value;
-            }
-
-            Debug.LogErrorFormat("JsonWrapper: required key '{0}' is missing", key);
-            return null;
+            return DictionaryUtils.GetValueOrAssert(dictionary, key);
         }
 
         /// <summary>
@@ -170,12 +158,7 @@ namespace CoreFramework.Json
         /// </summary>
         public static object GetValueOrDefault(this Dictionary<string, object> dictionary, string key, object defaultValue)
         {
-            object value;
-            if (dictionary != null && key != null && dictionary.TryGetValue(key, out value))
-            {
-                return value;
-            }
-            return defaultValue;
+            return DictionaryUtils.GetValueOrDefault(dictionary, key, defaultValue);
         }
         #endregion
 
@@ -237,7 +220,7 @@ namespace CoreFramework.Json
             {
                 return (int)data;
             }
-            return (int)ToNumber(data, "int", 0L, NumberKind.Integer);
+            return (int)ToNumber(data, "int", NumberKind.Integer);
         }
 
         public static long AsLong(this object data)
@@ -246,7 +229,7 @@ namespace CoreFramework.Json
             {
                 return (long)data;
             }
-            return (long)ToNumber(data, "long", 0L, NumberKind.Long);
+            return (long)ToNumber(data, "long", NumberKind.Long);
         }
 
         public static float AsFloat(this object data)
@@ -255,7 +238,7 @@ namespace CoreFramework.Json
             {
                 return (float)data;
             }
-            return (float)ToNumber(data, "float", 0L, NumberKind.Real);
+            return (float)ToNumber(data, "float", NumberKind.Real);
         }
 
         /// <summary>
@@ -380,29 +363,14 @@ namespace CoreFramework.Json
         }
 
         /// <summary>
-        /// A vector from an object with x and y keys, an array [x, y], or "x,y" text.
+        /// A vector from an object with x and y keys, or an array [x, y].
         /// </summary>
         public static Vector2 AsVector2(this object data)
         {
-            string text = data as string;
-            if (text != null)
+            float[] components = ReadComponents(data, new[] { "x", "y" });
+            if (components != null)
             {
-                string[] parts = text.Trim('(', ')', ' ').Split(',');
-                float x, y;
-                if (parts.Length == 2
-                    && float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
-                    && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
-                {
-                    return new Vector2(x, y);
-                }
-            }
-            else
-            {
-                float[] components = ReadComponents(data, new[] { "x", "y" });
-                if (components != null)
-                {
-                    return new Vector2(components[0], components[1]);
-                }
+                return new Vector2(components[0], components[1]);
             }
 
             Debug.LogErrorFormat("JsonWrapper: '{0}' is not a Vector2", data);
@@ -478,7 +446,7 @@ namespace CoreFramework.Json
         /// Numbers, numeric text and bools as a number of the kind asked for: whole kinds drop the
         /// fraction. Anything else is logged as an error and gives 0.
         /// </summary>
-        private static object ToNumber(object data, string typeName, long fallback, NumberKind kind)
+        private static object ToNumber(object data, string typeName, NumberKind kind)
         {
             try
             {
@@ -504,23 +472,21 @@ namespace CoreFramework.Json
 
                 if (IsNumber(data))
                 {
-                    switch (kind)
+                    if (kind == NumberKind.Real)
                     {
-                        case NumberKind.Integer:
-                            if (data is double || data is float || data is decimal)
-                            {
-                                return checked((int)Math.Truncate(Convert.ToDouble(data, CultureInfo.InvariantCulture)));
-                            }
-                            return Convert.ToInt32(data, CultureInfo.InvariantCulture);
-                        case NumberKind.Long:
-                            if (data is double || data is float || data is decimal)
-                            {
-                                return checked((long)Math.Truncate(Convert.ToDouble(data, CultureInfo.InvariantCulture)));
-                            }
-                            return Convert.ToInt64(data, CultureInfo.InvariantCulture);
-                        default:
-                            return Convert.ToSingle(data, CultureInfo.InvariantCulture);
+                        return Convert.ToSingle(data, CultureInfo.InvariantCulture);
                     }
+
+                    object whole = data;
+                    if (data is double || data is float || data is decimal)
+                    {
+                        whole = Math.Truncate(Convert.ToDouble(data, CultureInfo.InvariantCulture));
+                    }
+                    if (kind == NumberKind.Integer)
+                    {
+                        return Convert.ToInt32(whole, CultureInfo.InvariantCulture);
+                    }
+                    return Convert.ToInt64(whole, CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception)
@@ -532,11 +498,11 @@ namespace CoreFramework.Json
             switch (kind)
             {
                 case NumberKind.Integer:
-                    return (int)fallback;
+                    return 0;
                 case NumberKind.Long:
-                    return fallback;
+                    return 0L;
                 default:
-                    return (float)fallback;
+                    return 0f;
             }
         }
 
@@ -566,7 +532,8 @@ namespace CoreFramework.Json
         }
 
         /// <summary>
-        /// Converts one parsed value to T, through the same rules as the As* converters.
+        /// Converts one parsed value to T: int, float, bool and string by the As* converters, any
+        /// other type by Convert.ChangeType.
         /// </summary>
         private static T ConvertTo<T>(object data)
         {
@@ -576,29 +543,13 @@ namespace CoreFramework.Json
             {
                 return (T)data;
             }
-            if (type == typeof(object))
-            {
-                return (T)data;
-            }
-            if (type.IsEnum)
-            {
-                return (T)ToEnum(data, type);
-            }
             if (type == typeof(int))
             {
                 return (T)(object)AsInt(data);
             }
-            if (type == typeof(long))
-            {
-                return (T)(object)AsLong(data);
-            }
             if (type == typeof(float))
             {
                 return (T)(object)AsFloat(data);
-            }
-            if (type == typeof(double))
-            {
-                return (T)(object)Convert.ToDouble(data, CultureInfo.InvariantCulture);
             }
             if (type == typeof(bool))
             {
@@ -607,28 +558,6 @@ namespace CoreFramework.Json
             if (type == typeof(string))
             {
                 return (T)(object)AsString(data);
-            }
-            if (type == typeof(Dictionary<string, object>))
-            {
-                return (T)(object)AsDictionary(data);
-            }
-            if (type == typeof(Color))
-            {
-                return (T)(object)AsColor(data);
-            }
-            if (type == typeof(Vector2))
-            {
-                return (T)(object)AsVector2(data);
-            }
-            if (typeof(ISerializable).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
-            {
-                if (data == null)
-                {
-                    return default(T);
-                }
-                ISerializable item = (ISerializable)Activator.CreateInstance(type);
-                item.Deserialize(data);
-                return (T)item;
             }
             if (data == null)
             {

@@ -135,8 +135,7 @@ namespace CoreFramework
 
         #region Protected Methods
         /// <summary>
-        /// Reads the list of ids from a JSON text asset: an array of ids, or an object holding one
-        /// (its first array value), or else an object whose keys are the ids.
+        /// Reads the list of ids from a JSON text asset holding an array of ids.
         /// </summary>
         protected void LoadRegistry(string registryPath)
         {
@@ -147,27 +146,7 @@ namespace CoreFramework
                 return;
             }
 
-            object root = JsonWrapper.ParseJsonFromTextAsset(asset);
-            List<object> ids = root as List<object>;
-
-            Dictionary<string, object> dictionary = root as Dictionary<string, object>;
-            if (ids == null && dictionary != null)
-            {
-                foreach (KeyValuePair<string, object> pair in dictionary)
-                {
-                    ids = pair.Value as List<object>;
-                    if (ids != null)
-                    {
-                        break;
-                    }
-                }
-
-                if (ids == null)
-                {
-                    ids = new List<object>(dictionary.Keys);
-                }
-            }
-
+            List<object> ids = JsonWrapper.ParseJsonFromTextAsset(asset) as List<object>;
             if (ids == null)
             {
                 Debug.LogErrorFormat("{0}: registry '{1}' does not list any ids", GetType().Name, registryPath);

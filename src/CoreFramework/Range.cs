@@ -69,15 +69,9 @@ namespace CoreFramework
                 // for, unless that would overflow.
                 value = Random.Range(lower, upper == int.MaxValue ? upper : upper + 1);
             }
-            else if (typeof(T) == typeof(float))
-            {
-                value = Random.Range((float)(object)m_lowerBound, (float)(object)m_upperBound);
-            }
             else
             {
-                double lower = Convert.ToDouble(m_lowerBound);
-                double upper = Convert.ToDouble(m_upperBound);
-                value = Convert.ChangeType(lower + (upper - lower) * Random.value, typeof(T));
+                value = Random.Range((float)(object)m_lowerBound, (float)(object)m_upperBound);
             }
             return (T)value;
         }

@@ -91,11 +91,6 @@ namespace CoreFramework
             return null;
         }
 
-        public bool HasService(Type registeredAs)
-        {
-            return m_servicesByType.ContainsKey(registeredAs);
-        }
-
         /// <summary>
         /// True once every service has reported ready. A service that reported ready is not asked
         /// again.

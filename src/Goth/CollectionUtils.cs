@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CoreFramework.Json;
-using UnityEngine;
 
 namespace Goth
 {
@@ -127,13 +126,7 @@ namespace Goth
         /// </summary>
         public static float GetFloat(this Dictionary<string, object> dictionary, string key)
         {
-            object value;
-            if (dictionary == null || key == null || !dictionary.TryGetValue(key, out value))
-            {
-                Debug.LogErrorFormat("GetFloat: required key '{0}' is missing", key);
-                return 0f;
-            }
-            return value.AsFloat();
+            return dictionary.GetValueOrAssert(key).AsFloat();
         }
         #endregion
     }

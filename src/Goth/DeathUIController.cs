@@ -75,16 +75,6 @@ namespace Goth
 			}
 		}
 
-		private void Update()
-		{
-			// Ad readiness changes with events from the ad network, so the ad button follows it
-			// while the offer is open.
-			if (m_adsService != null && !m_choiceMade)
-			{
-				RefreshAdButton();
-			}
-		}
-
 		private void OnDestroy()
 		{
 			// Initialise may never have run, so the service can still be null here.
@@ -117,7 +107,7 @@ namespace Goth
 			m_backButtonService.OnBackButtonPressed -= OnBackButtonPressed;
 			m_backButtonService.OnBackButtonPressed += OnBackButtonPressed;
 
-			// Starts the premium display at zero, as the other premium offers do.
+			// The premium balance is shown with no maximum, as the debug menus show it.
 			m_currencyUIPremium.Initialise(0);
 		}
 
@@ -135,7 +125,7 @@ namespace Goth
 			m_objectReviveCost.SetActive(m_reviveCost > 0);
 
 			gameObject.SetActive(true);
-			RefreshAdButton();
+			m_watchAdButton.SetActive(CanReviveWithAd());
 		}
 
 		public void Hide()
@@ -249,15 +239,6 @@ namespace Goth
 				m_adsService.AreAdsReady() &&
 				!m_adsService.IsAdPlaying() &&
 				!m_adsService.IsAdTypeRegenerating(AdsService.AdType.Revive);
-		}
-
-		private void RefreshAdButton()
-		{
-			bool showAdsButton = CanReviveWithAd() && !m_waitingForAd;
-			if (m_watchAdButton.activeSelf != showAdsButton)
-			{
-				m_watchAdButton.SetActive(showAdsButton);
-			}
 		}
 
 		/// <summary>

@@ -280,9 +280,8 @@ namespace Goth
 		{
 			m_ready = true;
 			ApplyEnergyCap();
-			// Starts or stops regeneration to match the loaded balance, then deposits what came
-			// due while the game was closed.
-			RefreshRegenerationState();
+			// Starts or stops regeneration to match the loaded balance and deposits what came due
+			// while the game was closed.
 			UpdateRegeneration();
 		}
 
@@ -410,17 +409,7 @@ namespace Goth
 			{
 				return DateTime.MinValue;
 			}
-
-			DateTime time = XmlConvert.ToDateTime(JsonWrapper.AsString(value), XmlDateTimeSerializationMode.RoundtripKind);
-			if (time.Kind == DateTimeKind.Local)
-			{
-				time = time.ToUniversalTime();
-			}
-			else if (time.Kind == DateTimeKind.Unspecified)
-			{
-				time = DateTime.SpecifyKind(time, DateTimeKind.Utc);
-			}
-			return time;
+			return XmlConvert.ToDateTime(JsonWrapper.AsString(value), XmlDateTimeSerializationMode.RoundtripKind);
 		}
 		#endregion
 	}

@@ -47,9 +47,9 @@ namespace Goth
 
         private HashSet<int> m_cachedMutedChannels = new HashSet<int>();
 
-        public AudioAdapter Play3DSound(string soundId, UnityEngine.Vector3 position, AudioGroup audioGroup, int timeSamples = 0)
+        public AudioAdapter Play3DSound(string soundId, UnityEngine.Vector3 position, AudioGroup audioGroup)
         {
-            return base.Play3DSound(soundId, position, timeSamples);
+            return Play3DSound(soundId, position);
         }
 
         public override void OnCompleteInitialisation()

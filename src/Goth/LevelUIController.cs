@@ -203,14 +203,7 @@ namespace Goth
 		/// </summary>
 		public void TriggerPauseUI()
 		{
-			bool wasPaused = IsPausedState();
-			HideCurrentScreen();
-
-			m_state = UIState.Pause;
-			if (!wasPaused)
-			{
-				m_pauseService.Pause();
-			}
+			ShowPausedScreen(UIState.Pause);
 
 			m_pauseView.gameObject.SetActive(true);
 			m_pauseView.Show();
@@ -244,14 +237,7 @@ namespace Goth
 		/// </summary>
 		public void TriggerDebugUI()
 		{
-			bool wasPaused = IsPausedState();
-			HideCurrentScreen();
-
-			m_state = UIState.Debug;
-			if (!wasPaused)
-			{
-				m_pauseService.Pause();
-			}
+			ShowPausedScreen(UIState.Debug);
 
 			m_debugMenu.gameObject.SetActive(true);
 		}
@@ -371,12 +357,20 @@ namespace Goth
 		}
 
 		/// <summary>
-		/// True while the pause or debug menu holds the level paused, so switching between the
-		/// two does not pause it a second time.
+		/// Closes the current screen and makes the pause or debug menu current. The level is
+		/// paused unless one of the two already holds it paused, so switching between them does
+		/// not pause it a second time.
 		/// </summary>
-		bool IsPausedState()
+		void ShowPausedScreen(UIState state)
 		{
-			return m_state == UIState.Pause || m_state == UIState.Debug;
+			bool wasPaused = m_state == UIState.Pause || m_state == UIState.Debug;
+			HideCurrentScreen();
+
+			m_state = state;
+			if (!wasPaused)
+			{
+				m_pauseService.Pause();
+			}
 		}
 
 		/// <summary>

@@ -41,8 +41,6 @@ namespace Goth
 		{
 			m_mainCamera = mainCamera;
 
-			SyncCamera();
-
 			SetActive(false);
 		}
 

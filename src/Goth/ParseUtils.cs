@@ -1,4 +1,5 @@
 using System.Globalization;
+using CoreFramework.Json;
 using UnityEngine;
 
 namespace Goth
@@ -10,50 +11,15 @@ namespace Goth
     /// </summary>
     public static class ParseUtils
     {
-        #region Const
-        private const char k_colourPrefix = '#';
-        private const int k_numDigitsRGB = 6;
-        private const int k_numDigitsRGBA = 8;
-        private const float k_maxChannelValue = 255f;
-        #endregion
-
         #region Functions
         /// <summary>
-        /// A colour from hexadecimal text, "#RRGGBBAA" or "#RRGGBB" (alpha 1); the '#' is
-        /// optional and the digits may be either case. For example "#FF000080" is red at half
-        /// alpha. Anything else is logged and gives white.
+        /// A colour from hexadecimal text, "#RRGGBBAA" or "#RRGGBB" (alpha 1), read as
+        /// JsonWrapper.AsColor reads it; for example "#FF000080" is red at half alpha. Anything
+        /// else is logged and gives white.
         /// </summary>
         public static Color ParseColour(string text)
         {
-            string digits = text == null ? string.Empty : text.Trim();
-            if (digits.Length > 0 && digits[0] == k_colourPrefix)
-            {
-                digits = digits.Substring(1);
-            }
-
-            uint value = 0u;
-            bool valid = digits.Length == k_numDigitsRGB || digits.Length == k_numDigitsRGBA;
-            if (valid)
-            {
-                valid = uint.TryParse(digits, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out value);
-            }
-            if (!valid)
-            {
-                Debug.LogErrorFormat("ParseUtils: '{0}' is not a colour; expected #RRGGBBAA or #RRGGBB", text);
-                return Color.white;
-            }
-
-            if (digits.Length == k_numDigitsRGB)
-            {
-                // No alpha digits: fully opaque.
-                value = (value << 8) | 0xFFu;
-            }
-
-            return new Color(
-                ((value >> 24) & 0xFFu) / k_maxChannelValue,
-                ((value >> 16) & 0xFFu) / k_maxChannelValue,
-                ((value >> 8) & 0xFFu) / k_maxChannelValue,
-                (value & 0xFFu) / k_maxChannelValue);
+            return text.AsColor();
         }
 
         /// <summary>

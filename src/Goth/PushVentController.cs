@@ -37,16 +37,13 @@ namespace Goth
 
         public override void HandleCollisionStay2D(Collider2D targetCollider)
         {
-            // Reached only while the push collider is live, i.e. while the vent is open.
-            CorgiController controller = targetCollider.GetComponent<CorgiController>();
+            // Reached only while the push collider is live, i.e. while the vent is open. The
+            // search starts on the collider's own object, so a character touching through a child
+            // collider is pushed too.
+            CorgiController controller = targetCollider.GetComponentInParent<CorgiController>();
             if (controller == null)
             {
-                // A character touching through a child collider is pushed too.
-                controller = targetCollider.GetComponentInParent<CorgiController>();
-                if (controller == null)
-                {
-                    return;
-                }
+                return;
             }
 
             controller.AddForce(GetForceToApply());

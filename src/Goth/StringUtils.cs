@@ -1,3 +1,4 @@
+using System;
 using CoreFramework;
 
 namespace Goth
@@ -36,25 +37,7 @@ namespace Goth
         /// </summary>
         public static bool FastEndsWith(this string text, string suffix)
         {
-            if (text == null || suffix == null)
-            {
-                return false;
-            }
-
-            int offset = text.Length - suffix.Length;
-            if (offset < 0)
-            {
-                return false;
-            }
-
-            for (int i = 0; i < suffix.Length; ++i)
-            {
-                if (text[offset + i] != suffix[i])
-                {
-                    return false;
-                }
-            }
-            return true;
+            return text != null && suffix != null && text.EndsWith(suffix, StringComparison.Ordinal);
         }
 
         /// <summary>

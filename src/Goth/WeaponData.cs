@@ -66,16 +66,8 @@ namespace Goth
 
         public object Serialize()
         {
-            return new JsonDictionary()
-            {
-                { k_keyProjectilePrefab, m_projectilePrefab },
-                { k_keyHitParticle, m_hitParticle },
-                { k_keyMaxSpawn, m_maxSpawn },
-                { k_keyTimeBetweenUses, m_timeBetweenUses },
-                { k_keyUnlimitedAmmo, m_unlimitedAmmo },
-                { k_keyWeaponPower, m_weaponPower },
-                { k_keyDuration, m_duration }
-            };
+            // Read-only data; it is never written back.
+            return null;
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using System.Text;
 using UnityEngine;
 using TMPro;
 
@@ -35,19 +34,11 @@ namespace Goth
             int numTotal = 0;
             GlobalDirector.Service<ProgressionService>().GetZoneWolfPupCollection(zone, out numCollected, out numTotal);
 
-            // The builder is reused between refreshes; clearing its length avoids a new allocation
-            // each time.
-            m_stringBuilder.Length = 0;
-            m_stringBuilder.Append(numCollected.ToString());
-            m_stringBuilder.Append("/");
-            m_stringBuilder.Append(numTotal.ToString());
-            m_textWolfPups.text = m_stringBuilder.ToString();
+            m_textWolfPups.text = string.Format("{0}/{1}", numCollected, numTotal);
         }
 
         // Private
         [SerializeField]
         private TextMeshProUGUI m_textWolfPups;
-
-        private StringBuilder m_stringBuilder = new StringBuilder();
     }
 }
