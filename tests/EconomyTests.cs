@@ -109,7 +109,7 @@ namespace Goth.Tests
             // A watched rewarded ad pays for it instead.
             PsdkTestControls.SetRewardedAdsReady(true);
             host.Frames(1);
-            death.TriggerWatchAd();
+            GameHost.Press(death, "WatchAd");
             Assert.True(host.RunUntil(() => continued == 2));
             Assert.Equal(2, account.GetBalance("Premium"));
             Assert.Empty(host.m_errors);

@@ -5,6 +5,7 @@ using System.IO;
 using CoreFramework;
 using Goth;
 using UnityEngine;
+using Xunit;
 
 namespace Goth.Tests
 {
@@ -46,6 +47,14 @@ namespace Goth.Tests
         public static T Service<T>() where T : Service
         {
             return GlobalDirector.Service<T>();
+        }
+
+        /// <summary>Taps the button at the path under the view, as the engine's event system does.</summary>
+        public static void Press(Component view, string path)
+        {
+            Transform button = path.Length == 0 ? view.transform : view.transform.Find(path);
+            Assert.NotNull(button);
+            button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
         /// <summary>Runs frames of <paramref name="frameTime"/> seconds each.</summary>

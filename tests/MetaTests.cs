@@ -26,9 +26,9 @@ namespace Goth.Tests
             ((GothDialogService)GameHost.Service<DialogService>()).PushSettingsDialog();
             SettingsDialog dialog = StoreHotelTests.Shown<SettingsDialog>(host);
             Assert.True(Volume("SagaMapMusic") > 0f);
-            Toggle(dialog, "Music").TriggerToggle();
-            Toggle(dialog, "Sound").TriggerToggle();
-            Toggle(dialog, "ControlsJoystick").TriggerToggle();
+            GameHost.Press(dialog, "Music");
+            GameHost.Press(dialog, "Sound");
+            GameHost.Press(dialog, "ControlsJoystick");
 
             Assert.False(Toggle(dialog, "ControlsArrows").GetToggleState());
             Assert.Equal(0f, Volume("SagaMapMusic"));
@@ -61,7 +61,7 @@ namespace Goth.Tests
             Assert.False(encounters.IsEncountered("TutorialBoostHP"));
 
             host.Frames(30);
-            line.TriggerDialogDismiss();
+            GameHost.Press(line, "Panel");
             host.Frames(5);
             Assert.Equal(new[] { false }, boostUIRefreshes);
             Assert.True(encounters.IsEncountered("TutorialBoostHP"));
@@ -83,7 +83,7 @@ namespace Goth.Tests
             // The map asks, then shows it; the dialog's "later" closes it.
             rate.TryShowRateUs();
             RateUsDialog dialog = StoreHotelTests.Shown<RateUsDialog>(host);
-            dialog.OnLaterPressed();
+            GameHost.Press(dialog, "LaterButton");
             StoreHotelTests.Hidden(host, dialog);
             Assert.False(rate.ShouldShowRateUs());
 

@@ -26,9 +26,9 @@ namespace Goth.Tests
             int grind = bank.GetBalance("Grind", "DefaultPlayerBank");
 
             StoreElementUIView card = OpenStoreAt(host, "IAPGrind_0");
-            card.TriggerClicked();
+            GameHost.Press(card, "BuyButton");
             PurchaseConfirmationDialog confirm = Shown<PurchaseConfirmationDialog>(host);
-            confirm.ConfirmPurchase();
+            GameHost.Press(confirm, "BuyButton");
             Hidden(host, confirm);
 
             SingleButtonDialog result = Shown<SingleButtonDialog>(host);
@@ -46,10 +46,10 @@ namespace Goth.Tests
             int premium = bank.GetBalance("Premium", "DefaultPlayerBank");
             Assert.True(premium < 70);
 
-            OpenStoreAt(host, "IAPGrind_2").TriggerClicked();
+            GameHost.Press(OpenStoreAt(host, "IAPGrind_2"), "BuyButton");
             CannotAffordDialog offer = Shown<CannotAffordDialog>(host);
             Assert.False(GameHost.Service<IAPService>().IsStoreOpen());
-            offer.TriggerConfirmPressed();
+            GameHost.Press(offer, "ConfirmButton");
             Hidden(host, offer);
 
             Assert.True(GameHost.Service<IAPService>().IsStoreOpen());
@@ -68,15 +68,15 @@ namespace Goth.Tests
             string[] currencies = { "Premium", "Grind", "HP", "Hoover", "Seeker" };
             int[] before = currencies.Select(c => bank.GetBalance(c, "DefaultPlayerBank")).ToArray();
 
-            OpenStoreAt(host, "IAPPackStarter").TriggerClicked();
+            GameHost.Press(OpenStoreAt(host, "IAPPackStarter"), "BuyButton");
             SingleButtonDialog result = Shown<SingleButtonDialog>(host);
             Assert.Equal("Purchase Failed", Title(result));
             Assert.Equal(before, currencies.Select(c => bank.GetBalance(c, "DefaultPlayerBank")));
-            result.Confirm();
+            GameHost.Press(result, "ConfirmButton");
             Hidden(host, result);
 
             PsdkTestControls.SetNextPurchaseResult(TabTale.PurchaseIAPResultCode.Success);
-            OpenStoreAt(host, "IAPPackStarter").TriggerClicked();
+            GameHost.Press(OpenStoreAt(host, "IAPPackStarter"), "BuyButton");
             result = Shown<SingleButtonDialog>(host);
             Assert.Equal("Purchase Complete", Title(result));
             int[] gained = { 50, 500, 2, 2, 2 };
@@ -86,7 +86,7 @@ namespace Goth.Tests
             Assert.Equal(k_starterPackStoreId, PsdkTestControls.ReportedPurchases.Single().ProductId);
 
             // Closing the dialog plays the reward ceremony.
-            result.Confirm();
+            GameHost.Press(result, "ConfirmButton");
             Hidden(host, result);
             host.Frames(90);
             Assert.Empty(host.m_errors);
@@ -101,9 +101,9 @@ namespace Goth.Tests
             host.Frames(2);
             PsdkTestControls.SetNextPurchaseResult(TabTale.PurchaseIAPResultCode.Success);
 
-            OpenStoreAt(host, "IAPNoAds").TriggerClicked();
+            GameHost.Press(OpenStoreAt(host, "IAPNoAds"), "BuyButton");
             SingleButtonDialog result = Shown<SingleButtonDialog>(host);
-            result.Confirm();
+            GameHost.Press(result, "ConfirmButton");
             Hidden(host, result);
             Assert.False(GameHost.Service<AdsService>().AreAdsEnabled());
 
@@ -296,21 +296,18 @@ namespace Goth.Tests
                 .Single(card => card.GetIapData().m_id == iapId);
         }
 
-        /// <summary>Waits for the dialog to be presented, then ends its show animation as the animator's event does.</summary>
+        /// <summary>Waits for the dialog to be presented (its show clip's event marks it revealed).</summary>
         internal static T Shown<T>(GameHost host) where T : GothDialogView
         {
             T dialog = null;
-            Assert.True(host.RunUntil(() => (dialog = Object.FindObjectOfType<T>()) != null));
-            dialog.TriggerRevealed();
-            host.Frames(2);
+            Assert.True(host.RunUntil(() => (dialog = Object.FindObjectOfType<T>()) != null && dialog.IsRevealed()));
             return dialog;
         }
 
-        /// <summary>Ends the dialog's hide animation as the animator's event does.</summary>
+        /// <summary>Waits for the dialog's hide clip to end and the dialog to go.</summary>
         internal static void Hidden(GameHost host, GothDialogView dialog)
         {
-            dialog.TriggerDismissed();
-            host.Frames(2);
+            Assert.True(host.RunUntil(() => dialog == null || !dialog.gameObject.activeSelf));
         }
 
         private static string Title(SingleButtonDialog dialog)

@@ -18,7 +18,9 @@ namespace UnityEngine
     /// <summary>How the device reaches the internet.</summary>
     public enum NetworkReachability
     {
-        NotReachable = 0
+        NotReachable = 0,
+        ReachableViaCarrierDataNetwork = 1,
+        ReachableViaLocalAreaNetwork = 2
     }
 
     /// <summary>The languages a device may be set to.</summary>
@@ -106,10 +108,13 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>This machine is offline.</summary>
-        public static NetworkReachability internetReachability
+        /// <summary>Offline unless a test's own call sets another answer; Engine.Reset goes back to offline.</summary>
+        public static NetworkReachability internetReachability { get; private set; }
+
+        /// <summary>Sets how the device reaches the internet (a test's call, like Input.SetKey).</summary>
+        public static void SetInternetReachability(NetworkReachability reachability)
         {
-            get { return NetworkReachability.NotReachable; }
+            internetReachability = reachability;
         }
 
         /// <summary>
@@ -165,6 +170,7 @@ namespace UnityEngine
         {
             logMessageReceived = null;
             targetFrameRate = -1;
+            internetReachability = NetworkReachability.NotReachable;
         }
 
         private static SystemLanguage LanguageOf(CultureInfo culture)

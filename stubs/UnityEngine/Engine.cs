@@ -11,7 +11,7 @@ namespace UnityEngine
     /// Runs the world the way the engine's player loop does. Not part of Unity's API: the example
     /// and the tests drive the game with it.
     /// <list type="bullet">
-    /// <item>RunFrame(deltaTime): pending Start, FixedUpdate steps, Update, coroutines, LateUpdate,
+    /// <item>RunFrame(deltaTime): pending Start, FixedUpdate steps, Update, coroutines, animation events, LateUpdate,
     /// deferred Destroy, async operations, end-of-frame coroutines. Time moves only here.</item>
     /// <item>Reset(): tears everything down (objects, scenes, time, pending work) and re-reads PlayerPrefs.</item>
     /// <item>SendApplicationPause(paused): OnApplicationPause to the live MonoBehaviours.</item>
@@ -94,6 +94,9 @@ namespace UnityEngine
 
                 s_phase = Phase.Coroutines;
                 Coroutines.ResumeAfterUpdate();
+
+                s_phase = Phase.Update;
+                Animator.AdvanceAll();
 
                 s_phase = Phase.LateUpdate;
                 CallOnBehaviours("LateUpdate");

@@ -20,7 +20,7 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly HashSet<KeyCode> s_keysHeld = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
+        private static readonly Dictionary<KeyCode, int> s_keysDown = new Dictionary<KeyCode, int>();
 
         static Input()
         {
@@ -48,7 +48,8 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key)
         {
-            return s_keysDown.Contains(key);
+            int frame;
+            return s_keysDown.TryGetValue(key, out frame) && frame == Time.frameCount;
         }
 
         /// <summary>No axis moves: 0.</summary>
@@ -57,12 +58,12 @@ namespace UnityEngine
             return 0f;
         }
 
-        /// <summary>Holds or releases a key (a test's call); pressing it also marks it down.</summary>
+        /// <summary>Holds or releases a key (a test's call); pressing it also marks it down for the next frame only.</summary>
         public static void SetKey(KeyCode key, bool held)
         {
             if (held && !s_keysHeld.Contains(key))
             {
-                s_keysDown.Add(key);
+                s_keysDown[key] = Time.frameCount + 1;
             }
             if (held)
             {
