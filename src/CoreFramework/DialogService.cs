@@ -6,9 +6,10 @@ namespace CoreFramework
     /// <summary>
     /// Shows dialogs on a canvas that survives scene loads. Pushed dialogs wait in two queues, and
     /// the priority queue is served first. One dialog is shown at a time, except that a dialog
-    /// pushed as layerable is shown at once on top of whatever is showing. A dialog stays in its
-    /// queue from its push until its Dismiss coroutine removes it, so the queue counts include the
-    /// dialogs on screen. Each view is initialised with this service on its first push.
+    /// pushed as layerable or as priority is shown at once on top of whatever is showing. A dialog
+    /// stays in its queue from its push until its Dismiss coroutine removes it, so the queue counts
+    /// include the dialogs on screen. Each view is initialised with this service once, when the
+    /// dialog factory creates it or on its first push.
     /// </summary>
     public abstract class DialogService : Service
     {
@@ -51,7 +52,7 @@ namespace CoreFramework
         private List<DialogEntry> m_priorityQueue = new List<DialogEntry>();
         private List<DialogEntry> m_queue = new List<DialogEntry>();
         /// <summary>
-        /// Each view is given this service once, on its first push.
+        /// The views already given this service.
         /// </summary>
         private HashSet<DialogView> m_initialisedDialogs = new HashSet<DialogView>();
         #endregion
@@ -81,12 +82,31 @@ namespace CoreFramework
         }
 
         /// <summary>
-        /// Queues the dialog ahead of every dialog in the normal queue. It does not interrupt the
-        /// dialog showing.
+        /// Queues the dialog ahead of every dialog in the normal queue and shows it at once, over
+        /// any dialog showing.
         /// </summary>
         public void PushPriorityDialog(DialogView dialogView)
         {
             Push(dialogView, false, true);
+        }
+
+        /// <summary>
+        /// Gives the view this service, once.
+        /// </summary>
+        public void InitialiseDialog(DialogView dialogView)
+        {
+            if (m_initialisedDialogs.Add(dialogView))
+            {
+                dialogView.Initialise(this);
+            }
+        }
+
+        /// <summary>
+        /// True while the view waits or shows for a push that is not being dismissed.
+        /// </summary>
+        public bool IsPushed(DialogView dialogView)
+        {
+            return FindEntry(dialogView, e => !e.m_dismissing) != null;
         }
 
         /// <summary>
@@ -251,11 +271,7 @@ namespace CoreFramework
                 dialogView.transform.SetParent(container, false);
             }
 
-            if (!m_initialisedDialogs.Contains(dialogView))
-            {
-                m_initialisedDialogs.Add(dialogView);
-                dialogView.Initialise(this);
-            }
+            InitialiseDialog(dialogView);
 
             dialogView.SetLayerable(layerable);
             dialogView.SetPriority(priority);
@@ -281,7 +297,7 @@ namespace CoreFramework
 
         /// <summary>
         /// Walks the priority queue and then the normal queue in push order. A waiting dialog is
-        /// shown if nothing is showing, or if it is layerable.
+        /// shown if nothing is showing, or if it is layerable or priority.
         /// </summary>
         private void ShowWaitingDialogs()
         {
@@ -290,7 +306,7 @@ namespace CoreFramework
             for (int i = 0; i < entries.Count; ++i)
             {
                 DialogEntry entry = entries[i];
-                if (!entry.m_displayed && (displayedCount == 0 || entry.m_layerable))
+                if (!entry.m_displayed && (displayedCount == 0 || entry.m_layerable || m_priorityQueue.Contains(entry)))
                 {
                     // A view already on screen through an earlier entry waits for that entry to go.
                     if (FindEntry(entry.m_dialogView, e => e.m_displayed) != null)

@@ -21,20 +21,20 @@ namespace CoreFramework
             gm = dialogService;
         }
 
+        /// <summary>
+        /// Shows the dialog. A dialog pushed again while it was being dismissed is still active
+        /// (it was not hidden in between) and is presented again.
+        /// </summary>
         public IEnumerator Present()
         {
-            // An already active dialog is left alone and no presented event fires.
-            if (gameObject.activeInHierarchy == false)
+            // Activate first, because Unity cannot start a coroutine on an inactive object.
+            gameObject.SetActive(true);
+
+            yield return StartCoroutine(Presenting());
+
+            if (m_onDialogPresentedEvent != null)
             {
-                // Activate first, because Unity cannot start a coroutine on an inactive object.
-                gameObject.SetActive(true);
-
-                yield return StartCoroutine(Presenting());
-
-                if (m_onDialogPresentedEvent != null)
-                {
-                    m_onDialogPresentedEvent(this);
-                }
+                m_onDialogPresentedEvent(this);
             }
         }
 
@@ -49,7 +49,12 @@ namespace CoreFramework
                 {
                     m_onDialogDismissedEvent(this);
                 }
-                HideDialog();
+                // A dialog pushed again meanwhile stays active, so what its new push set up (a
+                // tool tip's auto-dismiss) keeps running.
+                if (!GlobalDirector.Service<DialogService>().IsPushed(this))
+                {
+                    HideDialog();
+                }
             }
 
             // Runs even when the dialog was already inactive, so it always leaves the manager's

@@ -6,8 +6,8 @@ namespace Goth
 	/// <summary>
 	/// Creates dialogs from their prefabs, "Prefabs/Dialogs/&lt;name&gt;", each holding the DialogView
 	/// of the same name. A dialog is created hidden and placed on the dialog service's persistent
-	/// canvas, so it survives scene loads until its owner destroys it; pushing it on the dialog
-	/// service shows it.
+	/// canvas, so it survives scene loads until its owner destroys it, and initialised with the
+	/// dialog service; pushing it on the dialog service shows it.
 	/// </summary>
 	public sealed class DialogFactory : Factory
 	{
@@ -41,7 +41,9 @@ namespace Goth
 				return null;
 			}
 
-			// Hidden until pushed: DialogView.Present only presents a dialog that is inactive.
+			// Ready before its first push (its back-button and refresh handlers use the service),
+			// and hidden until pushed.
+			GlobalDirector.Service<DialogService>().InitialiseDialog(dialogView);
 			dialogView.HideDialog();
 			return dialogView;
 		}

@@ -56,7 +56,7 @@ namespace TabTale.Plugins.PSDK
                     PsdkEventSystem events = PsdkEventSystem.Instance;
                     events.RaiseSplashRemoved();
                     events.RaisePsdkReady();
-                    events.RaiseRemoteConsentModeReady(ConsentFormType.NO_FORM);
+                    events.RaiseRemoteConsentModeReady(PsdkConsentStandIn.FormToShow());
                     events.RaiseConfigurationLoaded();
                 });
             }

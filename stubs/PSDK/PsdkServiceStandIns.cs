@@ -256,19 +256,29 @@ namespace TabTale.Plugins.PSDK
     }
 
     /// <summary>
-    /// Keeps and records the consent it is given; personalised (PA) until told otherwise.
+    /// The device is in a region where ads need consent: the privacy option is offered, and until
+    /// the player answers, the game's consent form is asked for. The answer is kept in the
+    /// stand-in's own saved state (a PlayerPrefs key); personalised (PA) until answered.
     /// </summary>
     internal sealed class PsdkConsentStandIn : IPsdkConsent
     {
+        internal const string k_consentKey = "PsdkStandIn.Consent";
+
+        /// <summary>The form to ask for: the game's until the player has answered.</summary>
+        internal static ConsentFormType FormToShow()
+        {
+            return UnityEngine.PlayerPrefs.HasKey(k_consentKey) ? ConsentFormType.NO_FORM : ConsentFormType.GAME_FORM;
+        }
+
         public ConsentType GetConsent()
         {
-            return PsdkStandIn.State.Consent;
+            return (ConsentType)UnityEngine.PlayerPrefs.GetInt(k_consentKey, (int)ConsentType.PA);
         }
 
         public void SetConsent(ConsentType consent)
         {
-            PsdkStandIn.State.Consent = consent;
-            PsdkStandIn.State.ConsentsSet.Add(consent);
+            UnityEngine.PlayerPrefs.SetInt(k_consentKey, (int)consent);
+            UnityEngine.PlayerPrefs.Save();
         }
 
         public void ForgetUser()
@@ -277,7 +287,7 @@ namespace TabTale.Plugins.PSDK
 
         public bool ShouldShowPrivacyPolicyOption()
         {
-            return false;
+            return true;
         }
     }
 

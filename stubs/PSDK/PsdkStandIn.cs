@@ -20,7 +20,6 @@ namespace TabTale.Plugins.PSDK
         public TabTale.PurchaseIAPResultCode NextPurchaseResult;
         public TabTale.BillerErrors NextPurchaseError;
         public bool ShouldShowRateUs;
-        public ConsentType Consent = ConsentType.PA;
 
         // Live status.
         public bool BillingInitialised;
@@ -39,7 +38,6 @@ namespace TabTale.Plugins.PSDK
         public readonly List<PsdkLoggedEvent> EndedEvents = new List<PsdkLoggedEvent>();
         public readonly List<PsdkReportedPurchase> ReportedPurchases = new List<PsdkReportedPurchase>();
         public readonly List<PsdkEngagementRequest> EngagementRequests = new List<PsdkEngagementRequest>();
-        public readonly List<ConsentType> ConsentsSet = new List<ConsentType>();
         public int RewardedAdShowCalls;
         public readonly List<string> LocationShowCalls = new List<string>();
         public readonly List<string> PurchaseCalls = new List<string>();

@@ -104,7 +104,6 @@ namespace TabTale.Plugins.PSDK
         public static IReadOnlyList<PsdkLoggedEvent> EndedEvents { get { return PsdkStandIn.State.EndedEvents; } }
         public static IReadOnlyList<PsdkReportedPurchase> ReportedPurchases { get { return PsdkStandIn.State.ReportedPurchases; } }
         public static IReadOnlyList<PsdkEngagementRequest> EngagementRequests { get { return PsdkStandIn.State.EngagementRequests; } }
-        public static IReadOnlyList<ConsentType> ConsentsSet { get { return PsdkStandIn.State.ConsentsSet; } }
         public static int RewardedAdShowCalls { get { return PsdkStandIn.State.RewardedAdShowCalls; } }
         public static IReadOnlyList<string> LocationShowCalls { get { return PsdkStandIn.State.LocationShowCalls; } }
         public static IReadOnlyList<string> PurchaseCalls { get { return PsdkStandIn.State.PurchaseCalls; } }

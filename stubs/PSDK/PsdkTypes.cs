@@ -22,11 +22,13 @@ namespace TabTale.Plugins.PSDK
     }
 
     /// <summary>
-    /// Which consent form the remote configuration asks the game to show; NO_FORM means none.
+    /// Which consent form the remote configuration asks the game to show; NO_FORM means none,
+    /// GAME_FORM the game's own consent dialog.
     /// </summary>
     public enum ConsentFormType
     {
-        NO_FORM
+        NO_FORM,
+        GAME_FORM
     }
 }
 
