@@ -49,6 +49,22 @@ namespace Goth.Tests
             return GlobalDirector.Service<T>();
         }
 
+        /// <summary>
+        /// Does a scene's part: each time the named scene becomes active (the engine has made it
+        /// and the old one is gone, before the game looks for its directors), <paramref name="place"/>
+        /// puts in it the objects the scene holds. A restart forgets it.
+        /// </summary>
+        public static void OnSceneLoad(string sceneName, Action place)
+        {
+            UnityEngine.SceneManagement.SceneManager.activeSceneChanged += (previous, next) =>
+            {
+                if (next.name == sceneName)
+                {
+                    place();
+                }
+            };
+        }
+
         /// <summary>Taps the button at the path under the view, as the engine's event system does.</summary>
         public static void Press(Component view, string path)
         {
