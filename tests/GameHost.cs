@@ -65,6 +65,30 @@ namespace Goth.Tests
             };
         }
 
+        /// <summary>
+        /// Adds a scene object's component with the serialised field values the scene gives it
+        /// (the engine's deserialisation), by field name, before its Awake: the object is
+        /// inactive while it is filled.
+        /// </summary>
+        public static T AddSceneComponent<T>(GameObject gameObject, params (string field, object value)[] fields) where T : Component
+        {
+            bool active = gameObject.activeSelf;
+            gameObject.SetActive(false);
+            T component = gameObject.AddComponent<T>();
+            foreach ((string field, object value) in fields)
+            {
+                System.Reflection.FieldInfo info = null;
+                for (Type type = typeof(T); info == null && type != null; type = type.BaseType)
+                {
+                    info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                }
+                Assert.True(info != null && (info.IsPublic || info.IsDefined(typeof(SerializeField), false)), typeof(T).Name + " has no serialised field " + field);
+                info.SetValue(component, value);
+            }
+            gameObject.SetActive(active);
+            return component;
+        }
+
         /// <summary>Taps the button at the path under the view, as the engine's event system does.</summary>
         public static void Press(Component view, string path)
         {
