@@ -131,7 +131,7 @@ namespace Goth
 
 			if (m_audioService != null)
 			{
-				m_audioService.UnloadAudioBank(AudioKeys.AudioBanks.k_lobby);
+				m_audioService.UnloadAudioBank(AudioKeys.AudioBanks.k_levelSelect);
 				m_audioService = null;
 			}
 
@@ -160,8 +160,9 @@ namespace Goth
 			}
 		}
 
-		private void OnDestroy()
+		protected override void OnDestroy()
 		{
+			base.OnDestroy();
 			m_backButtonService.OnBackButtonPressed -= OnBackButtonPressed;
 		}
 

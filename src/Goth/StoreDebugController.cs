@@ -57,6 +57,7 @@ namespace Goth
 
 			m_iapService = GlobalDirector.Service<IAPService>();
 			m_settingsService = GlobalDirector.Service<GothSettingsService>();
+			m_debugButton.SetActive(m_settingsService.m_debugToolsEnabled);
 
 			// Must run after the services are fetched above, because Refresh reads m_iapService.
 			Refresh();

@@ -27,7 +27,8 @@ namespace UnityEngine
             Engine.ResetCompleted += ResetState;
         }
 
-        public static Vector3 mousePosition { get; }
+        /// <summary>Where the pointer last was: a test's call sets it (SetMousePosition).</summary>
+        public static Vector3 mousePosition { get; private set; }
         public static bool mousePresent { get; } = true;
         public static bool touchSupported { get; }
 
@@ -75,9 +76,16 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Forgets the keys held and pressed. Engine.Reset calls it.</summary>
+        /// <summary>Puts the pointer (the mouse, or the last touch) at a screen point (a test's call).</summary>
+        public static void SetMousePosition(Vector3 position)
+        {
+            mousePosition = position;
+        }
+
+        /// <summary>Forgets the keys held and pressed and the pointer's position. Engine.Reset calls it.</summary>
         private static void ResetState()
         {
+            mousePosition = Vector3.zero;
             s_keysHeld.Clear();
             s_keysDown.Clear();
         }

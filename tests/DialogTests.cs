@@ -1,0 +1,156 @@
+using System.Linq;
+
+using CoreFramework;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Goth.Tests
+{
+    /// <summary>
+    /// The title's back button and music, consent and privacy, settings and restore: dialogs
+    /// opened and closed by their buttons, the back key and their animation events.
+    /// </summary>
+    public sealed class DialogTests
+    {
+        [Fact]
+        public void BackAtTheTitleAsksToQuitAndBackClosesTheQuestion()
+        {
+            GameHost host = EnterTitle();
+
+            PressBack(host);
+            SingleButtonDialog question = StoreHotelTests.Shown<SingleButtonDialog>(host);
+            Assert.Equal("Are you sure you want to quit?", question.transform.Find("Body").GetComponent<TextMeshProUGUI>().text);
+
+            PressBack(host);
+            StoreHotelTests.Hidden(host, question);
+            Assert.False(GameHost.Service<DialogService>().AreDialogsOpen());
+            Assert.Empty(host.m_errors);
+        }
+
+        [Fact]
+        public void LeavingTheTitleStopsItsMusicAndUnloadsItsBank()
+        {
+            GameHost host = EnterTitle();
+            AudioSource music = Object.FindObjectsOfType<AudioSource>().Single(source => source.isPlaying && source.clip.name.EndsWith("SagaMapMusic"));
+
+            SwitchTo(host, "LevelSelect");
+            Assert.False(music != null && music.isPlaying);
+            GameHost.Service<AudioService>().GetAudioAdaptersForSound("SagaMapMusic");
+            Assert.Contains("No audio clips with id in bank: SagaMapMusic", host.m_warnings);
+            Assert.Empty(host.m_errors);
+        }
+
+        [Fact]
+        public void ConsentIsAskedUntilAnsweredAndPrivacySettingsLeadToForgetMe()
+        {
+            GameHost host = GameHost.Boot();
+            GdprConsentDialog consent = StoreHotelTests.Shown<GdprConsentDialog>(host);
+            GameHost.Press(consent, "RejectButton");
+            StoreHotelTests.Hidden(host, consent);
+            Assert.False(PsdkService.Instance.ArePersonalizedAdsAccepted());
+
+            host.Restart();
+            host.Frames(5);
+            Assert.Null(Object.FindObjectOfType<GdprConsentDialog>());
+            Assert.False(PsdkService.Instance.ArePersonalizedAdsAccepted());
+
+            SettingsDialog settings = OpenSettings(host);
+            GameHost.Press(settings, "BottomButtons/PrivacySettings");
+            PrivacySettingsDialog privacy = StoreHotelTests.Shown<PrivacySettingsDialog>(host);
+            TapFirstCharacter(privacy.transform.Find("Body").GetComponent<TMP_Text>());
+            GameHost.Press(privacy, "");
+            ForgetMeDialog forgetMe = StoreHotelTests.Shown<ForgetMeDialog>(host);
+            GameHost.Press(forgetMe, "ConfirmButton");
+            StoreHotelTests.Shown<ForgetMeRequestSentDialog>(host);
+            Assert.Empty(host.m_errors);
+        }
+
+        [Fact]
+        public void SettingsOpenAfterARestartWithMusicOffAndDebugToolsOn()
+        {
+            GameHost host = StoreHotelTests.BootWithDialogs();
+            SettingsDialog settings = OpenSettings(host);
+            GameHost.Press(settings, "Music");
+            foreach (int sector in new[] { 0, 2, 3, 3, 0, 1, 2, 3 })
+            {
+                GameHost.Press(settings, "DebugSector" + sector);
+            }
+            Assert.False(GameHost.Service<GothSettingsService>().m_musicEnabled);
+            Assert.True(GameHost.Service<GothSettingsService>().m_debugToolsEnabled);
+
+            host.Restart();
+            settings = OpenSettings(host);
+            Assert.False(settings.transform.Find("Music").GetComponent<ToggleButtonUIView>().GetToggleState());
+            GameHost.Service<IAPService>().ShowStore(IAPType.Premium);
+            Assert.True(Object.FindObjectOfType<StoreDebugController>().transform.Find("DebugButton").gameObject.activeSelf);
+            Assert.Empty(host.m_errors);
+        }
+
+        [Fact]
+        public void RestorePurchasesShowsItsResultOverSettings()
+        {
+            GameHost host = StoreHotelTests.BootWithDialogs();
+            SettingsDialog settings = OpenSettings(host);
+
+            GameHost.Press(settings, "RestorePurchases");
+            SingleButtonDialog result = StoreHotelTests.Shown<SingleButtonDialog>(host);
+            Assert.Equal("Restore Failed", result.transform.Find("Title").GetComponent<TextMeshProUGUI>().text);
+            Assert.True(settings.IsRevealed());
+            Assert.NotNull(Object.FindObjectOfType<LoadingDialog>());
+
+            GameHost.Press(result, "ConfirmButton");
+            StoreHotelTests.Hidden(host, result);
+            Assert.True(host.RunUntil(() => Object.FindObjectOfType<LoadingDialog>() == null));
+            Assert.True(settings.IsRevealed());
+            Assert.Empty(host.m_errors);
+        }
+
+        // ---- helpers ----
+
+        /// <summary>Boots, answers the consent question and opens the title (its director placed as the scene holds it).</summary>
+        private static GameHost EnterTitle()
+        {
+            GameHost host = GameHost.Boot();
+            GdprConsentDialog consent = StoreHotelTests.Shown<GdprConsentDialog>(host);
+            GameHost.Press(consent, "ConfirmButton");
+            StoreHotelTests.Hidden(host, consent);
+
+            GameHost.OnSceneLoad("Landing", () => new GameObject("LandingLocalDirector").AddComponent<LandingLocalDirector>());
+            SwitchTo(host, "Landing");
+            return host;
+        }
+
+        private static void SwitchTo(GameHost host, string sceneName)
+        {
+            GothSceneService scenes = (GothSceneService)GameHost.Service<SceneService>();
+            scenes.SwitchToScene(sceneName);
+            Assert.True(host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == sceneName && !scenes.IsTransitioning()));
+        }
+
+        /// <summary>Opens settings, the shared dialogs made first as every scene's director does.</summary>
+        private static SettingsDialog OpenSettings(GameHost host)
+        {
+            GothDialogService dialogs = (GothDialogService)GameHost.Service<DialogService>();
+            dialogs.CreateDialogObjects();
+            dialogs.PushSettingsDialog();
+            return StoreHotelTests.Shown<SettingsDialog>(host);
+        }
+
+        private static void PressBack(GameHost host)
+        {
+            Input.SetKey(KeyCode.Escape, true);
+            host.Frames(1);
+            Input.SetKey(KeyCode.Escape, false);
+        }
+
+        /// <summary>Puts the pointer on the text's first character, at its point on the screen.</summary>
+        private static void TapFirstCharacter(TMP_Text text)
+        {
+            Rect rect = text.rectTransform.rect;
+            Vector3 world = text.transform.TransformPoint(new Vector3(rect.xMin + 1f, rect.yMax - 1f, 0f));
+            Vector3 onCanvas = text.GetComponentInParent<Canvas>().rootCanvas.transform.InverseTransformPoint(world);
+            Input.SetMousePosition(new Vector3(onCanvas.x + Screen.width * 0.5f, onCanvas.y + Screen.height * 0.5f, 0f));
+        }
+    }
+}
