@@ -2,7 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 using UnityEngine;
 
 namespace CoreFramework.Json
@@ -35,7 +38,7 @@ namespace CoreFramework.Json
 
             try
             {
-                return JsonParser.Parse(json);
+                return ParseText(json);
             }
             catch (FormatException exception)
             {
@@ -91,9 +94,14 @@ namespace CoreFramework.Json
         #region Writing
         public static string Serialize(object data)
         {
-            StringBuilder builder = new StringBuilder();
-            JsonWriter.Write(builder, data);
-            return builder.ToString();
+            using (MemoryStream stream = new MemoryStream())
+            {
+                using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
+                {
+                    Write(writer, data);
+                }
+                return Encoding.UTF8.GetString(stream.ToArray());
+            }
         }
 
         /// <summary>
@@ -648,410 +656,133 @@ namespace CoreFramework.Json
         }
         #endregion
 
-        #region Parser
-        private sealed class JsonParser
+        #region Reading and writing
+        /// <summary>
+        /// JSON text as plain objects, read with System.Text.Json. A byte order mark left at the
+        /// start of a text file is skipped.
+        /// </summary>
+        private static object ParseText(string text)
         {
-            private readonly string m_text;
-            private int m_position;
-
-            private JsonParser(string text)
+            try
             {
-                m_text = text;
-            }
-
-            public static object Parse(string text)
-            {
-                JsonParser parser = new JsonParser(text);
-                // A byte order mark left at the start of a text file is skipped.
-                if (parser.m_text.Length > 0 && parser.m_text[0] == '\uFEFF')
+                using (JsonDocument document = JsonDocument.Parse(text.TrimStart('\uFEFF')))
                 {
-                    parser.m_position = 1;
-                }
-
-                object value = parser.ReadValue();
-                parser.SkipWhitespace();
-                if (parser.m_position < parser.m_text.Length)
-                {
-                    throw parser.Error("unexpected text after the value");
-                }
-                return value;
-            }
-
-            private FormatException Error(string message)
-            {
-                return new FormatException(string.Format("{0} at position {1}", message, m_position));
-            }
-
-            private void SkipWhitespace()
-            {
-                while (m_position < m_text.Length && char.IsWhiteSpace(m_text[m_position]))
-                {
-                    ++m_position;
+                    return ToPlain(document.RootElement);
                 }
             }
-
-            private object ReadValue()
+            catch (JsonException exception)
             {
-                SkipWhitespace();
-                if (m_position >= m_text.Length)
-                {
-                    throw Error("unexpected end of text");
-                }
-
-                char c = m_text[m_position];
-                switch (c)
-                {
-                    case '{':
-                        return ReadObject();
-                    case '[':
-                        return ReadArray();
-                    case '"':
-                        return ReadString();
-                    case 't':
-                        ReadWord("true");
-                        return true;
-                    case 'f':
-                        ReadWord("false");
-                        return false;
-                    case 'n':
-                        ReadWord("null");
-                        return null;
-                    default:
-                        if (c == '-' || (c >= '0' && c <= '9'))
-                        {
-                            return ReadNumber();
-                        }
-                        throw Error(string.Format("unexpected character '{0}'", c));
-                }
+                throw new FormatException(exception.Message, exception);
             }
+        }
 
-            private void ReadWord(string word)
+        private static object ToPlain(JsonElement element)
+        {
+            switch (element.ValueKind)
             {
-                if (string.CompareOrdinal(m_text, m_position, word, 0, word.Length) != 0)
-                {
-                    throw Error("unknown word");
-                }
-                m_position += word.Length;
-            }
-
-            private Dictionary<string, object> ReadObject()
-            {
-                Dictionary<string, object> dictionary = new Dictionary<string, object>();
-                ++m_position;
-
-                SkipWhitespace();
-                if (m_position < m_text.Length && m_text[m_position] == '}')
-                {
-                    ++m_position;
+                case JsonValueKind.Object:
+                    Dictionary<string, object> dictionary = new Dictionary<string, object>();
+                    foreach (JsonProperty property in element.EnumerateObject())
+                    {
+                        // A repeated key keeps the last value.
+                        dictionary[property.Name] = ToPlain(property.Value);
+                    }
                     return dictionary;
-                }
-
-                while (true)
-                {
-                    SkipWhitespace();
-                    if (m_position >= m_text.Length || m_text[m_position] != '"')
+                case JsonValueKind.Array:
+                    List<object> list = new List<object>();
+                    foreach (JsonElement item in element.EnumerateArray())
                     {
-                        throw Error("expected a key");
+                        list.Add(ToPlain(item));
                     }
-                    string key = ReadString();
-
-                    SkipWhitespace();
-                    if (m_position >= m_text.Length || m_text[m_position] != ':')
-                    {
-                        throw Error("expected ':'");
-                    }
-                    ++m_position;
-
-                    // A repeated key keeps the last value.
-                    dictionary[key] = ReadValue();
-
-                    SkipWhitespace();
-                    if (m_position >= m_text.Length)
-                    {
-                        throw Error("unterminated object");
-                    }
-                    char c = m_text[m_position++];
-                    if (c == '}')
-                    {
-                        return dictionary;
-                    }
-                    if (c != ',')
-                    {
-                        throw Error("expected ',' or '}'");
-                    }
-                }
-            }
-
-            private List<object> ReadArray()
-            {
-                List<object> list = new List<object>();
-                ++m_position;
-
-                SkipWhitespace();
-                if (m_position < m_text.Length && m_text[m_position] == ']')
-                {
-                    ++m_position;
                     return list;
-                }
-
-                while (true)
-                {
-                    list.Add(ReadValue());
-
-                    SkipWhitespace();
-                    if (m_position >= m_text.Length)
-                    {
-                        throw Error("unterminated array");
-                    }
-                    char c = m_text[m_position++];
-                    if (c == ']')
-                    {
-                        return list;
-                    }
-                    if (c != ',')
-                    {
-                        throw Error("expected ',' or ']'");
-                    }
-                }
-            }
-
-            private string ReadString()
-            {
-                StringBuilder builder = new StringBuilder();
-                ++m_position;
-
-                while (true)
-                {
-                    if (m_position >= m_text.Length)
-                    {
-                        throw Error("unterminated string");
-                    }
-
-                    char c = m_text[m_position++];
-                    if (c == '"')
-                    {
-                        return builder.ToString();
-                    }
-                    if (c != '\\')
-                    {
-                        builder.Append(c);
-                        continue;
-                    }
-
-                    if (m_position >= m_text.Length)
-                    {
-                        throw Error("unterminated escape");
-                    }
-                    char escape = m_text[m_position++];
-                    switch (escape)
-                    {
-                        case '"': builder.Append('"'); break;
-                        case '\\': builder.Append('\\'); break;
-                        case '/': builder.Append('/'); break;
-                        case 'b': builder.Append('\b'); break;
-                        case 'f': builder.Append('\f'); break;
-                        case 'n': builder.Append('\n'); break;
-                        case 'r': builder.Append('\r'); break;
-                        case 't': builder.Append('\t'); break;
-                        case 'u':
-                            if (m_position + 4 > m_text.Length)
-                            {
-                                throw Error("short \\u escape");
-                            }
-                            ushort code;
-                            if (!ushort.TryParse(m_text.Substring(m_position, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out code))
-                            {
-                                throw Error("bad \\u escape");
-                            }
-                            builder.Append((char)code);
-                            m_position += 4;
-                            break;
-                        default:
-                            throw Error(string.Format("unknown escape '\\{0}'", escape));
-                    }
-                }
-            }
-
-            private object ReadNumber()
-            {
-                int start = m_position;
-                bool isReal = false;
-
-                while (m_position < m_text.Length)
-                {
-                    char c = m_text[m_position];
-                    if (c == '.' || c == 'e' || c == 'E')
-                    {
-                        isReal = true;
-                    }
-                    else if (!(c == '-' || c == '+' || (c >= '0' && c <= '9')))
-                    {
-                        break;
-                    }
-                    ++m_position;
-                }
-
-                string number = m_text.Substring(start, m_position - start);
-                if (!isReal)
-                {
+                case JsonValueKind.String:
+                    return element.GetString();
+                case JsonValueKind.Number:
                     long integer;
-                    if (long.TryParse(number, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out integer))
+                    string raw = element.GetRawText();
+                    if (raw.IndexOfAny(new[] { '.', 'e', 'E' }) < 0 && element.TryGetInt64(out integer))
                     {
                         return integer;
                     }
-                }
-
-                double real;
-                if (!double.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out real))
-                {
-                    throw Error(string.Format("bad number '{0}'", number));
-                }
-                return real;
+                    return element.GetDouble();
+                case JsonValueKind.True:
+                    return true;
+                case JsonValueKind.False:
+                    return false;
+                default:
+                    return null;
             }
         }
-        #endregion
 
-        #region Writer
-        private static class JsonWriter
+        private static void Write(Utf8JsonWriter writer, object value)
         {
-            public static void Write(StringBuilder builder, object value)
+            if (value == null)
             {
-                if (value == null)
-                {
-                    builder.Append("null");
-                    return;
-                }
-
-                string text = value as string;
-                if (text != null)
-                {
-                    WriteString(builder, text);
-                    return;
-                }
-
-                if (value is bool)
-                {
-                    builder.Append((bool)value ? "true" : "false");
-                    return;
-                }
-
-                if (value is Enum)
-                {
-                    WriteString(builder, value.ToString());
-                    return;
-                }
-
-                if (value is char)
-                {
-                    WriteString(builder, value.ToString());
-                    return;
-                }
-
-                if (value is float)
-                {
-                    WriteReal(builder, (float)value, ((float)value).ToString("R", CultureInfo.InvariantCulture));
-                    return;
-                }
-
-                if (value is double)
-                {
-                    WriteReal(builder, (double)value, ((double)value).ToString("R", CultureInfo.InvariantCulture));
-                    return;
-                }
-
-                if (IsNumber(value))
-                {
-                    builder.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
-                    return;
-                }
-
-                IDictionary dictionary = value as IDictionary;
-                if (dictionary != null)
-                {
-                    builder.Append('{');
-                    bool first = true;
-                    foreach (DictionaryEntry entry in dictionary)
-                    {
-                        if (!first)
-                        {
-                            builder.Append(',');
-                        }
-                        first = false;
-                        WriteString(builder, Convert.ToString(entry.Key, CultureInfo.InvariantCulture));
-                        builder.Append(':');
-                        Write(builder, entry.Value);
-                    }
-                    builder.Append('}');
-                    return;
-                }
-
-                ISerializable serializable = value as ISerializable;
-                if (serializable != null)
-                {
-                    Write(builder, serializable.Serialize());
-                    return;
-                }
-
-                IEnumerable list = value as IEnumerable;
-                if (list != null)
-                {
-                    builder.Append('[');
-                    bool first = true;
-                    foreach (object item in list)
-                    {
-                        if (!first)
-                        {
-                            builder.Append(',');
-                        }
-                        first = false;
-                        Write(builder, item);
-                    }
-                    builder.Append(']');
-                    return;
-                }
-
-                WriteString(builder, Convert.ToString(value, CultureInfo.InvariantCulture));
+                writer.WriteNullValue();
             }
-
-            private static void WriteReal(StringBuilder builder, double value, string text)
+            else if (value is string || value is Enum || value is char)
             {
+                writer.WriteStringValue(value.ToString());
+            }
+            else if (value is bool)
+            {
+                writer.WriteBooleanValue((bool)value);
+            }
+            else if (value is float || value is double)
+            {
+                double real = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                 // JSON has no NaN or infinity.
-                if (double.IsNaN(value) || double.IsInfinity(value))
+                if (double.IsNaN(real) || double.IsInfinity(real))
                 {
-                    builder.Append('0');
-                    return;
+                    writer.WriteNumberValue(0);
                 }
-                builder.Append(text);
+                else if (value is float)
+                {
+                    writer.WriteNumberValue((float)value);
+                }
+                else
+                {
+                    writer.WriteNumberValue(real);
+                }
             }
-
-            private static void WriteString(StringBuilder builder, string text)
+            else if (value is ulong)
             {
-                builder.Append('"');
-                foreach (char c in text)
+                writer.WriteNumberValue((ulong)value);
+            }
+            else if (value is decimal)
+            {
+                writer.WriteNumberValue((decimal)value);
+            }
+            else if (IsNumber(value))
+            {
+                writer.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
+            }
+            else if (value is IDictionary)
+            {
+                writer.WriteStartObject();
+                foreach (DictionaryEntry entry in (IDictionary)value)
                 {
-                    switch (c)
-                    {
-                        case '"': builder.Append("\\\""); break;
-                        case '\\': builder.Append("\\\\"); break;
-                        case '\b': builder.Append("\\b"); break;
-                        case '\f': builder.Append("\\f"); break;
-                        case '\n': builder.Append("\\n"); break;
-                        case '\r': builder.Append("\\r"); break;
-                        case '\t': builder.Append("\\t"); break;
-                        default:
-                            if (c < ' ')
-                            {
-                                builder.Append("\\u");
-                                builder.Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
-                            }
-                            else
-                            {
-                                builder.Append(c);
-                            }
-                            break;
-                    }
+                    writer.WritePropertyName(Convert.ToString(entry.Key, CultureInfo.InvariantCulture));
+                    Write(writer, entry.Value);
                 }
-                builder.Append('"');
+                writer.WriteEndObject();
+            }
+            else if (value is ISerializable)
+            {
+                Write(writer, ((ISerializable)value).Serialize());
+            }
+            else if (value is IEnumerable)
+            {
+                writer.WriteStartArray();
+                foreach (object item in (IEnumerable)value)
+                {
+                    Write(writer, item);
+                }
+                writer.WriteEndArray();
+            }
+            else
+            {
+                writer.WriteStringValue(Convert.ToString(value, CultureInfo.InvariantCulture));
             }
         }
         #endregion
