@@ -121,8 +121,6 @@ namespace Goth {
             m_progressionService = GlobalDirector.Service<ProgressionService>();
             m_analyticsService = GlobalDirector.Service<AnalyticsService>();
             m_backButtonService = GlobalDirector.Service<BackButtonService>();
-            // This subscription is not removed in OnEntityDispose, which only removes tutorial
-            // observers.
             m_backButtonService.OnBackButtonPressed += OnBackButtonPressed;
             m_rateService = GlobalDirector.Service<RateService>();
             m_rateService.AddSmallSatisfaction();
@@ -155,6 +153,7 @@ namespace Goth {
 
         public override void OnEntityDispose() {
             RemoveObservers();
+            m_backButtonService.OnBackButtonPressed -= OnBackButtonPressed;
         }
 
         public void Initialise() {
