@@ -16,7 +16,6 @@ namespace TabTale.Plugins.PSDK
 
         public void EndLogEvent(string eventName, Dictionary<string, object> eventParams)
         {
-            PsdkStandIn.State.EndedEvents.Add(new PsdkLoggedEvent(0L, eventName, Copy(eventParams), true));
         }
 
         public void ReportPurchase(string localizedPrice, string currency, string productId)

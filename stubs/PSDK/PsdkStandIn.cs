@@ -35,7 +35,6 @@ namespace TabTale.Plugins.PSDK
         // Records.
         public int SetupCalls;
         public readonly List<PsdkLoggedEvent> LoggedEvents = new List<PsdkLoggedEvent>();
-        public readonly List<PsdkLoggedEvent> EndedEvents = new List<PsdkLoggedEvent>();
         public readonly List<PsdkReportedPurchase> ReportedPurchases = new List<PsdkReportedPurchase>();
         public readonly List<PsdkEngagementRequest> EngagementRequests = new List<PsdkEngagementRequest>();
         public int RewardedAdShowCalls;

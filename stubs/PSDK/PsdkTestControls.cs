@@ -101,7 +101,6 @@ namespace TabTale.Plugins.PSDK
 
         #region Records
         public static IReadOnlyList<PsdkLoggedEvent> LoggedEvents { get { return PsdkStandIn.State.LoggedEvents; } }
-        public static IReadOnlyList<PsdkLoggedEvent> EndedEvents { get { return PsdkStandIn.State.EndedEvents; } }
         public static IReadOnlyList<PsdkReportedPurchase> ReportedPurchases { get { return PsdkStandIn.State.ReportedPurchases; } }
         public static IReadOnlyList<PsdkEngagementRequest> EngagementRequests { get { return PsdkStandIn.State.EngagementRequests; } }
         public static int RewardedAdShowCalls { get { return PsdkStandIn.State.RewardedAdShowCalls; } }

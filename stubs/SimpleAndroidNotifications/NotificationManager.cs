@@ -39,7 +39,7 @@ namespace Assets.SimpleAndroidNotifications
     }
 
     /// <summary>
-    /// Keeps the notifications that are scheduled (read them through Scheduled); nothing is shown.
+    /// Keeps the notifications that are scheduled; nothing is shown.
     /// Engine.Reset() forgets them.
     /// </summary>
     public static class NotificationManager
@@ -50,14 +50,6 @@ namespace Assets.SimpleAndroidNotifications
         static NotificationManager()
         {
             Engine.ResetCompleted += Forget;
-        }
-
-        /// <summary>
-        /// The notifications scheduled and not cancelled, in scheduling order.
-        /// </summary>
-        public static IReadOnlyList<ScheduledNotification> Scheduled
-        {
-            get { return s_scheduled; }
         }
 
         /// <summary>

@@ -20,7 +20,6 @@ namespace UnityEngine
             Seconds,
             Custom,
             EndOfFrame,
-            FixedUpdate,
             Child,
             Async
         }
@@ -30,7 +29,6 @@ namespace UnityEngine
         internal bool m_done;
         internal Wait m_wait;
         internal int m_yieldFrame;
-        internal int m_yieldFixedStep;
         internal float m_resumeTime;
         internal CustomYieldInstruction m_custom;
         internal AsyncOperation m_async;
@@ -57,11 +55,6 @@ namespace UnityEngine
 
     /// <summary>Resumes at the end of the frame, after LateUpdate.</summary>
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    /// <summary>Resumes after the next FixedUpdate step.</summary>
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -262,19 +255,6 @@ namespace UnityEngine
             Compact();
         }
 
-        /// <summary>After a FixedUpdate step: WaitForFixedUpdate.</summary>
-        internal static void ResumeAfterFixedUpdate(int fixedStep)
-        {
-            foreach (Coroutine coroutine in s_running.ToArray())
-            {
-                if (!coroutine.m_done && coroutine.m_wait == Coroutine.Wait.FixedUpdate && coroutine.m_yieldFixedStep < fixedStep)
-                {
-                    Step(coroutine);
-                }
-            }
-            Compact();
-        }
-
         /// <summary>At the end of the frame: WaitForEndOfFrame.</summary>
         internal static void ResumeAtEndOfFrame()
         {
@@ -354,11 +334,6 @@ namespace UnityEngine
                     coroutine.m_wait = Coroutine.Wait.EndOfFrame;
                     // Yielded during the end-of-frame pass itself: wait for the next frame's end.
                     coroutine.m_resumeTime = Engine.s_phase == Engine.Phase.EndOfFrame ? -1f : 0f;
-                }
-                else if (yielded is WaitForFixedUpdate)
-                {
-                    coroutine.m_wait = Coroutine.Wait.FixedUpdate;
-                    coroutine.m_yieldFixedStep = Engine.s_fixedStepCount;
                 }
                 else if (yielded is CustomYieldInstruction)
                 {

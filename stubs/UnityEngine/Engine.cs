@@ -38,7 +38,6 @@ namespace UnityEngine
         private const BindingFlags k_messageFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         internal static Phase s_phase = Phase.Idle;
-        internal static int s_fixedStepCount;
 
         private static float s_fixedAccumulator;
         private static bool s_inFrame;
@@ -156,7 +155,6 @@ namespace UnityEngine
 
             Time.ResetClock();
             s_fixedAccumulator = 0f;
-            s_fixedStepCount = 0;
             s_phase = Phase.Idle;
 
             SceneManager.ResetScenes();
@@ -909,10 +907,8 @@ namespace UnityEngine
             while (s_fixedAccumulator >= step - 1e-6f)
             {
                 s_fixedAccumulator -= step;
-                s_fixedStepCount++;
                 Time.deltaTime = step;
                 CallOnBehaviours("FixedUpdate");
-                Coroutines.ResumeAfterFixedUpdate(s_fixedStepCount);
                 Time.deltaTime = frameDelta;
             }
         }
