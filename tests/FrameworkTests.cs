@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 
 using CoreFramework;
@@ -339,10 +338,7 @@ namespace Goth.Tests
         [Fact]
         public void StatefulTransactionMovesOnlyWhenAffordableAndReadyAndChargesTheBank()
         {
-            GameHost host = GameHost.Boot();
-            // The game never registers these two (orphans); they join the booted director late.
-            RegisterLateService<InventoryService>();
-            RegisterLateService<TransactionService>();
+            GameHost host = GameHost.Boot<TransactionGlobalDirector>();
             BankService bank = GameHost.Service<BankService>();
             StatesDescriptionData states = JsonWrapper.Parse(@"{
                 ""Locked"": { ""EntranceState"": true, ""Transitions"": { ""Building"": {
@@ -444,11 +440,25 @@ namespace Goth.Tests
             host.Frames(1);
         }
 
-        private static void RegisterLateService<T>() where T : Service, new()
+        /// <summary>
+        /// A caller of the framework's own first-scene director with what a stateful transaction
+        /// needs: the game never registers InventoryService and TransactionService.
+        /// </summary>
+        private sealed class TransactionGlobalDirector : GlobalDirector
         {
-            GothGlobalDirector director = Object.FindObjectOfType<GothGlobalDirector>();
-            FieldInfo field = typeof(Director).GetField("m_serviceProvider", BindingFlags.Instance | BindingFlags.NonPublic);
-            ((ServiceProvider)field.GetValue(director)).RegisterService<T>();
+            protected override void OnStartAddServicesState()
+            {
+                m_serviceProvider.RegisterService<ClearDataService>();
+                m_serviceProvider.RegisterService<SaveDataService>();
+                m_serviceProvider.RegisterService<GothBankService>(typeof(BankService));
+                m_serviceProvider.RegisterService<InventoryService>();
+                m_serviceProvider.RegisterService<TransactionService>();
+            }
+
+            protected override void OnStartInitialisedState()
+            {
+                Service<SaveDataService>().LoadData();
+            }
         }
         #endregion
     }

@@ -22,17 +22,26 @@ namespace Goth.Tests
         public readonly List<string> m_errors = new List<string>();
         public readonly List<string> m_warnings = new List<string>();
 
-        private GameHost(string saveFolder)
+        private readonly Type m_directorType;
+
+        private GameHost(string saveFolder, Type directorType)
         {
             m_saveFolder = saveFolder;
+            m_directorType = directorType;
         }
 
         /// <summary>Boots on a fresh, empty save folder.</summary>
         public static GameHost Boot()
         {
+            return Boot<GothGlobalDirector>();
+        }
+
+        /// <summary>Boots with the given global director (the first scene's) on a fresh, empty save folder.</summary>
+        public static GameHost Boot<TDirector>() where TDirector : GlobalDirector
+        {
             string folder = Path.Combine(Path.GetTempPath(), "GothTests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            GameHost host = new GameHost(folder);
+            GameHost host = new GameHost(folder, typeof(TDirector));
             host.BootOnFolder();
             return host;
         }
@@ -124,10 +133,10 @@ namespace Goth.Tests
             m_warnings.Clear();
             Application.logMessageReceived += OnLog;
 
-            new GameObject("GothGlobalDirector").AddComponent<GothGlobalDirector>();
+            new GameObject(m_directorType.Name).AddComponent(m_directorType);
             if (!RunUntil(GlobalDirector.IsGlobalDirectorReady, k_maxBootFrames))
             {
-                throw new InvalidOperationException("GothGlobalDirector did not initialise: " + string.Join("\n", m_errors));
+                throw new InvalidOperationException(m_directorType.Name + " did not initialise: " + string.Join("\n", m_errors));
             }
             // Lets the publisher's SDK answer and the first saves go out.
             Frames(10);

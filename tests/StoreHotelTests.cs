@@ -12,8 +12,8 @@ namespace Goth.Tests
     /// </summary>
     public sealed class StoreHotelTests
     {
-        private const string k_starterPackStoreId = "com.norsano.hotel.transylvania.adventure_starterpack";
-        private const string k_noAdsStoreId = "com.norsano.hotel.transylvania.adventure_noads";
+        private static readonly string k_starterPackStoreId = IAPUtils.ConvertToLiveProductId("IAPPackStarter");
+        private static readonly string k_noAdsStoreId = IAPUtils.ConvertToLiveProductId("IAPNoAds");
 
         [Fact]
         public void PremiumPricedItemIsBoughtThroughTheBank()
