@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using System.Xml;
 using CoreFramework;
 using TabTale.Plugins.PSDK;
-using UnityEngine;
 using Xunit;
 
 namespace Goth.Tests
 {
     /// <summary>
-    /// Jobs 3, 4, 6 and 7 of issue 8: energy, revives, boosts and loot boxes.
+    /// Jobs 3 and 7 of issue 8: energy and loot boxes (revives and boosts: LevelTests).
     /// </summary>
     public sealed class EconomyTests
     {
@@ -65,76 +64,6 @@ namespace Goth.Tests
             MoveEnergyClock(energy, "InfiniteEnergyEnd", -3601);
             Assert.False(energy.IsInfinite());
             Assert.Equal(TimeSpan.Zero, energy.GetInfiniteEnergyTimeRemaining());
-            Assert.Empty(host.m_errors);
-        }
-
-        [Fact]
-        public void ReviveCostsGrowToTheirCapAndArePaidWithPremiumOrARewardedAd()
-        {
-            GameHost host = GameHost.Boot();
-            GothDataService data = GameHost.Service<GothDataService>();
-            BankAccount account = GameHost.Service<BankService>().GetAccount(k_player);
-            IAPService iap = GameHost.Service<IAPService>();
-
-            // GothData.json: base 3, one more per revive already used this run, at most 7.
-            int[] costs = new int[7];
-            for (int revives = 0; revives < costs.Length; revives++)
-            {
-                costs[revives] = data.GetReviveCost(revives);
-            }
-            Assert.Equal(new[] { 3, 4, 5, 6, 7, 7, 7 }, costs);
-
-            // LevelUIController builds the death screen hidden; LevelController.StartDeathState
-            // shows it at the price of the revives used so far.
-            int continued = 0;
-            DeathUIController death = CreateDeathUI();
-            death.OnContinue += () => continued++;
-            death.Initialise(5);
-            death.Show(data.GetReviveCost(0));
-            int premium = account.GetBalance("Premium");
-            death.TriggerRevive();
-            Assert.Equal(1, continued);
-            Assert.Equal(premium - 3, account.GetBalance("Premium"));
-            Assert.False(death.gameObject.activeSelf);
-
-            // The second death costs 4; with 2 premium the store opens and nothing is taken.
-            account.Withdraw("Premium", account.GetBalance("Premium") - 2);
-            death.Show(data.GetReviveCost(1));
-            death.TriggerRevive();
-            Assert.Equal(1, continued);
-            Assert.Equal(2, account.GetBalance("Premium"));
-            Assert.True(iap.IsStoreOpen());
-            Assert.True(death.gameObject.activeSelf);
-
-            // A watched rewarded ad pays for it instead.
-            PsdkTestControls.SetRewardedAdsReady(true);
-            host.Frames(1);
-            GameHost.Press(death, "WatchAd");
-            Assert.True(host.RunUntil(() => continued == 2));
-            Assert.Equal(2, account.GetBalance("Premium"));
-            Assert.Empty(host.m_errors);
-        }
-
-        [Fact]
-        public void BoostsAreBoughtAtTheConfiguredPriceAndSpentWhenTheLevelStarts()
-        {
-            GameHost host = GameHost.Boot();
-            BankAccount account = GameHost.Service<BankService>().GetAccount(k_player);
-            int premium = account.GetBalance("Premium");
-            Assert.Equal(0, account.GetBalance("HP"));
-
-            // BoostSelectionView.OnBoostSelected: none owned, so one is bought and selected.
-            int cost = BoosterConfig.GetPremiumCostForBoosterType(BoostType.HP);
-            Assert.Equal(GameHost.Service<GothDataService>().GetBoostCost(BoostType.HP), cost);
-            Assert.True(account.CanAfford("Premium", cost));
-            account.Withdraw("Premium", cost);
-            account.Deposit("HP", 1);
-            Assert.Equal(premium - cost, account.GetBalance("Premium"));
-            Assert.Equal(1, account.GetBalance("HP"));
-
-            // LevelController.OnPlayPressed withdraws one of each selected boost it holds.
-            account.Withdraw("HP", 1);
-            Assert.Equal(0, account.GetBalance("HP"));
             Assert.Empty(host.m_errors);
         }
 
@@ -302,18 +231,6 @@ namespace Goth.Tests
                 expected[costCurrency] -= cost;
             }
             Assert.Equal(expected, Balances(account));
-        }
-
-        /// <summary>
-        /// The death screen as LevelUIController.Initialise builds it: from the DeathCanvas prefab,
-        /// hidden until LevelController.StartDeathState shows it.
-        /// </summary>
-        private static DeathUIController CreateDeathUI()
-        {
-            GameObject deathInstance = ResourceUtils.LoadAndInstantiateGameObject(LevelUIController.k_prefabPathDeathUI);
-            DeathUIController death = deathInstance.GetComponentOrAssert<DeathUIController>();
-            deathInstance.SetActive(false);
-            return death;
         }
     }
 }

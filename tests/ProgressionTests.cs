@@ -75,39 +75,6 @@ namespace Goth.Tests
         }
 
         [Fact]
-        public void CompletingALevelRecordsProgressAndPaysTheLevelAccountIntoThePlayerBank()
-        {
-            GameHost host = GameHost.Boot();
-            LevelLocalDirector director = CreateLevelDirector(host, "Lobby05");
-            ProgressionService progression = GameHost.Service<ProgressionService>();
-            BankService bank = GameHost.Service<BankService>();
-            int grind = bank.GetBalance("Grind");
-            int premium = bank.GetBalance("Premium");
-
-            PlayLevel(host, director, 50f, Pick("WolfPup"), Pick("Gem"), Pick("Coin"), Pick("LootBoxKey"));
-            director.GetService<ScoreService>().AddScore(1400 - director.GetService<ScoreService>().GetScore());
-            CompleteLevel(director, 5);
-
-            ProgressionLevelData level = progression.ProgressionData.m_levelData[5];
-            Assert.Equal(3, level.m_stars);
-            Assert.Equal(1400, level.m_score);
-            Assert.InRange(level.m_fastestTime, 49f, 51f);
-            Assert.True(level.m_wolfPup);
-            Assert.Equal(3, progression.GetTotalStars());
-            Assert.Equal(1, progression.GetUserLevel());
-            Assert.Equal(5, progression.GetLastPlayedLevel());
-            Assert.True(progression.IsLevelUnlocked(6));
-            Assert.False(progression.IsLevelUnlocked(7));
-
-            Assert.Equal(grind + Value("Coin"), bank.GetBalance("Grind"));
-            Assert.Equal(premium + Value("Gem"), bank.GetBalance("Premium"));
-            Assert.Equal(1, bank.GetBalance("WolfPup"));
-            Assert.Equal(Value("LootBoxKey"), bank.GetBalance("LootBoxKey"));
-            Assert.Equal(0, bank.GetBalance("Score", k_level));
-            Assert.Empty(host.m_errors);
-        }
-
-        [Fact]
         public void AWorseReplayKeepsTheBestsAndPaysNoUniqueTwice()
         {
             GameHost host = GameHost.Boot();

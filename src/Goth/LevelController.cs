@@ -461,6 +461,7 @@ namespace Goth
                 && !m_fsm.WasInState( LevelControllerFSMDescriptor.State.PrePlaying ) )
             {
                 m_levelManager.SoloModeRespawn();
+                m_notificationService.PostNotification( GothNotifications.k_playerRevived );
             }
 
             m_analyticsService.LogParameter("hpBalance", m_playerController.m_healthComponent.CurrentHealth);
@@ -800,9 +801,7 @@ namespace Goth
             
             m_analyticsService.LogEvent("uiInteraction", parameters);
             
-            // The ad service calls OnAdForEnergyClosed directly, so the callback argument is never
-            // invoked here and any retry inside it does not run from this path.
-            m_adsService.ShowRewardedAd( AdsService.AdType.RefillStamina, OnAdForEnergyClosed );
+            m_adsService.ShowRewardedAd( AdsService.AdType.RefillStamina, callback );
         }
 
         public void OnRetryFromPauseScreen()
