@@ -197,6 +197,20 @@ namespace Goth.Tests
         }
 
         [Fact]
+        public void TheWolfPupAndSkillsToolTipsAreEachShownAndDismissedInTurn()
+        {
+            GameHost host = Boot();
+            Play(host, 1, 3, PlayerType.Mavis);
+            ToolTipDialog tip = Object.FindObjectOfType<ToolTipDialog>();
+            foreach (string shown in new[] { "A wolf pup is hiding", "Find the wolf pups hidden in this zone, up to level 16", "Mavis can double jump" })
+            {
+                Assert.True(host.RunUntil(() => tip.gameObject.activeSelf && Text(tip, "Text").Contains(shown), 300));
+            }
+            Assert.True(host.RunUntil(() => !tip.gameObject.activeSelf, 300));
+            Assert.Empty(host.m_errors);
+        }
+
+        [Fact]
         public void BackPausesAndThePauseScreenResumesRetriesAndQuits()
         {
             GameHost host = Boot();
