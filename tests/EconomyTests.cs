@@ -16,36 +16,18 @@ namespace Goth.Tests
         private const string k_player = "DefaultPlayerBank";
 
         [Fact]
-        public void LevelStartsSpendEnergyWhichRegeneratesToTheMaximumIsRefilledWithPremiumOrIsInfinite()
+        public void EnergyRegeneratesToTheMaximumOrIsInfinite()
         {
             GameHost host = GameHost.Boot();
             GothEnergyService energy = GameHost.Service<EnergyService>() as GothEnergyService;
             BankAccount account = GameHost.Service<BankService>().GetAccount(k_player);
             Assert.Equal(5, account.GetBalance("Energy"));
             Assert.Equal(5, account.GetMaximumBalance("Energy"));
-
-            // LevelSelectController.TriggerPlayTargetLevel: levels from 5 up cost one each.
-            Assert.True(StartLevel(energy, account, 4));
-            for (int levelNumber = 5; levelNumber < 10; levelNumber++)
-            {
-                Assert.True(StartLevel(energy, account, levelNumber));
-            }
-            Assert.Equal(0, account.GetBalance("Energy"));
-            Assert.False(StartLevel(energy, account, 10));
-
-            // The out-of-energy dialog's premium refill (LevelSelectController.OnPurchaseEnergyConfirmed).
-            int premium = account.GetBalance("Premium");
-            int cost = GameHost.Service<GothDataService>().GetEnergyCost();
-            Assert.True(account.CanAfford("Premium", cost));
-            account.Withdraw("Premium", cost);
-            account.Deposit("Energy", account.GetMaximumBalance("Energy"));
-            Assert.Equal(premium - cost, account.GetBalance("Premium"));
-            Assert.Equal(5, account.GetBalance("Energy"));
             Assert.False(energy.Regenerating);
 
-            // Two spent; one unit comes back every 900 seconds, never past the maximum.
-            StartLevel(energy, account, 10);
-            StartLevel(energy, account, 11);
+            // Two spent (the map's Play, MapTests); one unit comes back every 900 seconds, never
+            // past the maximum.
+            account.Withdraw("Energy", 2);
             Assert.True(energy.Regenerating);
             Assert.InRange(energy.GetNextRefreshTime().TotalSeconds, 840, 900);
             MoveEnergyClock(energy, "RegenerationStarted", -1350);
@@ -57,11 +39,12 @@ namespace Goth.Tests
             Assert.Equal(5, account.GetBalance("Energy"));
             Assert.False(energy.Regenerating);
 
-            // Infinite energy (a store pack or a loot box): levels start without spending.
+            // Infinite energy (a store pack or a loot box): a level can start with none left.
+            account.Withdraw("Energy", 5);
+            Assert.False(energy.CanPlayLevel(12, out bool freeLevel));
             energy.SetInfiniteEnergyEnd(3600);
             Assert.True(energy.IsInfinite());
-            Assert.True(StartLevel(energy, account, 12));
-            Assert.Equal(5, account.GetBalance("Energy"));
+            Assert.True(energy.CanPlayLevel(12, out freeLevel));
             MoveEnergyClock(energy, "InfiniteEnergyEnd", -3601);
             Assert.False(energy.IsInfinite());
             Assert.Equal(TimeSpan.Zero, energy.GetInfiniteEnergyTimeRemaining());
@@ -218,22 +201,6 @@ namespace Goth.Tests
         }
 
         // ---- helpers: what the game's controllers do ----
-
-        /// <summary>
-        /// LevelSelectController.TriggerPlayTargetLevel: false when it opens the out-of-energy dialog.
-        /// </summary>
-        private static bool StartLevel(GothEnergyService energy, BankAccount account, int levelNumber)
-        {
-            if (!energy.CanPlayLevel(levelNumber, out bool freeLevel))
-            {
-                return false;
-            }
-            if (!freeLevel && !energy.IsInfinite() && EnergyConfig.DoesLevelRequireEnergy(levelNumber))
-            {
-                account.Withdraw("Energy", 1);
-            }
-            return true;
-        }
 
         /// <summary>
         /// Time passes for the energy service: one of its saved UTC times (what it reloads on the

@@ -7,7 +7,8 @@ using Xunit;
 namespace Goth.Tests
 {
     /// <summary>
-    /// Jobs 1, 2 and 5 of issue 8: saves surviving a restart, completing a level, characters.
+    /// Jobs 1 and 2 of issue 8: saves surviving a restart, completing a level (job 5, characters, is
+    /// driven from the map: MapTests).
     /// </summary>
     public sealed class ProgressionTests
     {
@@ -171,56 +172,6 @@ namespace Goth.Tests
             Assert.Empty(host.m_errors);
         }
 
-        [Fact]
-        public void CharactersAreOwnedBoughtWithPremiumSelectedAndTriedInAFreeRun()
-        {
-            GameHost host = GameHost.Boot();
-            ProgressionService progression = GameHost.Service<ProgressionService>();
-            BankAccount account = GameHost.Service<BankService>().GetAccount(k_player);
-            IAPService iap = GameHost.Service<IAPService>();
-
-            // CharacterSelectUIView.TriggerCharacterSelected: Mavis is owned, Hank is bought.
-            Assert.True(account.CanAfford("Mavis", 1));
-            Assert.False(account.CanAfford("Hank", 1));
-            int cost = iap.GetCharacterCost(PlayerType.Hank);
-            Assert.Equal(50, cost);
-            account.Deposit("Premium", cost - account.GetBalance("Premium"));
-            BuyCharacter(account, iap, PlayerType.Hank, cost);
-            Assert.Equal(0, account.GetBalance("Premium"));
-            Assert.True(account.CanAfford("Hank", 1));
-            progression.SetSelectedPlayerType(PlayerType.Hank);
-            Assert.Equal(PlayerType.Hank, progression.ProgressionData.m_selectedPlayerType);
-            Assert.False(progression.IsFreeRun());
-
-            // Not enough premium for Wendy: the store opens and nothing changes hands.
-            BuyCharacter(account, iap, PlayerType.Wendy, iap.GetCharacterCost(PlayerType.Wendy));
-            Assert.False(account.CanAfford("Wendy", 1));
-            Assert.Equal(0, account.GetBalance("Premium"));
-            Assert.True(iap.IsStoreOpen());
-
-            // Free run (CharacterSelectUIView.TriggerFreeRun in zone 1): a rewarded ad, then
-            // Wendy for one run; the level marks her run used; the map switches back.
-            PsdkTestControls.SetRewardedAdsReady(true);
-            host.Frames(1);
-            Assert.True(GameHost.Service<AdsService>().AreAdsReady());
-            Assert.False(progression.HasCharacterUsedFreeRun(1, PlayerType.Wendy));
-            bool? adResult = null;
-            GameHost.Service<AdsService>().ShowRewardedAd(AdsService.AdType.FreeRun, result => adResult = result);
-            Assert.True(host.RunUntil(() => adResult.HasValue) && adResult.Value);
-            progression.SetSelectedPlayerTypeForSingleRun(1, PlayerType.Wendy);
-            Assert.True(progression.IsFreeRun());
-            Assert.Equal(PlayerType.Wendy, progression.ProgressionData.m_selectedPlayerType);
-            progression.MarkCharacterUsedFreeRun(1, PlayerType.Wendy);
-            Assert.True(progression.HasCharacterUsedFreeRun(1, PlayerType.Wendy));
-            Assert.False(progression.HasCharacterUsedFreeRun(2, PlayerType.Wendy));
-            Assert.False(progression.HasCharacterUsedFreeRun(1, PlayerType.Pedro));
-            progression.SwitchBackPlayerType();
-            Assert.Equal(PlayerType.Hank, progression.ProgressionData.m_selectedPlayerType);
-            Assert.False(progression.IsFreeRun());
-            Assert.False(account.CanAfford("Wendy", 1));
-            Assert.Empty(host.m_errors);
-        }
-
         // ---- helpers: what the Level scene and its pickups do ----
 
         /// <summary>
@@ -293,22 +244,6 @@ namespace Goth.Tests
         {
             GameHost.Service<ProgressionService>().UpdateLevelProgression(director, levelNumber, director.GetService<ObjectivesService>().GetObjectives());
             director.GetService<CollectibleService>().ApplyRewards();
-        }
-
-        /// <summary>
-        /// CharacterSelectUIView.OnCharacterPurchaseConfirmed.
-        /// </summary>
-        private static void BuyCharacter(BankAccount account, IAPService iap, PlayerType playerType, int cost)
-        {
-            if (account.CanAfford("Premium", cost))
-            {
-                account.Withdraw("Premium", cost);
-                account.Deposit(playerType.ToString(), 1);
-            }
-            else
-            {
-                iap.ShowStore(IAPType.Premium);
-            }
         }
     }
 }

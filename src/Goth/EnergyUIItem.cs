@@ -142,9 +142,11 @@ namespace Goth
                 if (energyCurrencyItem.m_value == 0)
                 {
                     OutOfEnergyDialog dialog = m_dialogService.PushOutOfEnergyDialog();
-                    // Both handlers are removed inside the handlers themselves. A dialog closed
-                    // without either confirm keeps them, and each later tap at zero adds another
-                    // pair to a new dialog.
+                    // Both handlers are removed inside the handlers themselves. A pair left by a
+                    // dialog closed without either confirm, or by a refused purchase, is removed
+                    // first, so each tap at zero leaves one pair.
+                    dialog.OnWatchAdConfirmed -= OnWatchAdForEnergyConfirmed;
+                    dialog.OnPurchaseConfirmed -= OnPurchaseEnergyConfirmed;
                     dialog.OnWatchAdConfirmed += OnWatchAdForEnergyConfirmed;
                     dialog.OnPurchaseConfirmed += OnPurchaseEnergyConfirmed;
                 }

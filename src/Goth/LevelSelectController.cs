@@ -746,8 +746,10 @@ namespace Goth
                 {
                     var dialog = m_dialogService.PushOutOfEnergyDialog();
                     // Each handler removes both subscriptions itself, except a premium purchase
-                    // that cannot be afforded, so the dialog stays wired up while the store is
-                    // open.
+                    // that cannot be afforded; a pair left by an earlier push is removed first,
+                    // so each push leaves one.
+                    dialog.OnPurchaseConfirmed -= OnPurchaseEnergyConfirmed;
+                    dialog.OnWatchAdConfirmed -= OnWatchAdForEnergyConfirmed;
                     dialog.OnPurchaseConfirmed += OnPurchaseEnergyConfirmed;
                     dialog.OnWatchAdConfirmed += OnWatchAdForEnergyConfirmed;
                 }

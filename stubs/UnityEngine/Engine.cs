@@ -13,7 +13,8 @@ namespace UnityEngine
     /// <list type="bullet">
     /// <item>RunFrame(deltaTime): pending Start, FixedUpdate steps, Update, coroutines, animation events, LateUpdate,
     /// deferred Destroy, async operations, end-of-frame coroutines. Time moves only here.</item>
-    /// <item>Reset(): tears everything down (objects, scenes, time, pending work) and re-reads PlayerPrefs.</item>
+    /// <item>Reset(): tears everything down (objects, scenes, time, pending work), re-reads PlayerPrefs and
+    /// reloads the scripts' statics.</item>
     /// <item>SendApplicationPause(paused): OnApplicationPause to the live MonoBehaviours.</item>
     /// </list>
     /// Exceptions thrown by scripts are logged (Debug.LogException) and the frame goes on.
@@ -52,6 +53,9 @@ namespace UnityEngine
         private static bool s_behavioursDirty;
 
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_messageCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+
+        /// <summary>The scripts' static fields with the values they were first loaded with (read at the first Reset).</summary>
+        private static List<KeyValuePair<FieldInfo, object>> s_scriptStatics;
 
         #region Public API
 
@@ -124,7 +128,8 @@ namespace UnityEngine
         /// Tears the world down: every GameObject is destroyed (OnDisable / OnDestroy are sent),
         /// coroutines, invokes, pending destroys and async operations are dropped, scenes go back
         /// to the first one, time goes back to zero, resources are forgotten, the scene and log
-        /// events lose their subscribers and PlayerPrefs are read again from the file.
+        /// events lose their subscribers, PlayerPrefs are read again from the file and the
+        /// scripts' statics are reloaded.
         /// </summary>
         public static void Reset()
         {
@@ -163,11 +168,44 @@ namespace UnityEngine
             Resources.ClearCache();
             Application.ResetState();
             PlayerPrefs.Reload();
+            ReloadScriptStatics();
 
             Action handler = ResetCompleted;
             if (handler != null)
             {
                 handler();
+            }
+        }
+
+        /// <summary>
+        /// The engine's domain reload between runs: the static fields of the MonoBehaviour classes
+        /// go back to the values they were first loaded with, so what one run kept in them (a
+        /// view's cached service, a lookup of its assets) is not used by the next.
+        /// </summary>
+        private static void ReloadScriptStatics()
+        {
+            if (s_scriptStatics == null)
+            {
+                s_scriptStatics = new List<KeyValuePair<FieldInfo, object>>();
+                foreach (Type type in typeof(MonoBehaviour).Assembly.GetTypes())
+                {
+                    if (!typeof(MonoBehaviour).IsAssignableFrom(type) || type.ContainsGenericParameters)
+                    {
+                        continue;
+                    }
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (!field.IsInitOnly && !field.IsLiteral)
+                        {
+                            s_scriptStatics.Add(new KeyValuePair<FieldInfo, object>(field, field.GetValue(null)));
+                        }
+                    }
+                }
+                return;
+            }
+            foreach (KeyValuePair<FieldInfo, object> entry in s_scriptStatics)
+            {
+                entry.Key.SetValue(null, entry.Value);
             }
         }
 
