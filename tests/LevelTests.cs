@@ -211,6 +211,18 @@ namespace Goth.Tests
         }
 
         [Fact]
+        public void TheWinCeremonyTestSceneShowsTheDevelopmentLevelsCeremony()
+        {
+            GameHost host = Boot();
+            SuccessUIView view = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Level/LevelSuccessContainer")).GetComponentInChildren<SuccessUIView>(true);
+            GameHost.AddSceneComponent<WinCeremonyTestLocalDirector>(new GameObject("WinCeremonyTestLocalDirector"), ("m_view", view)).Initialise();
+
+            Assert.True(host.RunUntil(() => Text(view, "SuccessUI/Title") == "Level 0"));
+            host.Frames(150);
+            Assert.Empty(host.m_errors);
+        }
+
+        [Fact]
         public void BackPausesAndThePauseScreenResumesRetriesAndQuits()
         {
             GameHost host = Boot();

@@ -49,6 +49,20 @@ namespace Goth.Tests
         }
 
         [Fact]
+        public void ZoneSelectHighlightsTheCardOfTheNextLevelsZone()
+        {
+            GameHost host = GameHost.Boot();
+            OpenMap(host);
+            LevelSelectUIController ui = Object.FindObjectOfType<LevelSelectUIController>();
+
+            GameHost.Press(Object.FindObjectOfType<LevelSelectUIView>(), "Buttons/BackButton");
+            AssertViewingZoneSelect(host, ui);
+            Transform particles = ui.ZoneSelectView.transform.Find("Zones").GetChild(0).Find("HighlightParticles");
+            Assert.True(particles != null && particles.gameObject.activeSelf);
+            Assert.Empty(host.m_errors);
+        }
+
+        [Fact]
         public void OutOfEnergyIsRefilledWithPremiumOrAnAdAndADoorsPlaySpendsEnergyWithItsCeremonyAndLoadsTheLevel()
         {
             GameHost host = GameHost.Boot();

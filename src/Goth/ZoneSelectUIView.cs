@@ -58,8 +58,8 @@ namespace Goth
 
             ProgressionService progressionService = GlobalDirector.Service<ProgressionService>();
             LevelSelectFactory factory = localDirector.GetFactory<LevelSelectFactory>();
-            // The returned list is expected to be indexed by zone number, matching how
-            // HighlightZone reads it.
+            // The returned list holds zones 1 to 4 from index 0, matching how HighlightZone reads
+            // it.
             m_zoneCardUIViews = factory.CreateZoneButtons(levelSelectController, progressionService, m_containerZones);
         }
 
@@ -82,9 +82,9 @@ namespace Goth
         /// <param name="zoneIndex"></param>
         public void HighlightZone(int zoneIndex)
         {
-            // Index 0 is rejected so the development zone can never be highlighted; valid values
-            // are 1 to Count - 1.
-            if (zoneIndex >= m_zoneCardUIViews.Count || zoneIndex < 1)
+            // The cards are zones 1 to 4 (the development zone 0 has none), so valid values are 0
+            // to Count - 1.
+            if (zoneIndex >= m_zoneCardUIViews.Count || zoneIndex < 0)
             {
                 Debug.LogErrorFormat("Invalid zone index to highlight: {0}", zoneIndex);
             }
