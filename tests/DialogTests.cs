@@ -148,9 +148,7 @@ namespace Goth.Tests
         private static void TapFirstCharacter(TMP_Text text)
         {
             Rect rect = text.rectTransform.rect;
-            Vector3 world = text.transform.TransformPoint(new Vector3(rect.xMin + 1f, rect.yMax - 1f, 0f));
-            Vector3 onCanvas = text.GetComponentInParent<Canvas>().rootCanvas.transform.InverseTransformPoint(world);
-            Input.SetMousePosition(new Vector3(onCanvas.x + Screen.width * 0.5f, onCanvas.y + Screen.height * 0.5f, 0f));
+            Input.SetMousePosition(GameHost.ScreenPoint(text.rectTransform, new Vector2(rect.xMin + 1f, rect.yMax - 1f)));
         }
     }
 }

@@ -106,6 +106,13 @@ namespace Goth.Tests
             button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
+        /// <summary>Where on the screen a point of the rect (on a screen-space canvas) is, so a tap lands on it.</summary>
+        public static Vector2 ScreenPoint(RectTransform rect, Vector2 localPoint)
+        {
+            Vector3 onCanvas = rect.GetComponentInParent<Canvas>().rootCanvas.transform.InverseTransformPoint(rect.TransformPoint(localPoint));
+            return new Vector2(onCanvas.x + Screen.width * 0.5f, onCanvas.y + Screen.height * 0.5f);
+        }
+
         /// <summary>Runs frames of <paramref name="frameTime"/> seconds each.</summary>
         public void Frames(int count, float frameTime = k_frameTime)
         {

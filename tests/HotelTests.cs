@@ -115,7 +115,7 @@ namespace Goth.Tests
                 GameObject ui = new GameObject("HotelUI");
                 GameHost.AddSceneComponent<HotelUIController>(ui,
                     ("m_objectMainCanvas", new GameObject("MainCanvas")),
-                    ("m_buttonHome", new GameObject("Home")),
+                    ("m_buttonHome", new GameObject("HomeButton")),
                     ("m_buttonZoomOut", new GameObject("ZoomOut")),
                     ("m_buttonToggleRenovations", new GameObject("ToggleRenovations")),
                     ("m_buttonSettings", new GameObject("Settings")),

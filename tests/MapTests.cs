@@ -63,6 +63,37 @@ namespace Goth.Tests
         }
 
         [Fact]
+        public void TheFirstHotelTutorialHighlightsTheHotelButtonAndGoesOnWhenItIsTapped()
+        {
+            GameHost host = GameHost.Boot();
+            // Level 7 is done, so the map starts the first hotel tutorial.
+            ProgressionData progression = GameHost.Service<ProgressionService>().ProgressionData;
+            for (int level = 1; level <= 7; level++)
+            {
+                progression.m_levelData[level] = new ProgressionLevelData(level);
+            }
+            OpenMap(host);
+            CharacterDialog line = null;
+            while (host.RunUntil(() => (line = Object.FindObjectOfType<CharacterDialog>()) != null, 60))
+            {
+                host.Frames(30);
+                GameHost.Press(line, "Panel");
+                host.Frames(5);
+            }
+
+            // The hotel button stands above the overlay, which takes the tap and hands it on.
+            RectTransform hotelButton = (RectTransform)Object.FindObjectOfType<LevelSelectUIView>().transform.Find("Buttons/HotelButton");
+            Assert.True(host.RunUntil(() => hotelButton.GetComponent<Canvas>() != null));
+            ObjectHighlightInputCapture overlay = Object.FindObjectOfType<ObjectHighlightInputCapture>();
+            overlay.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = GameHost.ScreenPoint(hotelButton, new Vector2(hotelButton.rect.x + 1f, hotelButton.rect.y + 1f)) });
+
+            Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().name == "Hotel"));
+            Assert.True(GameHost.Service<FirstEncounterService>().IsEncountered("TutorialHotel1"));
+            Assert.False(overlay.gameObject.activeInHierarchy);
+            Assert.Empty(host.m_errors);
+        }
+
+        [Fact]
         public void OutOfEnergyIsRefilledWithPremiumOrAnAdAndADoorsPlaySpendsEnergyWithItsCeremonyAndLoadsTheLevel()
         {
             GameHost host = GameHost.Boot();
