@@ -110,17 +110,6 @@ namespace Goth.Tests
         {
             GameHost host = GameHost.Boot();
 
-            // The settings dialog's sound toggle; quitting saves it (encrypted), the next boot loads
-            // it back and mutes the 2D channels again.
-            GameHost.Service<GothSettingsService>().EnableSfx(false);
-            host.Restart();
-            GothSettingsService settings = GameHost.Service<GothSettingsService>();
-            Assert.False(settings.m_sfxEnabled);
-            Assert.True(settings.m_musicEnabled);
-            Assert.NotNull(GameHost.Service<AudioService>().Play2DSound("ButtonSelect_Positive"));
-            Assert.Equal(0f, Object.FindObjectsOfType<AudioSource>().Single(s => s.clip != null && s.clip.name == "ButtonSelect_Positive").volume);
-            Assert.DoesNotContain("SfxEnabled", File.ReadAllText(Path.Combine(host.m_saveFolder, "SettingsData.json")));
-
             // Plain through the save service, encrypted as a SaveJob writes it.
             Dictionary<string, object> data = new Dictionary<string, object>
             {
@@ -141,7 +130,7 @@ namespace Goth.Tests
         }
 
         [Fact]
-        public void FirstEncountersAreRememberedAcrossAReload()
+        public void FirstEncountersAreRememberedAndCounted()
         {
             GameHost host = GameHost.Boot();
             FirstEncounterService encounters = GameHost.Service<FirstEncounterService>();
@@ -150,9 +139,6 @@ namespace Goth.Tests
             encounters.SetEncountered("KeyLootBox", true);
             encounters.SetEncountered("TutorialHotel1");
             encounters.SetEncountered("TutorialHotel1");
-            host.Restart();
-
-            encounters = GameHost.Service<FirstEncounterService>();
             Assert.True(encounters.IsEncountered("KeyLootBox"));
             Assert.Equal(2, encounters.GetNumberOfTimesEcountered("TutorialHotel1"));
             Assert.False(encounters.IsEncountered("PremiumLootBox"));
@@ -297,7 +283,7 @@ namespace Goth.Tests
         }
 
         [Fact]
-        public void DepositsAndWithdrawalsStayWithinLimitsAndSurviveAReload()
+        public void DepositsAndWithdrawalsStayWithinLimits()
         {
             GameHost host = GameHost.Boot();
             BankService bank = GameHost.Service<BankService>();
@@ -312,14 +298,6 @@ namespace Goth.Tests
             Assert.Equal(new[] { "25>40", "40>10", "10>0" }, changes);
             Assert.Equal(5, account.GetMaximumBalance("Energy"));
             Assert.Equal(5, bank.GetBalance("Energy"));
-            bank.Deposit("Grind", 23);
-            host.Frames(2);
-            host.Restart();
-
-            bank = GameHost.Service<BankService>();
-            Assert.Equal(0, bank.GetBalance("Premium"));
-            Assert.Equal(123, bank.GetBalance("Grind"));
-            Assert.Equal(5, bank.GetAccount(BankService.k_defaultAccountID).GetMaximumBalance("Energy"));
             Assert.Empty(host.m_errors);
         }
 

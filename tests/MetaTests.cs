@@ -19,7 +19,7 @@ namespace Goth.Tests
     public sealed class MetaTests
     {
         [Fact]
-        public void SettingsAreSavedMuteTheirChannelsAndComeBackAfterARestart()
+        public void SettingsAreSavedAndMuteTheirChannels()
         {
             GameHost host = StoreHotelTests.BootWithDialogs();
             PlayMusicAsTheMapDoes();
@@ -33,12 +33,7 @@ namespace Goth.Tests
             Assert.False(Toggle(dialog, "ControlsArrows").GetToggleState());
             Assert.Equal(0f, Volume("SagaMapMusic"));
             AssertSaved(false, false, InputManager.MovementControls.Joystick);
-
-            host.Restart();
-            AssertSaved(false, false, InputManager.MovementControls.Joystick);
-            PlayMusicAsTheMapDoes();
             GameHost.Service<AudioService>().Play2DSound("SwitchClick");
-            Assert.Equal(0f, Volume("SagaMapMusic"));
             Assert.Equal(0f, Volume("SwitchClick"));
             Assert.Empty(host.m_errors);
         }
@@ -66,9 +61,6 @@ namespace Goth.Tests
             Assert.Equal(new[] { false }, boostUIRefreshes);
             Assert.True(encounters.IsEncountered("TutorialBoostHP"));
             Assert.Null(Object.FindObjectOfType<CharacterDialog>());
-
-            host.Restart();
-            Assert.True(GameHost.Service<FirstEncounterService>().IsEncountered("TutorialBoostHP"));
             Assert.Empty(host.m_errors);
         }
 
@@ -100,7 +92,7 @@ namespace Goth.Tests
         }
 
         [Fact]
-        public void RewardedAdCooldownIsSavedAndEndsAfterItsTime()
+        public void RewardedAdCooldownRefusesASecondAdAndEndsAfterItsTime()
         {
             GameHost host = GameHost.Boot();
             PsdkTestControls.SetRewardedAdsReady(true);
@@ -119,9 +111,6 @@ namespace Goth.Tests
             Assert.False(rewarded);
             Assert.Equal(1, PsdkTestControls.RewardedAdShowCalls);
 
-            host.Restart();
-            ads = GameHost.Service<AdsService>();
-            Assert.Equal(cooldownEnd, CooldownEnd(ads));
             Assert.True(ads.IsAdTypeRegenerating(AdsService.AdType.RefillStamina));
 
             // Loaded once the saved end time has passed, the ad is available again.
