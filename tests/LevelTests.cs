@@ -276,7 +276,7 @@ namespace Goth.Tests
         /// form as the player does on the first start, and has the Level scene place its objects
         /// whenever it loads.
         /// </summary>
-        private static GameHost Boot()
+        internal static GameHost Boot()
         {
             GameHost host = StoreHotelTests.BootWithDialogs();
             GameHost.Press(StoreHotelTests.Shown<GdprConsentDialog>(host), "ConfirmButton");
@@ -314,16 +314,18 @@ namespace Goth.Tests
 
         /// <summary>
         /// The map's Play (LevelSelectController.LoadLevel): the Level scene is switched to and
-        /// its director initialised; runs until the level plays or offers its boosts.
+        /// its director initialised; runs until the level plays or offers its boosts. With
+        /// <paramref name="reload"/> the Level scene already loaded is loaded again, as the
+        /// level's retries do.
         /// </summary>
-        private static LevelUIController Play(GameHost host, int zoneNumber, int levelNumber, PlayerType playerType)
+        internal static LevelUIController Play(GameHost host, int zoneNumber, int levelNumber, PlayerType playerType, bool reload = false)
         {
             int plays = Plays();
             GothSceneService scenes = (GothSceneService)GameHost.Service<SceneService>();
             scenes.SwitchToScene("Level", () =>
             {
                 Object.FindObjectOfType<LevelLocalDirector>().Initialise(zoneNumber, levelNumber, playerType);
-            }, allowSameScene: false);
+            }, allowSameScene: reload);
             Assert.True(host.RunUntil(() => scenes.CurrentState == SceneService.State.Idle && (Plays() > plays || Object.FindObjectOfType<BoostSelectionView>() != null)));
             return Object.FindObjectOfType<LevelUIController>();
         }
@@ -349,7 +351,7 @@ namespace Goth.Tests
         /// How many times a level has started or resumed play (LevelController.StartPlayingState
         /// reports missionStarted each time).
         /// </summary>
-        private static int Plays()
+        internal static int Plays()
         {
             return PsdkTestControls.LoggedEvents.Count(e => e.Name == "missionStarted");
         }

@@ -264,7 +264,7 @@ namespace Goth.Tests
         /// What the LevelSelect scene holds: the main camera with its controller and background,
         /// the UI controller with its background, vignette and light mood, and the director.
         /// </summary>
-        private static void PlaceMapScene()
+        internal static void PlaceMapScene()
         {
             GameObject cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
             Camera camera = cameraObject.AddComponent<Camera>();

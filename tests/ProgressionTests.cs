@@ -2,33 +2,37 @@ using CoreFramework;
 using MoreMountains.CorgiEngine;
 using TabTale.Plugins.PSDK;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Goth.Tests
 {
     /// <summary>
-    /// Jobs 1 and 2 of issue 8: saves surviving a restart, completing a level (job 5, characters, is
-    /// driven from the map: MapTests).
+    /// Jobs 1 and 2 of issue 8: saves surviving a restart, completing a level, each level played
+    /// through the Level scene as LevelTests plays it (job 5, characters, is driven from the map:
+    /// MapTests).
     /// </summary>
     public sealed class ProgressionTests
     {
         private const string k_player = "DefaultPlayerBank";
-        private const string k_level = "LevelAccount";
 
         [Fact]
         public void ProgressionHotelSettingsEncountersLootBoxAdsAndEnergyDataSurviveARestart()
         {
-            GameHost host = GameHost.Boot();
+            GameHost host = LevelTests.Boot();
             ProgressionService progression = GameHost.Service<ProgressionService>();
             HotelDataService hotel = GameHost.Service<HotelDataService>();
             GothSettingsService settings = GameHost.Service<SettingsService>() as GothSettingsService;
             AdsService ads = GameHost.Service<AdsService>();
             LootBoxService lootBoxes = GameHost.Service<LootBoxService>();
 
-            LevelLocalDirector director = CreateLevelDirector(host, "Lobby05");
-            PlayLevel(host, director, 60f);
-            CompleteLevel(director, 5);
-            progression.MarkCharacterUsedFreeRun(1, PlayerType.Hank);
+            // A minute of level 5 with Hank (his zone-1 free run is used), ended at the end
+            // checkpoint; the success screen's Quit goes to the map.
+            GameHost.OnSceneLoad("LevelSelect", MapTests.PlaceMapScene);
+            PlayLevel(host, 5, PlayerType.Hank);
+            host.Frames(600, 0.1f);
+            GameHost.Press(Complete(host), "Buttons/Quit");
+            Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().name == "LevelSelect" && GameHost.Service<SceneService>().CurrentState == SceneService.State.Idle));
             // HotelSceneController.CompleteRenovation
             hotel.HotelData.m_floors[0].m_rooms[1].m_decorLeft = 5;
             hotel.IncrementUniqueRenovations();
@@ -78,58 +82,69 @@ namespace Goth.Tests
         [Fact]
         public void AWorseReplayKeepsTheBestsAndPaysNoUniqueTwice()
         {
-            GameHost host = GameHost.Boot();
+            GameHost host = LevelTests.Boot();
             ProgressionService progression = GameHost.Service<ProgressionService>();
             BankService bank = GameHost.Service<BankService>();
-            LevelLocalDirector director = CreateLevelDirector(host, "Lobby05");
-            PlayLevel(host, director, 50f, Pick("WolfPup"), Pick("Gem"));
-            director.GetService<ScoreService>().AddScore(1000);
-            CompleteLevel(director, 5);
-            int premium = bank.GetBalance("Premium");
-            int grind = bank.GetBalance("Grind");
 
-            // The level is played again (the scene reloads): slower, a lower score, the same
-            // uniques found again and one coin.
-            Object.Destroy(director.gameObject);
-            director = CreateLevelDirector(host, "Lobby05");
-            PlayLevel(host, director, 110f, Pick("WolfPup"), Pick("Gem"), Pick("Coin"));
-            CompleteLevel(director, 5);
+            // Level 9 in 50 seconds, its wolf pup (500 points) and two coins (10 each) picked.
+            PlayLevel(host, 9);
+            host.Frames(500, 0.1f);
+            PickWolfPup();
+            PickCoin();
+            PickCoin();
+            Complete(host);
+            Assert.Equal(1, bank.GetBalance("WolfPup", k_player));
+            int grind = bank.GetBalance("Grind", k_player);
 
-            ProgressionLevelData level = progression.ProgressionData.m_levelData[5];
-            Assert.Equal(1600, level.m_score);
+            // Played again (the Level scene reloaded): slower, a lower score, the same wolf pup
+            // and one coin.
+            PlayLevel(host, 9, reload: true);
+            host.Frames(1100, 0.1f);
+            PickWolfPup();
+            PickCoin();
+            Complete(host);
+
+            ProgressionLevelData level = progression.ProgressionData.m_levelData[9];
+            Assert.Equal(520, level.m_score);
             Assert.InRange(level.m_fastestTime, 49f, 51f);
-            Assert.Equal(3, level.m_stars);
-            Assert.Equal(3, progression.GetTotalStars());
+            Assert.True(level.m_wolfPup);
+            Assert.Equal(1, level.m_stars);
+            Assert.Equal(1, progression.GetTotalStars());
             Assert.Equal(1, progression.GetUserLevel());
-            Assert.Equal(premium, bank.GetBalance("Premium"));
-            Assert.Equal(1, bank.GetBalance("WolfPup"));
-            Assert.Equal(grind + Value("Coin"), bank.GetBalance("Grind"));
+            Assert.Equal(1, bank.GetBalance("WolfPup", k_player));
+            Assert.Equal(grind + 1, bank.GetBalance("Grind", k_player));
             Assert.Empty(host.m_errors);
         }
 
         [Fact]
         public void TheNextZoneUnlocksOnlyWithTheZonesLastLevelAndThreeOfItsFiveWolfPups()
         {
-            GameHost host = GameHost.Boot();
+            GameHost host = LevelTests.Boot();
             ProgressionService progression = GameHost.Service<ProgressionService>();
-            LevelLocalDirector director = CreateLevelDirector(host, "Lobby01");
+            // The boost tutorials (levels 6, 11 and 15) have been seen.
+            foreach (string tutorial in new[] { "TutorialBoostHP", "TutorialBoostHoover", "TutorialBoostSeeker" })
+            {
+                GameHost.Service<FirstEncounterService>().SetEncountered(tutorial);
+            }
             // Zone 1: levels 1-16, then the character levels 17-19; pups on 3, 6, 9, 12 and 15.
             for (int levelNumber = 1; levelNumber <= 16; levelNumber++)
             {
                 Assert.True(progression.IsLevelUnlocked(levelNumber));
+                PlayLevel(host, levelNumber, reload: levelNumber > 1);
                 if (levelNumber == 3 || levelNumber == 6)
                 {
-                    GameHost.Service<BankService>().Deposit("WolfPup", 1, k_level);
+                    PickWolfPup();
                 }
-                CompleteLevel(director, levelNumber);
+                Complete(host);
             }
             Assert.True(progression.IsLevelUnlocked(17));
             Assert.False(progression.IsZoneUnlocked(2));
             Assert.False(progression.IsLevelUnlocked(20));
             Assert.Equal(9, progression.GetNextLevelInGlobalProgression());
 
-            GameHost.Service<BankService>().Deposit("WolfPup", 1, k_level);
-            CompleteLevel(director, 9);
+            PlayLevel(host, 9, reload: true);
+            PickWolfPup();
+            Complete(host);
 
             Assert.True(progression.IsZoneUnlocked(2));
             Assert.True(progression.IsLevelUnlocked(20));
@@ -139,78 +154,46 @@ namespace Goth.Tests
             Assert.Empty(host.m_errors);
         }
 
-        // ---- helpers: what the Level scene and its pickups do ----
+        // ---- helpers: what physics and the player do in the level ----
 
-        /// <summary>
-        /// The Level scene holds a LevelLocalDirector; it registers the level's services when the
-        /// global director is ready. The objectives are added as LevelController.SetupServices
-        /// does from the level's data.
-        /// </summary>
-        private static LevelLocalDirector CreateLevelDirector(GameHost host, string levelName)
+        /// <summary>The player touches the level's wolf pup, as physics would report it.</summary>
+        private static void PickWolfPup()
         {
-            LevelLocalDirector director = new GameObject("LevelLocalDirector").AddComponent<LevelLocalDirector>();
-            host.Frames(2);
-            LevelData data = GameHost.Service<MetadataService>().GetLoader<LevelData>().GetItem(levelName);
-            ObjectivesService objectives = director.GetService<ObjectivesService>();
-            if (data.m_objectiveEndLevel)
-            {
-                objectives.AddObjectiveEndLevel();
-            }
-            if (data.m_objectiveCollect > 0)
-            {
-                objectives.AddObjectiveCollect(data.m_objectiveCollect);
-            }
-            if (data.m_objectiveScore > 0)
-            {
-                objectives.AddObjectiveScore(data.m_objectiveScore);
-            }
-            if (data.m_objectiveTime > 0)
-            {
-                objectives.AddObjectiveTime(data.m_objectiveTime);
-            }
-            return director;
+            Object.FindObjectOfType<WolfPupPickable>().OnTriggerEnter2D(LevelManager.Instance.Player.GetComponent<Collider2D>());
         }
 
-        private static CollectibleData Pick(string collectibleID)
+        /// <summary>A coin an enemy dropped from the level's pool is picked up.</summary>
+        private static void PickCoin()
         {
-            return GameHost.Service<MetadataService>().GetLoader<CollectibleData>().GetItem(collectibleID);
-        }
-
-        private static int Value(string collectibleID)
-        {
-            return Pick(collectibleID).m_currencyItem.m_value;
+            Character player = LevelManager.Instance.Player;
+            PooledItem coin = GameHost.Service<PooledObjectsService>().SpawnObject("LevelCollectibles", "CoinL", player.transform.position);
+            coin.m_gameObject.GetComponent<GothPickable>().OnTriggerEnter2D(player.GetComponent<Collider2D>());
         }
 
         /// <summary>
-        /// Playing: the level clock runs; each pickup is picked as GothPickable.Pick does it.
+        /// The map's Play of a zone-1 level (with <paramref name="reload"/>, the Level scene
+        /// loaded again); where the boost selection is offered, Play is pressed with no boost.
         /// </summary>
-        private static void PlayLevel(GameHost host, LevelLocalDirector director, float seconds, params CollectibleData[] pickups)
+        private static void PlayLevel(GameHost host, int levelNumber, PlayerType playerType = PlayerType.Mavis, bool reload = false)
         {
-            LevelTimeService time = director.GetService<LevelTimeService>();
-            time.Resume();
-            host.Frames(Mathf.RoundToInt(seconds * 10f), 0.1f);
-            foreach (CollectibleData data in pickups)
+            int plays = LevelTests.Plays();
+            BoostSelectionView boosts = LevelTests.Play(host, 1, levelNumber, playerType, reload).BoostSelectionUIController;
+            if (boosts.gameObject.activeSelf)
             {
-                if (data.m_unique)
-                {
-                    director.GetService<CollectibleService>().SetUniqueCollected(data, "Lobby05_" + data.m_id);
-                }
-                if (data.m_currencyItem.m_value > 0)
-                {
-                    GameHost.Service<BankService>().Deposit(data.m_currencyItem, k_level);
-                }
-                director.GetService<ScoreService>().AddScore(data.m_score);
+                GameHost.Press(boosts, "Play");
+                Assert.True(host.RunUntil(() => LevelTests.Plays() > plays));
             }
-            time.Pause();
         }
 
         /// <summary>
-        /// LevelController.StartSuccessState.
+        /// The player reaches the end checkpoint; runs until the success screen offers its buttons.
         /// </summary>
-        private static void CompleteLevel(LevelLocalDirector director, int levelNumber)
+        private static SuccessUIView Complete(GameHost host)
         {
-            GameHost.Service<ProgressionService>().UpdateLevelProgression(director, levelNumber, director.GetService<ObjectivesService>().GetObjectives());
-            director.GetService<CollectibleService>().ApplyRewards();
+            SuccessUIView success = Object.FindObjectOfType<LevelUIController>().gameObject.GetComponentInChildren<SuccessUIView>(true);
+            Object.FindObjectOfType<EndLevelCheckpoint>().TriggerButtonAction();
+            Assert.True(host.RunUntil(() => success.gameObject.activeSelf && success.transform.Find("Buttons").gameObject.activeSelf));
+            return success;
         }
     }
 }
