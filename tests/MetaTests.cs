@@ -43,11 +43,13 @@ namespace Goth.Tests
         {
             GameHost host = StoreHotelTests.BootWithDialogs();
             FirstEncounterService encounters = GameHost.Service<FirstEncounterService>();
-            var boostUIRefreshes = new List<bool>();
+            BankService bank = GameHost.Service<BankService>();
+            var boostUIRefreshes = new List<int>();
             GameHost.Service<NotificationService>().AddObserver(GothNotifications.k_tutorialRefreshBoostUI,
-                notification => boostUIRefreshes.Add(encounters.IsEncountered("TutorialBoostHP")));
+                notification => boostUIRefreshes.Add(encounters.IsEncountered("TutorialBoostHP") ? -1 : bank.GetBalance("HP")));
 
-            // Dialog, then RefreshBoostUI, then TutorialComplete: the dialog holds the rest back.
+            // Dialog, the free boost, then RefreshBoostUI, then TutorialComplete: the dialog holds
+            // the rest back.
             GameHost.Service<TutorialService>().TriggerTutorial("TutorialBoostHP");
             host.Frames(5);
             CharacterDialog line = Object.FindObjectOfType<CharacterDialog>();
@@ -58,7 +60,7 @@ namespace Goth.Tests
             host.Frames(30);
             GameHost.Press(line, "Panel");
             host.Frames(5);
-            Assert.Equal(new[] { false }, boostUIRefreshes);
+            Assert.Equal(new[] { 1 }, boostUIRefreshes);
             Assert.True(encounters.IsEncountered("TutorialBoostHP"));
             Assert.Null(Object.FindObjectOfType<CharacterDialog>());
             Assert.Empty(host.m_errors);
