@@ -18,11 +18,11 @@ namespace Goth.Tests
         {
             GameHost host = EnterTitle();
 
-            PressBack(host);
+            host.PressBack();
             SingleButtonDialog question = StoreHotelTests.Shown<SingleButtonDialog>(host);
             Assert.Equal("Are you sure you want to quit?", question.transform.Find("Body").GetComponent<TextMeshProUGUI>().text);
 
-            PressBack(host);
+            host.PressBack();
             StoreHotelTests.Hidden(host, question);
             Assert.False(GameHost.Service<DialogService>().AreDialogsOpen());
             Assert.Empty(host.m_errors);
@@ -135,13 +135,6 @@ namespace Goth.Tests
             dialogs.CreateDialogObjects();
             dialogs.PushSettingsDialog();
             return StoreHotelTests.Shown<SettingsDialog>(host);
-        }
-
-        private static void PressBack(GameHost host)
-        {
-            Input.SetKey(KeyCode.Escape, true);
-            host.Frames(1);
-            Input.SetKey(KeyCode.Escape, false);
         }
 
         /// <summary>Puts the pointer on the text's first character, at its point on the screen.</summary>

@@ -68,7 +68,8 @@ namespace Goth.Tests
                 // Billing answers: Loading -> Refreshing -> Revealed, the one state back closes.
                 host.Frames(5);
                 // Revealed -> Hidden: the Hidden binding hides the view.
-                PressBack(host);
+                host.PressBack();
+                host.Frames(1);
                 Assert.False(iapService.IsStoreOpen());
                 Assert.Equal(1, closed);
                 Assert.Equal("ButtonSelect_Negative", AudioSource.playLog.Last().name);
@@ -410,13 +411,6 @@ namespace Goth.Tests
         #endregion
 
         #region Helpers
-        private static void PressBack(GameHost host)
-        {
-            Input.SetKey(KeyCode.Escape, true);
-            host.Frames(1);
-            Input.SetKey(KeyCode.Escape, false);
-            host.Frames(1);
-        }
 
         /// <summary>
         /// A caller of the framework's own first-scene director with what a stateful transaction

@@ -106,6 +106,14 @@ namespace Goth.Tests
             button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
+        /// <summary>The device's back key, down for one frame.</summary>
+        public void PressBack()
+        {
+            Input.SetKey(KeyCode.Escape, true);
+            Frames(1);
+            Input.SetKey(KeyCode.Escape, false);
+        }
+
         /// <summary>Where on the screen a point of the rect (on a screen-space canvas) is, so a tap lands on it.</summary>
         public static Vector2 ScreenPoint(RectTransform rect, Vector2 localPoint)
         {

@@ -72,7 +72,7 @@ namespace Goth.Tests
             Assert.Equal((1, 2, premium - rushCost), (room.m_roomData.m_backgroundID, hotel.HotelData.m_numUniqueRenovations, Balance(bank, "Premium")));
 
             // Back zooms out; the next floor is bought and revealed.
-            PressBack(host);
+            host.PressBack();
             Assert.True(host.RunUntil(() => cameraPan.enabled));
             grind = Balance(bank, "Grind");
             GameHost.Press(buyFloor, "BuyButton");
@@ -84,11 +84,11 @@ namespace Goth.Tests
             Assert.Null(floor.transform.Find("Locked"));
 
             // Back returns to the map.
-            PressBack(host);
+            host.PressBack();
             Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().name == "LevelSelect"));
             // The hotel is gone: a back press on the map no longer reaches it.
             int hotelBackPresses = PsdkTestControls.LoggedEvents.Count(logged => logged.Parameters.ContainsValue("hotel_zoneSelect"));
-            PressBack(host);
+            host.PressBack();
             Assert.Equal(hotelBackPresses, PsdkTestControls.LoggedEvents.Count(logged => logged.Parameters.ContainsValue("hotel_zoneSelect")));
             Assert.Empty(host.m_errors);
         }
@@ -138,14 +138,6 @@ namespace Goth.Tests
             T view = null;
             Assert.True(host.RunUntil(() => (view = Object.FindObjectOfType<T>()) != null));
             return view;
-        }
-
-        /// <summary>The device's back key, down for one frame.</summary>
-        private static void PressBack(GameHost host)
-        {
-            Input.SetKey(KeyCode.Escape, true);
-            host.Frames(1);
-            Input.SetKey(KeyCode.Escape, false);
         }
 
         private static int Balance(BankService bank, string currency)

@@ -232,7 +232,7 @@ namespace Goth.Tests
             // The character's first-use tool tip goes by itself.
             Assert.True(host.RunUntil(() => !GameHost.Service<DialogService>().AreDialogsOpen()));
 
-            Back(host);
+            host.PressBack();
             Assert.True(host.RunUntil(() => pause.gameObject.activeSelf));
             Assert.Equal(0f, Time.timeScale);
             GameHost.Press(pause, "Resume");
@@ -240,7 +240,7 @@ namespace Goth.Tests
             Assert.Equal(1f, Time.timeScale);
 
             // Retry: one energy, and the level loads again.
-            Back(host);
+            host.PressBack();
             Assert.True(host.RunUntil(() => pause.gameObject.activeSelf));
             int plays = Plays();
             GameHost.Press(pause, "Retry");
@@ -250,7 +250,7 @@ namespace Goth.Tests
 
             // Quit: the level is abandoned for the map.
             pause = Object.FindObjectOfType<LevelUIController>().gameObject.GetComponentInChildren<PauseScreenView>(true);
-            Back(host);
+            host.PressBack();
             Assert.True(host.RunUntil(() => pause.gameObject.activeSelf));
             GameHost.Press(pause, "Quit");
             Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().name == "LevelSelect"));
@@ -349,14 +349,6 @@ namespace Goth.Tests
         {
             LevelManager.Instance.Player._health.Kill();
             Assert.True(host.RunUntil(() => ui.DeathUIController.gameObject.activeSelf));
-        }
-
-        /// <summary>The hardware back key, down for one frame.</summary>
-        private static void Back(GameHost host)
-        {
-            Input.SetKey(KeyCode.Escape, true);
-            host.Frames(1);
-            Input.SetKey(KeyCode.Escape, false);
         }
 
         /// <summary>
