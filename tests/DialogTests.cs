@@ -34,7 +34,7 @@ namespace Goth.Tests
             GameHost host = EnterTitle();
             AudioSource music = Object.FindObjectsOfType<AudioSource>().Single(source => source.isPlaying && source.clip.name.EndsWith("SagaMapMusic"));
 
-            SwitchTo(host, "LevelSelect");
+            host.SwitchTo("LevelSelect");
             Assert.False(music != null && music.isPlaying);
             GameHost.Service<AudioService>().GetAudioAdaptersForSound("SagaMapMusic");
             Assert.Contains("No audio clips with id in bank: SagaMapMusic", host.m_warnings);
@@ -117,15 +117,8 @@ namespace Goth.Tests
             StoreHotelTests.Hidden(host, consent);
 
             GameHost.OnSceneLoad("Landing", () => new GameObject("LandingLocalDirector").AddComponent<LandingLocalDirector>());
-            SwitchTo(host, "Landing");
+            host.SwitchTo("Landing");
             return host;
-        }
-
-        private static void SwitchTo(GameHost host, string sceneName)
-        {
-            GothSceneService scenes = (GothSceneService)GameHost.Service<SceneService>();
-            scenes.SwitchToScene(sceneName);
-            Assert.True(host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == sceneName && !scenes.IsTransitioning()));
         }
 
         /// <summary>Opens settings, the shared dialogs made first as every scene's director does.</summary>

@@ -106,6 +106,18 @@ namespace Goth.Tests
             button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
+        /// <summary>
+        /// Switches scenes through the game's scene service, as the game's own calls do, and runs
+        /// frames until the new scene is active, the switch is over and the transition is hidden.
+        /// </summary>
+        public void SwitchTo(string sceneName, bool allowSameScene = false)
+        {
+            GothSceneService scenes = (GothSceneService)Service<SceneService>();
+            scenes.SwitchToScene(sceneName, null, allowSameScene);
+            Assert.True(RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == sceneName
+                && scenes.CurrentState == SceneService.State.Idle && !scenes.IsTransitioning()));
+        }
+
         /// <summary>The device's back key, down for one frame.</summary>
         public void PressBack()
         {

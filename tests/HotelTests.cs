@@ -23,9 +23,7 @@ namespace Goth.Tests
             BankService bank = GameHost.Service<BankService>();
             HotelDataService hotel = GameHost.Service<HotelDataService>();
             IAPService iap = GameHost.Service<IAPService>();
-            GothSceneService scenes = (GothSceneService)GameHost.Service<SceneService>();
-            scenes.SwitchToScene("Hotel", null, false);
-            Assert.True(host.RunUntil(() => scenes.CurrentState == SceneService.State.Idle));
+            host.SwitchTo("Hotel");
             HotelView hotelView = Object.FindObjectOfType<HotelView>();
             CameraPanComponent cameraPan = Object.FindObjectOfType<CameraPanComponent>();
 

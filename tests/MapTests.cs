@@ -195,7 +195,7 @@ namespace Goth.Tests
             Assert.Equal(PlayerType.Pedro, progression.ProgressionData.m_selectedPlayerType);
             Assert.False(select.gameObject.activeSelf);
             Assert.Equal(0, account.GetBalance("Pedro"));
-            SwitchToMap(host, allowSameScene: true);
+            host.SwitchTo("LevelSelect", allowSameScene: true);
             Assert.Equal(PlayerType.Hank, progression.ProgressionData.m_selectedPlayerType);
             Assert.False(progression.IsFreeRun());
             Assert.Empty(host.m_errors);
@@ -294,14 +294,7 @@ namespace Goth.Tests
         private static LevelSelectLocalDirector OpenMap(GameHost host)
         {
             GameHost.OnSceneLoad("LevelSelect", PlaceMapScene);
-            return SwitchToMap(host);
-        }
-
-        private static LevelSelectLocalDirector SwitchToMap(GameHost host, bool allowSameScene = false)
-        {
-            GothSceneService scenes = (GothSceneService)GameHost.Service<SceneService>();
-            scenes.SwitchToScene("LevelSelect", null, allowSameScene);
-            Assert.True(host.RunUntil(() => scenes.CurrentState == SceneService.State.Idle && SceneManager.GetActiveScene().name == "LevelSelect"));
+            host.SwitchTo("LevelSelect");
             return Object.FindObjectOfType<LevelSelectLocalDirector>();
         }
 
