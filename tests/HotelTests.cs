@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml;
 
 using CoreFramework;
 using TabTale.Plugins.PSDK;
@@ -48,9 +49,17 @@ namespace Goth.Tests
             Assert.Equal(grind - card.DecorData.m_grindCost, Balance(bank, "Grind"));
             Assert.True(hotel.RenovationInProgress());
 
-            // Rushed with premium through the rush dialog.
+            // Rushed with premium through the rush dialog, which offers no ad while the rush ad
+            // cools down.
+            PsdkTestControls.SetRewardedAdsReady(true);
+            host.Frames(1);
+            AdsService ads = GameHost.Service<AdsService>();
+            var adsState = (Dictionary<string, object>)ads.Serialize();
+            adsState["RushBuildTimerCooldown"] = XmlConvert.ToString(System.DateTime.UtcNow.AddSeconds(1800), XmlDateTimeSerializationMode.Utc);
+            ads.Deserialize(adsState);
             GameHost.Press(roomUI, "Progress/RushButton");
             RushRenovationDialog rush = StoreHotelTests.Shown<RushRenovationDialog>(host);
+            Assert.False(rush.transform.Find("WatchAdButton").gameObject.activeSelf);
             int rushCost = int.Parse(rush.transform.Find("BuyButton/Cost").GetComponent<TextMeshProUGUI>().text);
             GameHost.Press(rush, "BuyButton");
             StoreHotelTests.Hidden(host, rush);

@@ -246,29 +246,37 @@ namespace Goth.Tests
         }
 
         [Fact]
-        public void AnEnergyPurchaseRefusedForWantOfPremiumLeavesOneSetOfHandlersSoTheNextBuyChargesAndGivesOnce()
+        public void APurchaseRefusedForWantOfPremiumLeavesNoHandlersSoTheNextBuyFromAnyOpenerChargesAndGivesOnce()
         {
             GameHost host = GameHost.Boot();
+            CompleteZoneOne();
             BankAccount account = GameHost.Service<BankService>().GetAccount(k_player);
             OpenMap(host);
             LevelSelectUIView levels = Object.FindObjectOfType<LevelSelectUIView>();
             account.Withdraw("Energy", 5);
-            account.Withdraw("Premium", account.GetBalance("Premium") - 7);
+            account.Withdraw("Premium", account.GetBalance("Premium") - 5);
 
-            // A tap on the empty energy pushes the out-of-energy dialog; Buy short of premium
-            // opens the store.
+            // Energy: a door's Play is refused for want of premium, then the energy "+" pushes
+            // the same dialog; its Buy charges once and gives its one energy once.
+            GameHost.Press(OpenLevelInfo(host, 5), "PlayButton");
+            GameHost.Press(StoreHotelTests.Shown<OutOfEnergyDialog>(host), "BuyButton");
+            CloseStore(host);
+            account.Deposit("Premium", 20);
             GameHost.Press(levels, "Energy/AddButton");
             GameHost.Press(StoreHotelTests.Shown<OutOfEnergyDialog>(host), "BuyButton");
-            Assert.True(GameHost.Service<IAPService>().IsStoreOpen());
-            CloseStore(host);
+            Assert.Equal((1, 17), (account.GetBalance("Energy"), account.GetBalance("Premium")));
 
-            // Pushed again, one Buy takes the price once and gives one energy once.
-            account.Deposit("Premium", 9);
-            GameHost.Press(levels, "Energy/AddButton");
-            OutOfEnergyDialog dialog = StoreHotelTests.Shown<OutOfEnergyDialog>(host);
-            GameHost.Press(dialog, "BuyButton");
-            StoreHotelTests.Hidden(host, dialog);
-            Assert.Equal((1, 8), (account.GetBalance("Energy"), account.GetBalance("Premium")));
+            // A character: a refused buy, then a paid one (Hank costs 50), charges once and
+            // gives him once.
+            CharacterSelectUIView select = Object.FindObjectOfType<LevelSelectUIController>().CharacterSelectUI;
+            GameHost.Press(levels, "Buttons/CharacterSelectButton");
+            GameHost.Press(Card(select, PlayerType.Hank), "BuyButton");
+            GameHost.Press(StoreHotelTests.Shown<PurchaseConfirmationDialog>(host), "BuyButton");
+            CloseStore(host);
+            account.Deposit("Premium", 88);
+            GameHost.Press(Card(select, PlayerType.Hank), "BuyButton");
+            GameHost.Press(StoreHotelTests.Shown<PurchaseConfirmationDialog>(host), "BuyButton");
+            Assert.Equal((1, 55), (account.GetBalance("Hank"), account.GetBalance("Premium")));
             Assert.Empty(host.m_errors);
         }
 

@@ -142,11 +142,7 @@ namespace Goth
                 if (energyCurrencyItem.m_value == 0)
                 {
                     OutOfEnergyDialog dialog = m_dialogService.PushOutOfEnergyDialog();
-                    // Both handlers are removed inside the handlers themselves. A pair left by a
-                    // dialog closed without either confirm, or by a refused purchase, is removed
-                    // first, so each tap at zero leaves one pair.
-                    dialog.OnWatchAdConfirmed -= OnWatchAdForEnergyConfirmed;
-                    dialog.OnPurchaseConfirmed -= OnPurchaseEnergyConfirmed;
+                    // Each push starts the dialog with no handlers, so only this pair runs.
                     dialog.OnWatchAdConfirmed += OnWatchAdForEnergyConfirmed;
                     dialog.OnPurchaseConfirmed += OnPurchaseEnergyConfirmed;
                 }
@@ -231,8 +227,7 @@ namespace Goth
             m_analyticsService.LogEvent("uiInteraction");
             
             int gemCost = m_gothDataService.GetEnergyCost();
-            // Without enough gems the dialog stays open with its handlers attached, so the player
-            // can buy gems and confirm again.
+            // Without enough gems the dialog has already closed and the premium store opens.
             if (m_bankAccount.CanAfford("Premium", gemCost) == false)
             {
                 m_analyticsService.LogParameter("buttonSource", "outOfGems");

@@ -745,11 +745,7 @@ namespace Goth
                 else
                 {
                     var dialog = m_dialogService.PushOutOfEnergyDialog();
-                    // Each handler removes both subscriptions itself, except a premium purchase
-                    // that cannot be afforded; a pair left by an earlier push is removed first,
-                    // so each push leaves one.
-                    dialog.OnPurchaseConfirmed -= OnPurchaseEnergyConfirmed;
-                    dialog.OnWatchAdConfirmed -= OnWatchAdForEnergyConfirmed;
+                    // Each push starts the dialog with no handlers, so only this pair runs.
                     dialog.OnPurchaseConfirmed += OnPurchaseEnergyConfirmed;
                     dialog.OnWatchAdConfirmed += OnWatchAdForEnergyConfirmed;
                 }

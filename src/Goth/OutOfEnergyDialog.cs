@@ -64,6 +64,11 @@ namespace Goth
 
 		public void Refresh()
 		{
+			// Refreshed on every push: handlers left by an earlier push (a refused purchase, a
+			// dialog closed by back) are dropped, as each opener subscribes after its push.
+			OnPurchaseConfirmed = null;
+			OnWatchAdConfirmed = null;
+
 			// The ad button is shown only when an ad is loaded and the stamina refill ad type is
 			// not regenerating; the body text follows the same flag so it never mentions an ad the
 			// player cannot watch.

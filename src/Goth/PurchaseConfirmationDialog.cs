@@ -82,10 +82,14 @@ namespace Goth
 				
 		/// <summary>
 		/// Every body and currency icon is hidden first, so a reused dialog never shows the
-		/// previous item's icon alongside the new one.
+		/// previous item's icon alongside the new one; nor does it keep the previous push's
+		/// handlers, as each opener subscribes after its push.
 		/// </summary>
 		public void Refresh(IAPType iapType, IAPType currencyItem, int currencyCost)
 		{
+			OnPurchaseConfirmed = null;
+			OnPurchaseCancelled = null;
+
 			// Set body icon
 			m_objectBodyIconGrind.SetActive( false );
 			m_objectBodyIconEnergy.SetActive( false );

@@ -53,9 +53,8 @@ namespace Goth
                 m_adsService = GlobalDirector.Service<AdsService>();
             }
 
-            // Uses the same stamina refill ad type as the energy dialog, so both share its
-            // regeneration state.
-            bool showAdsButton = m_adsService.AreAdsReady() && !m_adsService.IsAdTypeRegenerating(AdsService.AdType.RefillStamina);
+            // Follows the regeneration state of the rush ad type, the ad that TriggerWatchAd plays.
+            bool showAdsButton = m_adsService.AreAdsReady() && !m_adsService.IsAdTypeRegenerating(AdsService.AdType.RushBuild);
             m_watchAdButton.SetActive(showAdsButton);
         }
 
