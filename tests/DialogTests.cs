@@ -46,7 +46,9 @@ namespace Goth.Tests
         {
             GameHost host = GameHost.Boot();
             GdprConsentDialog consent = StoreHotelTests.Shown<GdprConsentDialog>(host);
-            GameHost.Press(consent, "RejectButton");
+            // The body's "no thanks" link rejects, as the reject button does.
+            TapFirstCharacter(consent.transform.Find("Body").GetComponent<TMP_Text>());
+            GameHost.Press(consent, "");
             StoreHotelTests.Hidden(host, consent);
             Assert.False(PsdkService.Instance.ArePersonalizedAdsAccepted());
 

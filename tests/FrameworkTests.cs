@@ -361,22 +361,13 @@ namespace Goth.Tests
         {
             GameHost host = GameHost.Boot();
             PooledObjectsService pools = GameHost.Service<PooledObjectsService>();
-            // A particle item as the level's pooled effects are made (their prefabs are not in the project).
-            pools.AppendPagePool<ParticlePooledItem>("LevelParticles", "DustLanding", 2, (item, data) =>
-            {
-                GameObject effect = new GameObject("FX_DustLanding");
-                ParticleSystem.MainModule main = effect.AddComponent<ParticleSystem>().main;
-                main.loop = false;
-                main.duration = 0.5f;
-                main.startLifetime = 0.5f;
-                item.Initialise(effect, (Transform)data[PooledObjectsService.k_keyPoolContainer]);
-                item.m_gameObject.SetActive(false);
-            });
+            // The level's pooled effects, as the game builds them from their page and prefabs.
+            pools.CreatePagePool<ParticlePooledItem>("LevelParticles");
 
             List<PooledItem> items = new List<PooledItem>();
             for (int i = 0; i < 3; i++)
             {
-                items.Add(pools.SpawnObject("LevelParticles", "DustLanding", new Vector3(i, 2f, 0f)));
+                items.Add(pools.SpawnObject("LevelParticles", "DeathCloud", new Vector3(i, 2f, 0f)));
             }
             Assert.Equal(3, items.Select(item => item.m_gameObject).Distinct().Count());
             Assert.All(items, item => Assert.True(item.m_gameObject.activeSelf));
@@ -385,7 +376,7 @@ namespace Goth.Tests
 
             // Each effect goes back to the pool when its particles are done.
             Assert.True(host.RunUntil(() => items.All(item => !item.m_gameObject.activeSelf && item.OwnerPool == null), 90));
-            PooledItem again = pools.SpawnObject("LevelParticles", "DustLanding", Vector3.zero);
+            PooledItem again = pools.SpawnObject("LevelParticles", "DeathCloud", Vector3.zero);
             Assert.Contains(again, items);
             Assert.Null(pools.SpawnObject("LevelParticles", "Nothing", Vector3.zero));
             Assert.Equal(new[] { "No pooled object exist of type Nothing" }, host.m_errors);

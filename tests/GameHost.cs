@@ -126,6 +126,18 @@ namespace Goth.Tests
             Input.SetKey(KeyCode.Escape, false);
         }
 
+        /// <summary>Taps through the character dialog's lines while they come.</summary>
+        public void TapThroughCharacterDialogs()
+        {
+            CharacterDialog line = null;
+            while (RunUntil(() => (line = UnityEngine.Object.FindObjectOfType<CharacterDialog>()) != null, 300))
+            {
+                Frames(30);
+                Press(line, "Panel");
+                Frames(5);
+            }
+        }
+
         /// <summary>Where on the screen a point of the rect (on a screen-space canvas) is, so a tap lands on it.</summary>
         public static Vector2 ScreenPoint(RectTransform rect, Vector2 localPoint)
         {

@@ -106,7 +106,7 @@ namespace Goth.Tests
         /// The Hotel scene's part: its director, the camera with its pan area and background, the
         /// hotel UI with the buttons, currencies, stars and vignette it names, and the FX.
         /// </summary>
-        private static void PlaceHotelScene()
+        internal static void PlaceHotelScene()
         {
             GameHost.OnSceneLoad("Hotel", () =>
             {
@@ -140,7 +140,7 @@ namespace Goth.Tests
         }
 
         /// <summary>Waits for the view of type T to show.</summary>
-        private static T Active<T>(GameHost host) where T : Component
+        internal static T Active<T>(GameHost host) where T : Component
         {
             T view = null;
             Assert.True(host.RunUntil(() => (view = Object.FindObjectOfType<T>()) != null));

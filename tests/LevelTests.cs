@@ -211,6 +211,23 @@ namespace Goth.Tests
         }
 
         [Fact]
+        public void LevelOnesTutorialShowsItsDialogWhenThePlayerEntersItsVolumeAndNotOnAReplay()
+        {
+            GameHost host = Boot();
+            Play(host, 1, 1, PlayerType.Mavis);
+            EnterTutorialVolume();
+            Assert.True(host.RunUntil(() => Object.FindObjectOfType<CharacterDialog>() != null));
+            host.TapThroughCharacterDialogs();
+            Assert.True(GameHost.Service<FirstEncounterService>().IsEncountered("TutorialWalking"));
+            Assert.Empty(host.m_errors);
+
+            Play(host, 1, 1, PlayerType.Mavis, reload: true);
+            EnterTutorialVolume();
+            Assert.False(host.RunUntil(() => Object.FindObjectOfType<CharacterDialog>() != null, 60));
+            Assert.Equal(new[] { "Tutorial has already been encountered: TutorialWalking" }, host.m_errors);
+        }
+
+        [Fact]
         public void TheWinCeremonyTestSceneShowsTheDevelopmentLevelsCeremony()
         {
             GameHost host = Boot();
@@ -340,6 +357,12 @@ namespace Goth.Tests
             }, allowSameScene: reload);
             Assert.True(host.RunUntil(() => scenes.CurrentState == SceneService.State.Idle && (Plays() > plays || Object.FindObjectOfType<BoostSelectionView>() != null)));
             return Object.FindObjectOfType<LevelUIController>();
+        }
+
+        /// <summary>The player enters the level's tutorial volume, as physics would report it.</summary>
+        private static void EnterTutorialVolume()
+        {
+            Engine.SendTriggerEnter2D(Object.FindObjectOfType<TutorialTriggerVolume>().GetComponent<Collider2D>(), LevelManager.Instance.Player.GetComponent<Collider2D>());
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace Goth.Tests
         }
 
         [Fact]
-        public void TheFirstHotelTutorialHighlightsTheHotelButtonAndGoesOnWhenItIsTapped()
+        public void TheFirstHotelTutorialsHighlightTheHotelButtonAndThenTheDecorToBuy()
         {
             GameHost host = GameHost.Boot();
             // Level 7 is done, so the map starts the first hotel tutorial.
@@ -72,14 +72,9 @@ namespace Goth.Tests
             {
                 progression.m_levelData[level] = new ProgressionLevelData(level);
             }
+            HotelTests.PlaceHotelScene();
             OpenMap(host);
-            CharacterDialog line = null;
-            while (host.RunUntil(() => (line = Object.FindObjectOfType<CharacterDialog>()) != null, 60))
-            {
-                host.Frames(30);
-                GameHost.Press(line, "Panel");
-                host.Frames(5);
-            }
+            host.TapThroughCharacterDialogs();
 
             // The hotel button stands above the overlay, which takes the tap and hands it on.
             RectTransform hotelButton = (RectTransform)Object.FindObjectOfType<LevelSelectUIView>().transform.Find("Buttons/HotelButton");
@@ -87,9 +82,28 @@ namespace Goth.Tests
             ObjectHighlightInputCapture overlay = Object.FindObjectOfType<ObjectHighlightInputCapture>();
             overlay.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = GameHost.ScreenPoint(hotelButton, new Vector2(hotelButton.rect.x + 1f, hotelButton.rect.y + 1f)) });
 
-            Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().name == "Hotel"));
+            GothSceneService scenes = (GothSceneService)GameHost.Service<SceneService>();
+            Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().name == "Hotel" && !scenes.IsTransitioning()));
             Assert.True(GameHost.Service<FirstEncounterService>().IsEncountered("TutorialHotel1"));
             Assert.False(overlay.gameObject.activeInHierarchy);
+
+            // The title's Play starts the second in the hotel: room one, its middle decor, and
+            // the one card it leaves to tap is bought.
+            LandingLocalDirector landing = null;
+            GameHost.OnSceneLoad("Landing", () => landing = new GameObject("LandingLocalDirector").AddComponent<LandingLocalDirector>());
+            host.SwitchTo("Landing");
+            landing.OnPlayPressed();
+            Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().name == "Hotel" && !scenes.IsTransitioning()));
+            host.TapThroughCharacterDialogs();
+            GameHost.Press(Object.FindObjectOfType<HotelView>().m_floorViews[0].m_roomViews[0], "");
+            host.TapThroughCharacterDialogs();
+            HotelRoomUIView roomUI = HotelTests.Active<HotelRoomUIView>(host);
+            GameHost.Press(roomUI, "DecorMiddleButton");
+            RoomDecorCatalogView catalog = HotelTests.Active<RoomDecorCatalogView>(host);
+            host.Frames(5);
+            GameHost.Press(catalog.GetComponentsInChildren<DecorUIElementView>().Single(card => card.transform.Find("BuyButton").gameObject.activeSelf), "BuyButton");
+            GameHost.Press(roomUI, "PurchaseDecor/ConfirmButton");
+            Assert.True(host.RunUntil(() => GameHost.Service<FirstEncounterService>().IsEncountered("TutorialHotel2")));
             Assert.Empty(host.m_errors);
         }
 

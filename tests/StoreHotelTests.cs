@@ -25,6 +25,10 @@ namespace Goth.Tests
             int grind = bank.GetBalance("Grind", "DefaultPlayerBank");
 
             StoreElementUIView card = OpenStoreAt(host, "IAPGrind_0");
+            // A tab's tap focuses its category.
+            Transform lastTab = Object.FindObjectOfType<StoreUIView>().CategoriesContainer.Cast<Transform>().Last();
+            GameHost.Press(lastTab, "");
+            Assert.True(lastTab.Find("PanelSelected").gameObject.activeSelf);
             GameHost.Press(card, "BuyButton");
             PurchaseConfirmationDialog confirm = Shown<PurchaseConfirmationDialog>(host);
             GameHost.Press(confirm, "BuyButton");

@@ -219,6 +219,21 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// What physics reports when <paramref name="other"/> enters an enabled trigger: sends
+        /// OnTriggerEnter2D(other) to the MonoBehaviours on the trigger's object.
+        /// </summary>
+        public static void SendTriggerEnter2D(Collider2D trigger, Collider2D other)
+        {
+            if (trigger.enabled && trigger.m_gameObject.activeInHierarchy)
+            {
+                foreach (MonoBehaviour behaviour in trigger.GetComponents<MonoBehaviour>())
+                {
+                    InvokeMessage(behaviour, "OnTriggerEnter2D", other, typeof(Collider2D));
+                }
+            }
+        }
+
         #endregion
 
         #region Messages
