@@ -511,7 +511,7 @@ namespace CoreFramework
 			bool success = false;
 
 			// Raycast from screen position to the scene, find if any colliders are hit
-			Ray ray = Camera.main.ScreenPointToRay(screenPosition);
+			Ray ray = m_camera.ScreenPointToRay(screenPosition);
 			RaycastHit[] hits = Physics.RaycastAll(ray, m_maxRaycastDistance);
 			foreach (RaycastHit hit in hits)
 			{
