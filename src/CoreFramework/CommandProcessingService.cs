@@ -124,9 +124,8 @@ namespace CoreFramework
 		/// <returns></returns>
 		public bool IsCommandBeingProcessed()
 		{
-			// This only checks the queue. A dequeued command that is still executing returns false
-			// here.
-			return m_commands.Count > 0;
+			// This checks the queue and whether a dequeued command is still executing.
+			return m_commands.Count > 0 || m_commandProcessor.m_isCommandExecuting;
 		}
 	}
 }
