@@ -367,7 +367,7 @@ namespace CoreFramework
 
 			// Touches have no hover, so they get enter on down and exit on up to mirror mouse
 			// behaviour.
-			if (!IsPointerMouse(pointerData.m_pointerID))
+			if (!IsPointerMouse(pointerData.m_pointerID) && !m_previousObjectsUnderPointers.ContainsKey(pointerData.m_pointerID))
 			{
 				IPointerEnterHandler[] pointerEnterHandlers = targetObject.GetComponents<IPointerEnterHandler>();
 				foreach (IPointerEnterHandler handler in pointerEnterHandlers)
@@ -404,7 +404,7 @@ namespace CoreFramework
 				handler.OnPointerUp(CreateEventData(pointerData));
 			}
 
-			if (!IsPointerMouse(pointerData.m_pointerID))
+			if (!IsPointerMouse(pointerData.m_pointerID) && !(m_previousObjectsUnderPointers.ContainsKey(pointerData.m_pointerID) && m_previousObjectsUnderPointers[pointerData.m_pointerID].Contains(targetObject)))
 			{
 				IPointerExitHandler[] pointerExitHandlers = targetObject.GetComponents<IPointerExitHandler>();
 				foreach (IPointerExitHandler handler in pointerExitHandlers)
