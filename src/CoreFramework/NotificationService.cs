@@ -50,7 +50,7 @@ namespace CoreFramework{
             m_isPosting = true;
 
             if (m_notificationDictionary.ContainsKey(notification.m_notificationID)) {
-                foreach (NotificationDelegate notificationDelegate in m_notificationDictionary[notification.m_notificationID]) {
+                foreach (NotificationDelegate notificationDelegate in new List<NotificationDelegate>(m_notificationDictionary[notification.m_notificationID])) {
                     if(notificationDelegate != null) {
                         notificationDelegate(notification);
                     }
