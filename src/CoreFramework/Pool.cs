@@ -57,6 +57,15 @@ namespace CoreFramework {
                 if(itemToReturn.OwnerPool == this) {
                     itemToReturn.Reset();
                     m_freeItems.Push(specificItem);
+                    if(m_recyclableItems.Contains(specificItem)) {
+                        int queued = m_recyclableItems.Count;
+                        for(int i = 0 ; i < queued ; i++) {
+                            T queuedItem = m_recyclableItems.Dequeue();
+                            if(!ReferenceEquals(queuedItem, specificItem)) {
+                                m_recyclableItems.Enqueue(queuedItem);
+                            }
+                        }
+                    }
                 } else {
                     Debug.LogWarningFormat("the owner of this item {0} doesn't match the name of this pool {1}. I'm returning it to the right pool.", itemToReturn.OwnerPool.m_name, m_name);
                     itemToReturn.OwnerPool.ReturnToPool(itemToReturn);
