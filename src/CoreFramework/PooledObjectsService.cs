@@ -137,6 +137,9 @@ namespace CoreFramework {
             var pool = m_poolsDictionary[pageID][objectID];
             var pooledObject = pool.GetItem();
 
+            if(rotation.Equals(new Quaternion())) {
+                rotation = Quaternion.identity;
+            }
             pooledObject.Spawn(position, rotation);
             return pooledObject;
         }
