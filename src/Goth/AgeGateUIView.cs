@@ -99,7 +99,7 @@ namespace Goth
             {
                 m_scrollRect.StopMovement();
                 m_scrollRect.verticalNormalizedPosition = k_startAgeScrollPosition;
-                currentAge = 199;
+                currentAge = k_minClampIndex;
                 m_firstLaunchResetComplete = true;
                 wasDraggedFast = true;
             }
