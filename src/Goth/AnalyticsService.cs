@@ -84,8 +84,9 @@ namespace Goth
 					}					
 				}
 
-				// The common balance parameters are not refreshed here, so values from the last
-				// UpdateCommonParams call are used.
+				// Refreshes balances and progress before the payload is built, so the transaction
+				// carries current values.
+				UpdateCommonParams ();
 				eventParams.AddDictionary(ConstructEventParams ("transaction"));
 
 				LogEventInternal ("transaction", eventParams);
