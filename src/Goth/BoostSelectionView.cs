@@ -88,7 +88,7 @@ namespace Goth
             }
 
             // Regenerate our selected boosts
-            m_selectedBoosts = new List<BoostType>();
+            m_selectedBoosts = new List<BoostType>(playerSelectedBoosts);
 
             // Generate the ui elements
             foreach (var boostData in boostDatas)
