@@ -117,6 +117,7 @@ namespace Goth
         {
             TweenUtils.Stop(m_sequenceVFXExpire, false);
             m_transformVFX.localScale = m_originalScale;
+            m_imageVignette.gameObject.SetActive(true);
         }
 
         public void SetActive(bool state)
@@ -127,6 +128,10 @@ namespace Goth
 
                 // The magnet sound names are used here for the coin multiplier as well.
                 m_audioService.Play2DSound("MagnetCollect");
+                if (m_loopingAudio != null)
+                {
+                    m_loopingAudio.Stop();
+                }
                 m_loopingAudio = m_audioService.Play2DSound("MagnetActiveLoop");
 
                 // Removing before adding keeps exactly one subscription when SetActive(true) is
