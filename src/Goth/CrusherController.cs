@@ -107,6 +107,12 @@ namespace Goth
             if (m_fsm.IsInState(CrusherFSMDescriptor.State.Idle))
                 return;
 
+            if (m_audioMoving != null)
+            {
+                m_audioMoving.Stop();
+                m_audioMoving = null;
+            }
+
             m_view.Reset();
             m_fsm.ExecuteAction(CrusherFSMDescriptor.Action.Reset);
         }
