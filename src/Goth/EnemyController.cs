@@ -62,8 +62,11 @@ namespace Goth
             base.OnDeath(causeOfDeath);
 
             // deactivate the damage on touch.
-            m_damageOnTouch.enabled = false;
-            m_damageOnTouch.OnStartTouch -= OnStartTouch;
+            if (m_damageOnTouch != null)
+            {
+                m_damageOnTouch.enabled = false;
+                m_damageOnTouch.OnStartTouch -= OnStartTouch;
+            }
             if (m_stompable != null)
             {
                 m_stompable.enabled = false;
@@ -149,8 +152,8 @@ namespace Goth
             if (m_damageOnTouch != null)
             {
                 m_damageOnTouch.enabled = true;
-                // Re-subscribes the handler removed on death or stomp. The OnDeath path calls
-                // m_damageOnTouch unconditionally, so that component is expected on this path.
+                // Re-subscribes the handler removed on death or stomp. The OnDeath path also
+                // checks m_damageOnTouch first, so that component may be absent.
                 m_damageOnTouch.OnStartTouch += OnStartTouch;
             }
             if (m_stompable != null)
