@@ -100,6 +100,8 @@ namespace Goth {
                     m_currentSpawned[i].m_controller.m_character.Reset();
                     MoveEnemyToSpawn(m_currentSpawned[i].m_gameObject.transform);
                 }
+                // OnScreen spawners spawn their first enemy again straight away, as in Initialise.
+                OnTriggered();
             }
         }
 
