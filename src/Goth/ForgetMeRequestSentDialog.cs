@@ -44,7 +44,7 @@ namespace Goth
             {
                 // Only the "support" link id opens anything; other ids and a null result are
                 // ignored.
-                Application.OpenURL("mailto://" + "support@publisher.example");
+                Application.OpenURL("mailto:" + "support@publisher.example");
             }
         }
 
