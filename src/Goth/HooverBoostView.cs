@@ -18,6 +18,8 @@ namespace Goth
             if (m_audioService == null)
             {
                 m_audioService = GlobalDirector.Service<CoreFramework.AudioService>() as GothAudioService;
+                m_audioService.OnAudioPaused += OnAudioPaused;
+                m_audioService.OnAudioResume += OnAudioResume;
             }
 
             if (m_notificationService == null)
