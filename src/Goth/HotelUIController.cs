@@ -337,6 +337,7 @@ namespace Goth
             // The previous sequence is stopped before new tweens are appended, so only one fade
             // drives the canvas group at a time.
             TweenUtils.Stop(m_sequenceRoomVignette);
+            m_sequenceRoomVignette = null;
 
             if (m_sequenceRoomVignette == null)
             {
@@ -355,6 +356,7 @@ namespace Goth
             m_roomVignetteCanvasGroup.alpha = 1.0f;
 
             TweenUtils.Stop(m_sequenceRoomVignette);
+            m_sequenceRoomVignette = null;
 
             if (m_sequenceRoomVignette == null)
             {
@@ -402,6 +404,7 @@ namespace Goth
         public void TriggerHotelVignetteFade(bool active)
         {
             TweenUtils.Stop(m_sequenceHotelVignette);
+            m_sequenceHotelVignette = null;
 
             if (m_sequenceHotelVignette == null)
             {
