@@ -96,18 +96,18 @@ namespace Goth
 
         /// <summary>
         /// Material lists are indexed by zone number; a zone above the list count falls back to
-        /// index 0. A zone equal to the count would still index past the end.
+        /// index 0. A zone equal to the count also falls back to index 0.
         /// </summary>
         public void Refresh(int zoneNumber)
         {
             // Swap the background and platform materials for the new zone
-            int idleIndex = m_materialsBackground.Count < zoneNumber ? 0 : zoneNumber;
+            int idleIndex = m_materialsBackground.Count <= zoneNumber ? 0 : zoneNumber;
             foreach(var background in m_meshesBackground)
             {
                 background.material = m_materialsBackground[idleIndex];
             }
 
-            idleIndex = m_materialsPlatforms.Count < zoneNumber ? 0 : zoneNumber;
+            idleIndex = m_materialsPlatforms.Count <= zoneNumber ? 0 : zoneNumber;
             m_meshPlatforms.material = m_materialsPlatforms[idleIndex];
 
             // Refresh the door selection
