@@ -229,8 +229,8 @@ namespace Goth
 
 		void TriggerWaitForInput(Notification notification)
 		{
-			// Only one input target is held at a time, and it is never reset inside this class, so
-			// a later request is refused while one is set.
+			// Only one input target is held at a time, and it is reset once the target is pressed,
+			// so a later request is refused only while one is still set.
 			if (m_targetInputObject != null)
 			{
 				Debug.LogError("Already waiting for input from a target object");
@@ -339,10 +339,11 @@ namespace Goth
 			else
 			{
 				highlightData.m_addedNewCanvas = false;
-				// An existing canvas keeps its own settings, which are saved so they can be
-				// restored later.
+				// An existing canvas has its settings saved so they can be restored later, then
+				// overrides sorting like a new one.
 				highlightData.m_didOverrideSorting = canvas.overrideSorting;
 				highlightData.m_defaultSortingOrder = canvas.sortingOrder;
+				canvas.overrideSorting = true;
 			}
 
 			canvas.sortingOrder = k_targetUISortingOrder;
@@ -496,6 +497,8 @@ namespace Goth
 				{
 					clickHandler.OnPointerClick(eventData);
 				}
+
+				m_targetInputObject = null;
 			}
 		}
 
