@@ -39,8 +39,8 @@ namespace Goth
 
         protected override void OnSpawned()
         {
-            // Adds a handler on every spawn and never removes it here, so it may return to the
-            // pool more than once.
+            // Replaces any earlier handler so completion returns the item to the pool only once.
+            m_particleMonitor.OnComplete -= ReturnToPool;
             m_particleMonitor.OnComplete += ReturnToPool;
             Play();
         }
