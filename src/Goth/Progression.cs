@@ -51,6 +51,7 @@ namespace Goth
       l_json[k_keyTotalStars] = m_totalStars;
       l_json[k_keyUserLevel] = m_userLevel;
       l_json[k_keyLastPlayedLevel] = m_lastPlayedLevel;
+      l_json[k_keyLastEnteredLevel] = m_lastEnteredLevel;
       l_json[k_keyCurrentPlayerType] = m_selectedPlayerType;
       l_json[k_keySwitchBackPlayerType] = m_switchBackPlayerType;
       l_json[k_keyLastBoost] = JsonWrapper.SerializeListOfTypes(m_lastSelectedBoosts);
