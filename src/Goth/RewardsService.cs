@@ -47,9 +47,9 @@ namespace Goth
 			// If there is a current animation pass for this item, cancel it. We dont want to collide with wrong animation pass
 			if (m_rewardSequences.ContainsKey(item))
 			{
-				// Stopping without completing leaves tweens where they are, so items from the
-				// cancelled pass are not returned to the pool by their OnComplete callback.
-				m_rewardSequences[item].Stop(false);
+				// Stopping with completion runs each tween's OnComplete callback, so items from the
+				// cancelled pass are returned to the pool.
+				m_rewardSequences[item].Stop(true);
 			}
 			// Play sound effect
 			if (item == LootBoxData.LootBoxItem.Energy || item == LootBoxData.LootBoxItem.InfiniteEnergy)
@@ -66,7 +66,7 @@ namespace Goth
 			string poolKey = item.ToString();
 			Vector3 targetLocation = Vector3.zero;
 			// Energy and boosts fly to the top-left corner, currencies to the top-right; any other
-			// item logs an error and flies to the origin.
+			// item logs an error and spawns nothing.
 			switch (item)
 			{
 				case LootBoxData.LootBoxItem.Energy:
@@ -84,7 +84,7 @@ namespace Goth
 				default:
 					Debug.LogError("Unhandled item type: " + poolKey);
 					targetLocation = Vector3.zero;
-					break;
+					return;
 			}
 			Camera mainCam = Camera.main;
 			// Viewport coordinates run 0 to 1, so the offset below places the burst near the
@@ -154,7 +154,7 @@ namespace Goth
 		{
 			foreach(KeyValuePair<LootBoxData.LootBoxItem, Sequence> pair in m_rewardSequences)
 			{
-				pair.Value.Stop(false);
+				pair.Value.Stop(true);
 			}
 			m_rewardSequences.Clear();
 		}
