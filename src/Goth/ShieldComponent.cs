@@ -93,6 +93,7 @@ namespace Goth
                 }
                 else
                 {
+                    TweenUtils.Stop(m_sequence, false);
                     gameObject.SetActive(true);
                     m_particleBurst.Play();
 
