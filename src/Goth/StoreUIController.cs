@@ -384,8 +384,8 @@ namespace Goth
                     }
                     else
                     {
-                        // With no unseen starter pack, only the first Pack in load order is shown.
-                        if (!addedIAP)
+                        // With no unseen starter pack, only the first other Pack in load order is shown.
+                        if (!addedIAP && !isStarterPack)
                         {
                             addedIAP = true;
                             iapData.Add(iap);
@@ -398,14 +398,14 @@ namespace Goth
                     //We can only buy a character if we dont already have them
                     foreach (var kvp in iap.m_contents)
                     {
-                        // For each character in the bundle that the player does not own, the offer
-                        // is added once. A bundle with two unowned characters therefore shows
-                        // twice.
+                        // The offer is added once if the bundle holds any character the player
+                        // does not own.
                         var name = IAPData.IAPTypeToPlayer(kvp.Key).ToString();
 
                         if (m_bankService.GetAccount("DefaultPlayerBank").GetBalance(name) == 0)
                         {
                             iapData.Add(iap);
+                            break;
                         }
                     }
                 }
