@@ -91,6 +91,7 @@ namespace Goth
             // called again. A one-off switch becomes usable again.
             if (m_active)
             {
+                m_currentTimer = 0;
                 ToggleActive();
                 TriggerOnCamera();
                 TriggerOnJump();
