@@ -82,6 +82,10 @@ namespace Goth
 
         void OnDestroy()
         {
+            if (gm != null)
+            {
+                gm.DialogPushedEvent -= OnDialogPushed;
+            }
             PauseScreenView.OnPauseClicked -= OnPauseClicked;
             m_notificationService.RemoveObserver(GothNotifications.k_playerKilled, OnDeathScreenShown);
             m_backButtonService.OnBackButtonPressed -= OnBackButtonPressed;
@@ -105,6 +109,10 @@ namespace Goth
 
         private void OnBackButtonPressed()
         {
+            if (!IsVisible)
+            {
+                return;
+            }
             gm.DismissDialog(this);
             // Callback from the latest SetupToolTipDialog call; null if none was given.
             _onToolTipDismissed?.Invoke();
