@@ -112,6 +112,11 @@ namespace Goth
             {
                 m_notificationService.RemoveObserver(OnDebugMenuToggled);
             }
+
+            if (m_bankAccount != null)
+            {
+                m_bankAccount.RemoveCurrencyListener("PhlegmBall", OnAmmoAmountChanged);
+            }
         }
 
         //-------------------------------------------------------------------
