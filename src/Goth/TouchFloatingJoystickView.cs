@@ -45,9 +45,9 @@ namespace Goth
             Vector2 neutralOffset = new Vector2((m_rectTransform.rect.width - neutralWidth) / 2.0f, (m_rectTransform.rect.height - neutralHeight) / 2.0f);
             origin += neutralOffset;
 
-            // The x and y passed here add half the width and height to the origin, so this Rect is
-            // offset by half its size from the inset area worked out above.
-            m_neutralRect = new Rect(origin.x + (neutralWidth * 0.5f), origin.y + (neutralHeight * 0.5f), neutralWidth, neutralHeight);
+            // The x and y passed here are the inset origin, so this Rect covers the inset area
+            // worked out above.
+            m_neutralRect = new Rect(origin.x, origin.y, neutralWidth, neutralHeight);
 
             // m_joystickBack is dereferenced here before its null check below, so it must be
             // assigned.
@@ -87,7 +87,8 @@ namespace Goth
 
             // The base follows the finger only while the touch is inside the neutral rect; outside
             // it the base stays put and the knob is clamped.
-            if(m_neutralRect.Contains(eventData.position))
+            Vector2 localPoint;
+            if(RectTransformUtility.ScreenPointToLocalPointInRectangle(m_rectTransform, eventData.position, eventData.pressEventCamera, out localPoint) && m_neutralRect.Contains(localPoint))
             {
                 Vector2 direction = _newTargetPosition - _neutralPosition;
 
@@ -101,6 +102,7 @@ namespace Goth
             }
 
             m_backingPosition.Set(_neutralPosition.x, _neutralPosition.y, _initialZPosition);
+            m_joystickBack.transform.position = m_backingPosition;
             // From here _newTargetPosition is the offset from the base, at most MaxRange long, not
             // a screen position.
             _newTargetPosition = Vector2.ClampMagnitude(_newTargetPosition - _neutralPosition, MaxRange);

@@ -88,6 +88,8 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public InputButton button { get; set; }
+        /// <summary>The camera of the press; null for an overlay canvas.</summary>
+        public Camera pressEventCamera { get; set; }
 
         public override string ToString()
         {
