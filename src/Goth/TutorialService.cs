@@ -40,10 +40,10 @@ namespace Goth
             m_hotelDataService = GlobalDirector.Service<HotelDataService>();
             m_progressionService = GlobalDirector.Service<ProgressionService>();
 
-            // The decor observer is only needed until "TutorialHotel4" has been encountered. Once
+            // The decor observer is only needed until "TutorialHotel6" has been encountered. Once
             // it has, later launches never subscribe, so OnNewDecorAdded cannot start tutorials 4
             // to 6 from decor events.
-            bool thirdTutorialEncountered = m_encounterService.IsEncountered("TutorialHotel4");
+            bool thirdTutorialEncountered = m_encounterService.IsEncountered("TutorialHotel6");
             if (thirdTutorialEncountered == false)
             {
                 m_notificationService.AddObserver(GothNotifications.k_tutorialNewDecorAdded, OnNewDecorAdded);
