@@ -54,6 +54,8 @@ namespace Goth
             m_hitParticle = hitParticle;
 
             m_audioService = GlobalDirector.Service<AudioService>() as GothAudioService;
+            m_audioService.OnAudioPaused += OnAudioPaused;
+            m_audioService.OnAudioResume += OnAudioResume;
             m_pooledObjectsService = GlobalDirector.Service<PooledObjectsService>();
             m_notificationService = GlobalDirector.Service<NotificationService>();
 

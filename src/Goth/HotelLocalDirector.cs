@@ -29,6 +29,8 @@ namespace Goth
 
 			// Cast to GothAudioService so the Goth audio bank and sound types can be used.
 			m_audioService = GlobalDirector.Service<AudioService>() as GothAudioService;
+			m_audioService.OnAudioPaused += OnAudioPaused;
+			m_audioService.OnAudioResume += OnAudioResume;
 			m_audioService.LoadAudioBank(AudioKeys.AudioBanks.k_hotelDecoration);
 			m_musicTrack = m_audioService.Play2DSound(AudioKeys.Music.k_hotelLobbyMusic, (int)AudioChannels.Music);
 

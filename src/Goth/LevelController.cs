@@ -106,6 +106,8 @@ namespace Goth
             m_energyService = GlobalDirector.Service<EnergyService>() as GothEnergyService;
             m_analyticsService = GlobalDirector.Service<AnalyticsService>();
             m_audioService = GlobalDirector.Service<AudioService>() as GothAudioService;
+            m_audioService.OnAudioPaused += OnAudioPaused;
+            m_audioService.OnAudioResume += OnAudioResumed;
             m_audioService.LoadAudioBank( m_levelData.m_audioBankName );
             m_adsService = GlobalDirector.Service<AdsService>();
             m_encounterService = GlobalDirector.Service<FirstEncounterService>();
@@ -250,8 +252,8 @@ namespace Goth
 
             if ( m_audioService != null )
             {
-                // The bank loaded in the constructor is unloaded here; the pause and resume
-                // handlers are removed even though nothing shown adds them.
+                // The bank loaded in the constructor is unloaded here, and the pause and resume
+                // handlers added there are removed.
                 m_audioService.UnloadAudioBank(m_levelData.m_audioBankName);
 
                 m_audioService.OnAudioPaused -= OnAudioPaused;

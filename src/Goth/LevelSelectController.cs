@@ -187,6 +187,8 @@ namespace Goth
             m_rateService = GlobalDirector.Service<RateService>();
             m_sceneService = GlobalDirector.Service<SceneService>() as GothSceneService;
             m_audioService = GlobalDirector.Service<AudioService>() as GothAudioService;
+            m_audioService.OnAudioPaused += OnAudioPaused;
+            m_audioService.OnAudioResume += OnAudioResumed;
             m_adsService = GlobalDirector.Service<AdsService>();
             m_notificationService = GlobalDirector.Service<NotificationService>();
             m_tutorialService = GlobalDirector.Service<TutorialService>();

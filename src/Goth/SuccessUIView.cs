@@ -158,6 +158,8 @@ namespace Goth
                 {
                     // find the audio service from the locator
                     m_audioServiceInstance = GlobalDirector.Service<AudioService>() as GothAudioService;
+                    m_audioServiceInstance.OnAudioPaused += OnAudioPaused;
+                    m_audioServiceInstance.OnAudioResume += OnAudioResume;
                 }
                 return m_audioServiceInstance;
             }
@@ -198,8 +200,7 @@ namespace Goth
         private void OnDestroy()
         {
             GlobalDirector.Service<BackButtonService>().OnBackButtonPressed -= OnBackButtonPressed;
-            // The pause and resume handlers are unsubscribed here, but they are never subscribed
-            // in this class, so these lines only do anything if something else adds them.
+            // The pause and resume handlers added when the audio service was first looked up.
             if (m_audioServiceInstance != null)
             {
                 m_audioServiceInstance.OnAudioPaused -= OnAudioPaused;

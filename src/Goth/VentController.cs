@@ -68,6 +68,8 @@ namespace Goth
             m_notificationService = GlobalDirector.Service<NotificationService>();
             // Observer is removed in OnEntityDispose.
             m_notificationService.AddObserver(GothNotifications.k_completedLevel, OnLevelCompleted);
+            m_audioService.OnAudioPaused += OnAudioPaused;
+            m_audioService.OnAudioResume += OnAudioResumed;
 
             m_fsm = new FSM<VentFSMDescriptor>();
             m_fsm.AddStateBinding(VentFSMDescriptor.State.Inactive, StartInactiveState, UpdateInactiveState, null);
