@@ -64,6 +64,14 @@ namespace Goth
                 m_energyRefreshText.font = cyrillianFont;
             }
         }
+
+        private void OnDestroy()
+        {
+            if (m_bankAccount != null)
+            {
+                m_bankAccount.RemoveCurrencyListener("Energy", OnCurrencyAmountChanged);
+            }
+        }
         
         private void Update()
         {

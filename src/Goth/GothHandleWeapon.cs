@@ -49,6 +49,11 @@ namespace Goth
       {
         m_healthComponent.OnRevive -= OnPlayerRevived;
       }
+
+      if (m_bankAccount != null)
+      {
+        m_bankAccount.RemoveCurrencyListener("PhlegmBall", OnAmmoCountChanged);
+      }
     }
 
     protected override void Initialization()
