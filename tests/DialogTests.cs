@@ -3,13 +3,14 @@ using System.Linq;
 using CoreFramework;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Goth.Tests
 {
     /// <summary>
-    /// The title's back button and music, consent and privacy, settings and restore: dialogs
-    /// opened and closed by their buttons, the back key and their animation events.
+    /// The splash's age gate, the title's back button and music, consent and privacy, settings and
+    /// restore: dialogs opened and closed by their buttons, the back key and their animation events.
     /// </summary>
     public sealed class DialogTests
     {
@@ -105,6 +106,27 @@ namespace Goth.Tests
             StoreHotelTests.Hidden(host, result);
             Assert.True(host.RunUntil(() => Object.FindObjectOfType<LoadingDialog>() == null));
             Assert.True(settings.IsRevealed());
+            Assert.Empty(host.m_errors);
+        }
+
+        [Fact]
+        public void TheSplashsAgeGateTakesTheAgeItOpensOn()
+        {
+            GameHost host = GameHost.Boot();
+            // The Splash scene's part: its director, and its view with the age gate's scroll list.
+            GameObject gate = new GameObject("AgeGate");
+            ScrollRect scroll = gate.AddComponent<ScrollRect>();
+            AgeGateUIView ageGate = GameHost.AddSceneComponent<AgeGateUIView>(gate, ("m_textAges", gate.AddComponent<TextMeshProUGUI>()),
+                ("m_scrollRect", scroll), ("m_scrollView", GameHost.AddSceneComponent<GothScrollView>(gate, ("m_scrollRect", scroll))));
+            GameHost.AddSceneComponent<SplashSceneView>(new GameObject("SplashSceneView"), ("m_ageGateView", ageGate));
+            new GameObject("SplashLocalDirector").AddComponent<SplashLocalDirector>();
+
+            Assert.True(host.RunUntil(() => gate.activeSelf));
+            host.Frames(2);
+            ageGate.TriggerConfirm();
+            Assert.True(GameHost.Service<FirstEncounterService>().IsEncountered("AgeGate"));
+            Assert.Equal(System.DateTime.UtcNow.Year - 4, ((GothSettingsService)GameHost.Service<SettingsService>()).m_yearOfBirth);
+            Assert.False(gate.activeSelf);
             Assert.Empty(host.m_errors);
         }
 

@@ -192,8 +192,12 @@ namespace Goth.Tests
             notifications.PostNotification(k_id, this, new Dictionary<string, object> { { "Level", 4 } });
             notifications.RemoveObserver(k_id, always);
             notifications.PostNotification(k_id, this, new Dictionary<string, object> { { "Level", 5 } });
+            // An observer added mid-post, as the tutorial's ready handlers do, hears the next post.
+            notifications.AddObserver(k_id, n => notifications.AddObserver(k_id, m => heard.Add("added")));
+            notifications.PostNotification(k_id);
+            notifications.PostNotification(k_id);
 
-            Assert.Equal(new[] { "once", "always 3", "always 4" }, heard);
+            Assert.Equal(new[] { "once", "always 3", "always 4", "added" }, heard);
             Assert.Empty(host.m_errors);
         }
 

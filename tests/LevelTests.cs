@@ -228,6 +228,22 @@ namespace Goth.Tests
         }
 
         [Fact]
+        public void TheJumpAndPhlegmballTutorialsOfOneSessionEachWaitForTheirButtonsTap()
+        {
+            GameHost host = Boot();
+            Play(host, 1, 2, PlayerType.Mavis);
+            EnterTutorialVolume();
+            TapThroughToTheButton(host, "JumpButton");
+            Assert.True(host.RunUntil(() => GameHost.Service<FirstEncounterService>().IsEncountered("TutorialJump")));
+
+            // Later in the session a second tutorial waits for a tap, as its volume starts it.
+            GameHost.Service<TutorialService>().TriggerTutorial("TutorialPhlegmball");
+            TapThroughToTheButton(host, "ShootButton");
+            Assert.True(host.RunUntil(() => GameHost.Service<FirstEncounterService>().IsEncountered("TutorialPhlegmball")));
+            Assert.Empty(host.m_errors);
+        }
+
+        [Fact]
         public void TheWinCeremonyTestSceneShowsTheDevelopmentLevelsCeremony()
         {
             GameHost host = Boot();
@@ -363,6 +379,16 @@ namespace Goth.Tests
         private static void EnterTutorialVolume()
         {
             Engine.SendTriggerEnter2D(Object.FindObjectOfType<TutorialTriggerVolume>().GetComponent<Collider2D>(), LevelManager.Instance.Player.GetComponent<Collider2D>());
+        }
+
+        /// <summary>The tutorial's lines are tapped through, then its highlighted button through the overlay.</summary>
+        private static void TapThroughToTheButton(GameHost host, string button)
+        {
+            host.TapThroughCharacterDialogs();
+            RectTransform target = (RectTransform)GameObject.Find(button).transform;
+            ObjectHighlightInputCapture overlay = Object.FindObjectOfType<ObjectHighlightInputCapture>();
+            overlay.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(target.position.x, target.position.y) });
+            host.TapThroughCharacterDialogs();
         }
 
         /// <summary>

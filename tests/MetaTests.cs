@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 
 using CoreFramework;
+using CoreFramework.Json;
 using MoreMountains.CorgiEngine;
 using TabTale.Plugins.PSDK;
 using UnityEngine;
@@ -73,6 +74,14 @@ namespace Goth.Tests
             PsdkTestControls.SetShouldShowRateUs(true);
             RateService rate = GameHost.Service<RateService>();
             Assert.True(rate.ShouldShowRateUs());
+
+            // Not while a tutorial's last command is still running.
+            var commands = GameHost.Service<CommandProcessingService<TutorialCommandProcessor>>();
+            commands.QueueCommands(JsonWrapper.Parse("[{\"Type\":\"Wait\",\"Parameters\":{\"Delay\":1.0}}]").AsListOfSerializables<Command>());
+            host.Frames(1);
+            rate.TryShowRateUs();
+            Assert.True(rate.ShouldShowRateUs());
+            Assert.True(host.RunUntil(() => !commands.IsCommandBeingProcessed()));
 
             // The map asks, then shows it; the dialog's "later" closes it.
             rate.TryShowRateUs();

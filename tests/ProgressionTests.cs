@@ -77,6 +77,8 @@ namespace Goth.Tests
             Assert.Equal(4, GameHost.Service<BankService>().GetBalance("Energy"));
             Assert.True(GameHost.Service<EnergyService>().Regenerating);
             Assert.InRange(GameHost.Service<EnergyService>().GetNextRefreshTime().TotalSeconds, 700, 800);
+            // The level last entered, where the map opens, is kept too.
+            Assert.Equal(5, progression.ProgressionData.m_lastEnteredLevel);
         }
 
         [Fact]
