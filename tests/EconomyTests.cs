@@ -7,7 +7,7 @@ using Xunit;
 namespace Goth.Tests
 {
     /// <summary>
-    /// Jobs 3 and 7 of issue 8: energy and loot boxes (revives and boosts: LevelTests; the loot
+    /// Energy and loot boxes (revives and boosts: LevelTests; the loot
     /// box store opening the boxes: MapTests).
     /// </summary>
     public sealed class EconomyTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace Goth.Tests
 {
     /// <summary>
-    /// The framework's jobs (issues 2 and 3), each run on GothGlobalDirector as the game boots it.
+    /// The framework's jobs, each run on GothGlobalDirector as the game boots it.
     /// </summary>
     public sealed class FrameworkTests
     {

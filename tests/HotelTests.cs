@@ -12,7 +12,7 @@ using Xunit;
 namespace Goth.Tests
 {
     /// <summary>
-    /// Issue 13, job 5: the Hotel scene from its director, driven through its views.
+    /// The Hotel scene from its director, driven through its views.
     /// </summary>
     public sealed class HotelTests
     {

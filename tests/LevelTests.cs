@@ -10,9 +10,9 @@ using Xunit;
 namespace Goth.Tests
 {
     /// <summary>
-    /// Issue 12: the Level scene, from the map's Play to boost selection, success, death and
-    /// revive, failure and pause, driven through LevelLocalDirector, LevelController and the level
-    /// views; with the revive notification and the energy ad's retry of issue 14.
+    /// The Level scene, from the map's Play to boost selection, success, death and revive, failure
+    /// and pause, driven through LevelLocalDirector, LevelController and the level views; with the
+    /// revive notification and the energy ad's retry.
     /// </summary>
     public sealed class LevelTests
     {

@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 namespace Goth.Tests
 {
     /// <summary>
-    /// Issue 13, the map: the level-select map opens from a switch to its scene and its jobs run
+    /// The map: the level-select map opens from a switch to its scene and its jobs run
     /// from its views (zones, doors and Play, out of energy, characters, the loot-box store).
     /// </summary>
     public sealed class MapTests

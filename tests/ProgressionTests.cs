@@ -8,9 +8,8 @@ using Xunit;
 namespace Goth.Tests
 {
     /// <summary>
-    /// Jobs 1 and 2 of issue 8: saves surviving a restart, completing a level, each level played
-    /// through the Level scene as LevelTests plays it (job 5, characters, is driven from the map:
-    /// MapTests).
+    /// Saves surviving a restart, completing a level, each level played through the Level scene
+    /// as LevelTests plays it (characters are driven from the map: MapTests).
     /// </summary>
     public sealed class ProgressionTests
     {
