@@ -43,8 +43,8 @@ namespace Goth
             // The decor observer is only needed until "TutorialHotel6" has been encountered. Once
             // it has, later launches never subscribe, so OnNewDecorAdded cannot start tutorials 4
             // to 6 from decor events.
-            bool thirdTutorialEncountered = m_encounterService.IsEncountered("TutorialHotel6");
-            if (thirdTutorialEncountered == false)
+            bool sixthTutorialEncountered = m_encounterService.IsEncountered("TutorialHotel6");
+            if (sixthTutorialEncountered == false)
             {
                 m_notificationService.AddObserver(GothNotifications.k_tutorialNewDecorAdded, OnNewDecorAdded);
             }
