@@ -264,7 +264,7 @@ namespace Goth.Tests
 
             // Music toggled off in the settings dialog (channel 2) before the map's music starts.
             audio.LoadAudioBank("LevelSelect");
-            audio.MuteChannel(2);
+            audio.MuteChannel((int)AudioChannels.Music);
             AudioAdapter music = audio.Play2DSound("SagaMapMusic");
             host.Frames(2);
             Assert.True(music.IsPlaying());
@@ -277,7 +277,7 @@ namespace Goth.Tests
             Assert.Equal(0f, source.volume);
             audio.UnmuteChannel((int)AudioChannels.Music);
             Assert.Equal(0.8f * 0.6f, source.volume, 3);
-            audio.MuteChannel(2);
+            audio.MuteChannel((int)AudioChannels.Music);
             Assert.Equal(0f, source.volume);
 
             // Unloading the bank stops its sounds and forgets them.

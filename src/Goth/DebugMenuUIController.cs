@@ -114,7 +114,7 @@ namespace Goth
             // Unpause comes before the restart notification, and the menu hides itself directly
             // rather than through ToggleMenu.
             m_pauseService.Unpause();
-            m_notificationService.PostNotification(2);
+            m_notificationService.PostNotification(GothNotifications.k_restartLevel);
             gameObject.SetActive(false);
         }
 
@@ -124,7 +124,7 @@ namespace Goth
             // game is unpaused.
             ToggleMenu();
             NotificationService notificationService = GlobalDirector.Service<NotificationService>();
-            notificationService.PostNotification(1);
+            notificationService.PostNotification(GothNotifications.k_completedLevel);
             m_pauseService.Unpause();
         }
 

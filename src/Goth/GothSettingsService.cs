@@ -21,11 +21,9 @@ namespace Goth
 		private const string k_keyDebugToolsEnabled = "DebugToolsEnabled";
 
 		/// <summary>
-		/// Notification id and audio channel numbers must match those used by the listeners and the
-		/// audio setup.
+		/// Audio channel numbers must match those used by the audio setup.
 		/// </summary>
-		private const int k_notifyDebugToolsChanged = 17;
-		private const int k_musicChannel = 2;
+		private const int k_musicChannel = (int)AudioChannels.Music;
 		private const int k_sfxChannels = 29;
 
 
@@ -95,7 +93,7 @@ namespace Goth
 			m_debugToolsEnabled = !m_debugToolsEnabled;
 			AudioService audioService = GlobalDirector.Service<AudioService>();
 			audioService.Play2DSound("PremiumCurrency");
-			m_notificationService.PostNotification(k_notifyDebugToolsChanged);
+			m_notificationService.PostNotification(GothNotifications.k_debugMenuToggled);
 			Save(false);
 		}
 

@@ -85,7 +85,7 @@ namespace Goth
 
         protected override void StartReadyState()
         {
-            m_notificationService.PostNotification(13);
+            m_notificationService.PostNotification(GothNotifications.k_weaponReload);
         }
 
         protected override void StartFiredState()

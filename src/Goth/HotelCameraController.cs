@@ -218,7 +218,7 @@ namespace Goth
 
             callback.SafeInvoke();
             
-            m_notificationService.PostNotification(1003);
+            m_notificationService.PostNotification(GothNotifications.k_tutorialHotelIntroCompleted);
         }
 
         IEnumerator IntroCeremonyTutorialBase(int tutorialID, HotelRoomView firstRoom, System.Action callback = null)
@@ -233,7 +233,7 @@ namespace Goth
             // Posts mid-glide, before the room is reached.
             yield return new WaitForSeconds(1.2f);
 
-            m_notificationService.PostNotification(1004);
+            m_notificationService.PostNotification(GothNotifications.k_tutorialHighlightHotelRoomOne);
 
             yield return new WaitUntil(() => !m_moving);
 

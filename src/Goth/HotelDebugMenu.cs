@@ -77,11 +77,11 @@ namespace Goth
             m_currencyUIPremium.Initialise(0);
 
             GothSettingsService settingsService = GlobalDirector.Service<GothSettingsService>();
-            // The open button only appears while debug tools are enabled. Notification 17
-            // re-checks this when the setting changes.
+            // The open button only appears while debug tools are enabled, and is re-checked when
+            // the setting changes.
             m_openMenuButtonObject.SetActive(settingsService.m_debugToolsEnabled);
 
-            m_notificationService.AddObserver(17, OnDebugMenuToggled);
+            m_notificationService.AddObserver(GothNotifications.k_debugMenuToggled, OnDebugMenuToggled);
         }
 
         public void OpenDebugMenu()

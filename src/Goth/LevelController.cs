@@ -447,7 +447,7 @@ namespace Goth
                 ShowCharacterInfoToolTip();
             }
             
-            m_audioService.StopChannel(2);
+            m_audioService.StopChannel((int)AudioChannels.Music);
 
             m_currentMusic = m_audioService.Play2DSound( "GameplayMusic", 0 );
 

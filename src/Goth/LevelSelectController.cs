@@ -197,8 +197,8 @@ namespace Goth
             m_musicTrack = m_audioService.Play2DSound("SagaMapMusic");
 
             m_uiController = uiController;
-            // Notification 1017 re-enables the hotel button. It is removed again on dispose.
-            m_notificationService.AddObserver(1017, TriggerEnableHotelButton);
+            // Re-enables the hotel button. It is removed again on dispose.
+            m_notificationService.AddObserver(GothNotifications.k_tutorialEnableHotelButton, TriggerEnableHotelButton);
 
 
             // Every state's enter and exit callbacks are bound here. The three ceremony states
@@ -255,7 +255,7 @@ namespace Goth
             // Any temporary player-type switch made for a single run is undone when the hub loads.
             m_progressionService.SwitchBackPlayerType();
 
-            m_notificationService.AddObserver(1023, OnTutorialSceneChanged);
+            m_notificationService.AddObserver(GothNotifications.k_sceneChanged, OnTutorialSceneChanged);
         }
 
         /// <summary>
@@ -621,9 +621,9 @@ namespace Goth
                     }
                     else
                     {
-                        // Locked next zone: the tutorial runs, and notification 1022 later calls
-                        // TriggerExitZoneLocked, which removes its own observer.
-                        m_notificationService.AddObserver(1022, TriggerExitZoneLocked);
+                        // Locked next zone: the tutorial runs, and its exit-zone-locked notification
+                        // later calls TriggerExitZoneLocked, which removes its own observer.
+                        m_notificationService.AddObserver(GothNotifications.k_tutorialExitZoneLocked, TriggerExitZoneLocked);
                         m_tutorialService.TriggerTutorial("TutorialZoneLocked");
                     }
                 }
@@ -648,9 +648,8 @@ namespace Goth
                         {"NewScene", "Hotel" }
                     };
 
-                    // Notification 1002 is posted in the new scene's loaded callback, carrying the
-                    // scene name.
-                    m_notificationService.PostNotification(1002, null, notificationData);
+                    // Posted in the new scene's loaded callback, carrying the scene name.
+                    m_notificationService.PostNotification(GothNotifications.k_tutorialSceneChanged, null, notificationData);
                 }, allowSameScene: false);
             }
         }
@@ -825,7 +824,7 @@ namespace Goth
             LevelInfoUIView.OnLevelInfoOpened -= HideBanners;
             LevelInfoUIView.OnLevelInfoClosed -= ShowBannersIfNoDialogsAreOpen;
 
-            m_notificationService.RemoveObserver(1023, OnTutorialSceneChanged);
+            m_notificationService.RemoveObserver(GothNotifications.k_sceneChanged, OnTutorialSceneChanged);
 
             base.OnEntityDispose();
         }
@@ -1450,7 +1449,7 @@ namespace Goth
             bool nextZoneUnlocked = m_progressionService.IsZoneUnlocked(m_targetZone + 1);
             if (!nextZoneUnlocked)
             {
-                m_notificationService.AddObserver(1022, TriggerExitZoneLocked);
+                m_notificationService.AddObserver(GothNotifications.k_tutorialExitZoneLocked, TriggerExitZoneLocked);
                 m_tutorialService.TriggerTutorial("TutorialZoneLocked");
             }
             else
@@ -1592,7 +1591,7 @@ namespace Goth
         }
 
         /// <summary>
-        /// Called once through notification 1022 and removes its own observer straight away. It
+        /// Called once through the exit-zone-locked notification and removes its own observer straight away. It
         /// clears the force flag, returns to the levels view if needed and recentres the camera.
         /// </summary>
         private void TriggerExitZoneLocked(Notification notification)

@@ -66,9 +66,8 @@ namespace Goth
             GothSettingsService settingsService = GlobalDirector.Service<GothSettingsService>();
             m_openMenuButtonObject.SetActive(settingsService.m_debugToolsEnabled);
             m_notificationService = GlobalDirector.Service<NotificationService>();
-            // Notification 17 re-checks whether the open button should show when the debug setting
-            // changes.
-            m_notificationService.AddObserver(17, OnDebugMenuToggled);
+            // Re-checks whether the open button should show when the debug setting changes.
+            m_notificationService.AddObserver(GothNotifications.k_debugMenuToggled, OnDebugMenuToggled);
         }
 
         public void OpenDebugMenu()

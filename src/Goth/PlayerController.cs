@@ -360,9 +360,8 @@ namespace Goth
 
             if (m_notificationService != null)
             {
-                // Notification id 1 is treated as level success here. StopEventListening removes
-                // the same handler.
-                m_notificationService.AddObserver(1, OnLevelSuccess);
+                // StopEventListening removes the same handler.
+                m_notificationService.AddObserver(GothNotifications.k_completedLevel, OnLevelSuccess);
             }
         }
 
@@ -386,8 +385,8 @@ namespace Goth
             // Restore skeleton visual for future respawn.
             m_view.ResetSkeleton();
 
-            // Posts notification id 5 once the death fade finishes, after the skeleton is reset.
-            m_notificationService.PostNotification(new Notification(5, this, null));
+            // Posted once the death fade finishes, after the skeleton is reset.
+            m_notificationService.PostNotification(new Notification(GothNotifications.k_playerKilled, this, null));
         }
 
         private void OnLevelSuccess(Notification notification)

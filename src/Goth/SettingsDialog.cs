@@ -209,7 +209,7 @@ namespace Goth
 		private void OnMusicToggled(bool state)
 		{
 			// Audio channel 2 is muted for music and 29 for 2D sound in the sound toggle.
-			const int k_channelMusic = 2;
+			const int k_channelMusic = (int)AudioChannels.Music;
 
 			if (state)
 			{

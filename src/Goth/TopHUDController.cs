@@ -81,9 +81,7 @@ namespace Goth
 
             // Settings
             m_debugButton.SetActive(settingsService.m_debugToolsEnabled);
-            // 17 is the notification ID this class uses to refresh the debug button when the debug
-            // menu is toggled.
-            m_notificationService.AddObserver(17, OnDebugMenuToggled);
+            m_notificationService.AddObserver(GothNotifications.k_debugMenuToggled, OnDebugMenuToggled);
 
             float ratio = CoreFramework.ScreenUtils.AspectRatio();
             // Resize Top bar to midage, cap at 16:9
