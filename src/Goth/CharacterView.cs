@@ -237,7 +237,7 @@ namespace Goth
                 // queueing another empty animation without end.
                 if (trackEntry == currentEntry && trackEntry.Next == null && !string.Equals(trackEntry.Animation.Name, "<empty>"))
                 {
-                    m_skeletonAnimation.AnimationState.AddEmptyAnimation(trackEntry.TrackIndex, 0.15f, 0);
+                    m_skeletonAnimation.AnimationState.AddEmptyAnimation(trackEntry.TrackIndex, AnimationIdentifiers.k_emptyTransitionDuration, 0);
                 }
             }
         }

@@ -113,7 +113,7 @@ namespace Goth
 
 			if (notLoopingAnimation && !isAnimationDestroyed && isNextAnimEmpty && !isSameAnimationEmpty)
 			{
-				m_skeletonAnimation.AnimationState.AddEmptyAnimation(trackEntry.TrackIndex, 0.15f, 0f);
+				m_skeletonAnimation.AnimationState.AddEmptyAnimation(trackEntry.TrackIndex, AnimationIdentifiers.k_emptyTransitionDuration, 0f);
 			}
 		}
 

@@ -307,9 +307,9 @@ namespace Goth
                 });
 
                 TextMeshProUGUI checkpointText = checkpointButton.gameObject.FindComponent<TextMeshProUGUI>();
-                // A sub index of 65535 is shown as having no sub index, so the label becomes, for
+                // An invalid sub index is shown as having no sub index, so the label becomes, for
                 // example, "Checkpoint_4" instead of "Checkpoint_4_1".
-                if(checkpoints[i].m_importData.m_subIndex != 65535) {
+                if(checkpoints[i].m_importData.m_subIndex != SpawnImportData.k_invalidSubIndex) {
                     checkpointText.text = string.Format("Checkpoint_{0}_{1}", checkpoints[i].m_importData.m_index, checkpoints[i].m_importData.m_subIndex);
                 } else {
                     checkpointText.text = string.Format("Checkpoint_{0}", checkpoints[i].m_importData.m_index);

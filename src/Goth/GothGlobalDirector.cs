@@ -93,7 +93,7 @@ namespace Goth
             m_factoryProvider.RegisterFactory<StoreFactory>();
 
             // Caps the frame rate at 30 for the whole application.
-            Application.targetFrameRate = 30;
+            Application.targetFrameRate = GothConstants.k_targetFrameRate;
         }
 
         protected override void UpdateAddServicesState()

@@ -471,7 +471,7 @@ namespace Goth {
         private void StartZoomingInRoomState() {
             m_audioService.Play2DSound("ZoomIn");
             // 0.8 is the zoom used for room focus here and in the tutorial room focus.
-            m_cameraController.FocusOnRoom(m_focusedRoom, null, 0.8f);
+            m_cameraController.FocusOnRoom(m_focusedRoom, null, HotelCameraController.k_cameraFocusDuration);
             m_cameraController.SetCameraPanActive(false);
             m_uiController.TriggerHotelVignetteFade(false);
             m_uiController.SetRoomVignetteActive(m_focusedRoom.transform.position, 0.8f, 1f);
@@ -830,7 +830,7 @@ namespace Goth {
         private IEnumerator NewFloorCeremonyCR() {
             m_cameraController.SetCameraPanActive(false);
             m_allowExit = false;
-            m_cameraController.FocusOnFloor(m_targetUnlockableFloor, 0.8f);
+            m_cameraController.FocusOnFloor(m_targetUnlockableFloor, HotelCameraController.k_cameraFocusDuration);
             yield return new WaitUntil(() =>
             {
                 return !m_cameraController.IsMoving();
@@ -1188,7 +1188,7 @@ namespace Goth {
         }
 
         private void TriggerFocusRoomOne(Notification notification) {
-            m_cameraController.FocusOnRoom(m_firstRoom, OnTutorialRoomFocused, 0.8f);
+            m_cameraController.FocusOnRoom(m_firstRoom, OnTutorialRoomFocused, HotelCameraController.k_cameraFocusDuration);
         }
 
         private void OnTutorialRoomFocused() {

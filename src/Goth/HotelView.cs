@@ -59,10 +59,10 @@ namespace Goth
                 switch (renovationData.m_renovationTarget)
                 {
                     case HotelSceneController.RenovationTarget.DecorLeft:
-                        position.x -= 2.1f;
+                        position.x -= HotelBuildersView.k_sideDecorOffset;
                         break;
                     case HotelSceneController.RenovationTarget.DecorRight:
-                        position.x += 2.1f;
+                        position.x += HotelBuildersView.k_sideDecorOffset;
                         break;
                 }
 

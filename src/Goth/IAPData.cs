@@ -121,8 +121,7 @@ namespace Goth
 				}
 			}
 			m_iconPrefabName = dictionary.GetValueOrAssert("IconName").AsString();
-			// Missing cost becomes -1, the same value as k_invalidPremiumCost.
-			m_premiumCost = dictionary.GetValueOrDefault("PremiumCost", -1).AsInt();
+			m_premiumCost = dictionary.GetValueOrDefault("PremiumCost", k_invalidPremiumCost).AsInt();
 			m_rosetteType = dictionary.GetValueOrAssert("RosetteType").AsEnum<RosetteType>();
 			m_buttonId = dictionary.GetValueOrAssert("ButtonId").AsString();
 			m_hasInfoButton = dictionary.GetValueOrAssert("HasInfoButton").AsBool();

@@ -52,13 +52,13 @@ namespace Goth
 			{
 				Debug.LogError("Invalid IAP identifier data length to parse");
 			}
-			else if (m_data.ContainsKey(data[1]))
+			else if (m_data.ContainsKey(data[k_indexServerID]))
 			{
-				Debug.LogErrorFormat("IAP identifiers already contains a pack ID for server ID: {0}", data[1]);
+				Debug.LogErrorFormat("IAP identifiers already contains a pack ID for server ID: {0}", data[k_indexServerID]);
 			}
 			else
 			{
-				m_data.Add(data[1], data[0]);
+				m_data.Add(data[k_indexServerID], data[k_indexIAPName]);
 			}
 		}
 	}

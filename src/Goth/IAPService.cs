@@ -334,8 +334,8 @@ namespace Goth
                 {
                     // Purchase not available, try buy with currency
                     int premiumCost = iapData.m_premiumCost;
-                    // A premium cost of -1 marks an item that cannot be bought with currency.
-                    if (premiumCost == -1)
+                    // An invalid premium cost marks an item that cannot be bought with currency.
+                    if (premiumCost == IAPData.k_invalidPremiumCost)
                     {
                         string tmpString = IAPUtils.ConvertToLiveProductId(iapData.m_id);
                         StoreDebugController.LogMsg(string.Format("Invalid purchase attempted. ProductId: {0} ServerId: {1}", iapData.m_id, tmpString));

@@ -163,8 +163,7 @@ namespace Goth
             List<ZoneCardUIView> zoneCards = new List<ZoneCardUIView>();
 
             // Zone indices are 1-based, from 1 to 4 inclusive.
-            int numZones = 4;
-            for (int index = 1; index <= numZones; ++index)
+            for (int index = 1; index <= ProgressionService.k_numZones; ++index)
             {
                 bool isUnlockedForPlay = progressionService.IsZoneUnlocked(index);
                 bool isZoneComplete = progressionService.IsZoneComplete(index);

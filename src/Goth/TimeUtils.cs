@@ -98,7 +98,7 @@ namespace Goth
         /// Shows only the largest non-zero unit. For example, 3725 gives the hours alone (01h) and
         /// 65 gives the minutes alone (01m).
         /// </summary>
-        public static string GetFormattedTimeTrimmed(float time, int customLetterSize = 0)
+        public static string GetFormattedTimeTrimmed(float time, int customLetterSize = k_invalidLetterSize)
         {
             m_stringBuilder.Length = 0;
 
@@ -113,7 +113,7 @@ namespace Goth
                     m_stringBuilder.Append("0");
                 }
                 m_stringBuilder.Append(hours);
-                if (customLetterSize != 0)
+                if (customLetterSize != k_invalidLetterSize)
                 {
                     m_stringBuilder.Append("<size=");
                     m_stringBuilder.Append(customLetterSize);
@@ -133,7 +133,7 @@ namespace Goth
                     m_stringBuilder.Append("0");
                 }
                 m_stringBuilder.Append(minutes);
-                if (customLetterSize != 0)
+                if (customLetterSize != k_invalidLetterSize)
                 {
                     m_stringBuilder.Append("<size=");
                     m_stringBuilder.Append(customLetterSize);
@@ -153,7 +153,7 @@ namespace Goth
                     m_stringBuilder.Append("0");
                 }
                 m_stringBuilder.Append(seconds);
-                if (customLetterSize != 0)
+                if (customLetterSize != k_invalidLetterSize)
                 {
                     m_stringBuilder.Append("<size=");
                     m_stringBuilder.Append(customLetterSize);
