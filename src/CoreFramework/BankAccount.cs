@@ -261,7 +261,7 @@ namespace CoreFramework
         {
             CurrencyItem currencyItem = GetOrCreateCurrencyItem(currency);
             int previous = currencyItem.m_value;
-            int current = (int)Math.Max(0L, Math.Min(balance, (long)currencyItem.m_maxValue));
+            int current = (int)Math.Max(0L, Math.Min(balance, currencyItem.m_maxValue));
 
             if (previous != current)
             {

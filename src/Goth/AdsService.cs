@@ -257,7 +257,7 @@ namespace Goth
 			{
 				Dictionary<string, object> dict = JsonWrapper.ParseJsonFile(k_filePath,k_encrypted);
 
-				(this as ISerializable).Deserialize(dict);
+				Deserialize(dict);
 				dataExists = true;
 			}
 
@@ -266,13 +266,13 @@ namespace Goth
 
 		public void Save(bool immediate = false)
 		{			
-			Dictionary<string, object> data = (this as ISerializable).Serialize() as Dictionary<string, object>;
+			Dictionary<string, object> data = Serialize() as Dictionary<string, object>;
 			GlobalDirector.Service<SaveDataService>().Save(k_filePath,data,immediate,k_encrypted);
 		}
 
 		public void RegisterSavable()
 		{
-			GlobalDirector.Service<SaveDataService>().RegisterSavable(this as ISavable);
+			GlobalDirector.Service<SaveDataService>().RegisterSavable(this);
 		}
 
 		/// <summary>

@@ -110,8 +110,8 @@ namespace Goth
             m_notificationService = GlobalDirector.Service<NotificationService>();
 
             // Sequences start from notifications instead of direct calls.
-            m_notificationService.AddObserver((int)GothNotifications.k_dialogSequenceStart, TriggerDialogSequence);
-            m_notificationService.AddObserver((int)GothNotifications.k_clearDialogOverlay, TriggerClearDialogOverlay);
+            m_notificationService.AddObserver(GothNotifications.k_dialogSequenceStart, TriggerDialogSequence);
+            m_notificationService.AddObserver(GothNotifications.k_clearDialogOverlay, TriggerClearDialogOverlay);
         }
 
         public override void OnUnregister()
@@ -513,7 +513,7 @@ namespace Goth
                 m_audioService.Play2DSound("DialogConcludes");
 
                 // we have finished the dialog
-                m_notificationService.PostNotification((int)GothNotifications.k_dialogSequenceFinished);
+                m_notificationService.PostNotification(GothNotifications.k_dialogSequenceFinished);
             }
             else
             {

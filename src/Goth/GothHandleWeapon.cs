@@ -67,7 +67,7 @@ namespace Goth
       _character = gameObject.GetComponentNoAlloc<Character>();
 
       m_notificationService = GlobalDirector.Service<NotificationService>();
-      m_notificationService.AddObserver((int) GothNotifications.k_checkpointReached, OnCheckpointReached);
+      m_notificationService.AddObserver(GothNotifications.k_checkpointReached, OnCheckpointReached);
 
       m_healthComponent = _character.GetComponent<Health>();
       m_healthComponent.OnRevive += OnPlayerRevived;

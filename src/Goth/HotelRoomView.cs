@@ -71,7 +71,7 @@ namespace Goth
 			analyticsService.LogParameter("UIType", "button");
 			// Parameters logged above are attached to this event, so they must be set before
 			// LogEvent.
-			analyticsService.LogEvent("uiInteraction", (JsonDictionary)null, false);
+			analyticsService.LogEvent("uiInteraction", null, false);
 
 			if (OnRoomClicked != null)
 			{

@@ -221,7 +221,7 @@ namespace Goth {
                     { "RenovationTarget", renovationTarget }
                 };
                 m_renovationTarget = renovationTarget;
-                m_notificationService.PostNotification((int)GothNotifications.k_tutorialRenovationButtonPressed, null, data);
+                m_notificationService.PostNotification(GothNotifications.k_tutorialRenovationButtonPressed, null, data);
             }
         }
 
@@ -317,7 +317,7 @@ namespace Goth {
 
                     // Tells the tutorial script the purchase went through so it can move to its
                     // next step.
-                    m_notificationService.PostNotification((int)GothNotifications.k_tutorialRenovationStarted);
+                    m_notificationService.PostNotification(GothNotifications.k_tutorialRenovationStarted);
                     m_uiController.TutorialClearHotelUI();
                 }
             }
@@ -393,7 +393,7 @@ namespace Goth {
                     // m_viewingRenovatingRoom is now true.
                     UpdateRoomFocusedState();
 
-                    m_notificationService.PostNotification((int)GothNotifications.k_tutorialRenovationStarted);
+                    m_notificationService.PostNotification(GothNotifications.k_tutorialRenovationStarted);
                 }
                 else {
                     Debug.LogError("Cannot afford to purchase decor when confirming");
@@ -987,7 +987,7 @@ namespace Goth {
             // the normal focus refresh.
             if (m_fsm.IsInState(HotelSceneFSMDescriptor.State.Tutorial)) {
                 m_uiController.DisableRoomUI();
-                m_notificationService.PostNotification((int)GothNotifications.k_tutorialNewDecorAdded);
+                m_notificationService.PostNotification(GothNotifications.k_tutorialNewDecorAdded);
             }
             else {
                 // Re-entering the focused state's setup refreshes the room UI now that no
@@ -1097,16 +1097,16 @@ namespace Goth {
 
         // Tutorial Functions
         private void StartTutorialState() {
-            m_notificationService.AddObserver((int)GothNotifications.k_tutorialHighlightHotelRoomOne, TriggerHighlightRoomOne);
-            m_notificationService.AddObserver((int)GothNotifications.k_tutorialFocusHotelRoomOne, TriggerFocusRoomOne);
-            m_notificationService.AddObserver((int)GothNotifications.k_tutorialRevealDecorateButton, TriggerRevealDecorateButton);
-            m_notificationService.AddObserver((int)GothNotifications.k_tutorialRevealDecorCatalog, TriggerRevealDecorCatalog);
-            m_notificationService.AddObserver((int)GothNotifications.k_tutorialEnableHomeButton, TriggerEnableHomeButton);
-            m_notificationService.AddObserver((int)GothNotifications.k_tutorialRevealDecorateProgress, TriggerRevealDecorateProgress);
-            m_notificationService.AddObserver((int)GothNotifications.k_tutorialEnableRushRenovationButton, TriggerEnableRushRenovationButton);
-            m_notificationService.AddObserver((int)GothNotifications.k_tutorialRevealPaintCatalog, TriggerRevealPaintCatalog);
-            m_notificationService.AddObserver((int)GothNotifications.k_tutorialTriggerFocusHotel, TriggerFocusHotel);
-            m_notificationService.AddObserver((int)GothNotifications.k_tutorialCompletedMetagame, TriggerCompletedTutorial);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialHighlightHotelRoomOne, TriggerHighlightRoomOne);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialFocusHotelRoomOne, TriggerFocusRoomOne);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialRevealDecorateButton, TriggerRevealDecorateButton);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialRevealDecorCatalog, TriggerRevealDecorCatalog);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialEnableHomeButton, TriggerEnableHomeButton);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialRevealDecorateProgress, TriggerRevealDecorateProgress);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialEnableRushRenovationButton, TriggerEnableRushRenovationButton);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialRevealPaintCatalog, TriggerRevealPaintCatalog);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialTriggerFocusHotel, TriggerFocusHotel);
+            m_notificationService.AddObserver(GothNotifications.k_tutorialCompletedMetagame, TriggerCompletedTutorial);
 
             // The tutorial always works on the first room of the first floor, and the focused room
             // is set to it so purchases and previews act on that room.
@@ -1184,7 +1184,7 @@ namespace Goth {
         }
 
         private void OnTutorialRoomClicked(HotelRoomView roomView) {
-            m_notificationService.PostNotification((int)GothNotifications.k_tutorialRoomClicked);
+            m_notificationService.PostNotification(GothNotifications.k_tutorialRoomClicked);
         }
 
         private void TriggerFocusRoomOne(Notification notification) {
@@ -1192,7 +1192,7 @@ namespace Goth {
         }
 
         private void OnTutorialRoomFocused() {
-            m_notificationService.PostNotification((int)GothNotifications.k_tutorialRoomOneFocused);
+            m_notificationService.PostNotification(GothNotifications.k_tutorialRoomOneFocused);
         }
 
         private void TriggerRevealDecorateButton(Notification notification) {
@@ -1241,7 +1241,7 @@ namespace Goth {
         private void TriggerFocusHotel(Notification notification) {
             // The tutorial is told only once the zoom out completes, through the callback.
             m_cameraController.FocusOnHotel(false, () => {
-                m_notificationService.PostNotification((int)GothNotifications.k_tutorialFocusedHotel);
+                m_notificationService.PostNotification(GothNotifications.k_tutorialFocusedHotel);
             });
             m_uiController.SetRoomVignetteInactive(0.8f);
         }

@@ -62,7 +62,7 @@ namespace Goth
 					// intro level and character, using level 1 as both zone and level.
 					m_sceneService.SwitchToScene(SceneIdentifiers.k_sceneLevel, () =>
 					{
-						LevelLocalDirector levelDirector = FindObjectOfType<LevelLocalDirector>() as LevelLocalDirector;
+						LevelLocalDirector levelDirector = FindObjectOfType<LevelLocalDirector>();
 						levelDirector.Initialise(k_introLevel, k_introLevel, k_introPlayerType);
 					}, true);
 				}

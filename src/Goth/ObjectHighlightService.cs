@@ -51,7 +51,7 @@ namespace Goth
                 m_objectName = JsonWrapper.AsString(JsonWrapper.GetValueOrAssert(asDictionary, k_keyObjectName));
                 // Name and Type are required keys; Multiple defaults to false when absent.
                 m_objectType = JsonWrapper.AsEnum<HighlightTargetType>(JsonWrapper.GetValueOrAssert(asDictionary, k_keyObjectType));
-                m_highlightMultiple = JsonWrapper.AsBool(JsonWrapper.GetValueOrDefault(asDictionary, k_keyMultiple, ((object)false)));
+                m_highlightMultiple = JsonWrapper.AsBool(JsonWrapper.GetValueOrDefault(asDictionary, k_keyMultiple, false));
             }
 		} // End class HighlightDefinition
 

@@ -25,8 +25,8 @@ namespace Goth
             base.OnCompleteInitialisation();
             
             m_notificationService = GlobalDirector.Service<NotificationService>();
-            m_notificationService.AddObserver((int)GothNotifications.k_pauseLevel, TriggerPause);
-            m_notificationService.AddObserver((int)GothNotifications.k_unpauseLevel, TriggerUnpause);
+            m_notificationService.AddObserver(GothNotifications.k_pauseLevel, TriggerPause);
+            m_notificationService.AddObserver(GothNotifications.k_unpauseLevel, TriggerUnpause);
         }
 
         public override void OnUnregister()

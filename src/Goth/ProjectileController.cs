@@ -81,7 +81,7 @@ namespace Goth
         {
             m_analyticsService = GlobalDirector.Service<AnalyticsService>();
 
-            m_pooledItem = pooledItem as PooledItem;
+            m_pooledItem = pooledItem;
             m_character = character;
 
             m_projectile = m_view.gameObject.GetComponent<Projectile>();

@@ -181,7 +181,7 @@ namespace Goth
             m_notificationService = GlobalDirector.Service<NotificationService>();
             // Re-places the bug after a revive, since otherwise it would travel from where the
             // owner died.
-            m_notificationService.AddObserver((int)GothNotifications.k_playerRevived, OnPlayerRevived);
+            m_notificationService.AddObserver(GothNotifications.k_playerRevived, OnPlayerRevived);
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace Goth
 		public void Initialise()
 		{
 			var notificationService = GlobalDirector.Service<NotificationService>();
-			notificationService.AddObserver((int)GothNotifications.k_debugMenuToggled, OnDebugMenuToggled);
+			notificationService.AddObserver(GothNotifications.k_debugMenuToggled, OnDebugMenuToggled);
 			m_notificationService = notificationService;
 
 			m_iapService = GlobalDirector.Service<IAPService>();

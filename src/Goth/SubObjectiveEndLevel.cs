@@ -27,7 +27,7 @@ namespace Goth
             m_type = "EndLevel";
             m_notificationService = GlobalDirector.Service<NotificationService>();
             // Subscribe only here; a second Initialise would add a second observer.
-            m_notificationService.AddObserver((int)GothNotifications.k_completedLevel, OnEndLevel);
+            m_notificationService.AddObserver(GothNotifications.k_completedLevel, OnEndLevel);
             m_localisationService = GlobalDirector.Service<LocalisationService>();
         }
 

@@ -67,19 +67,19 @@ namespace Goth
             // but leave the state map untouched.
             if (string.Equals(tutorialID, "TutorialHotel2"))
             {
-                m_tutorialStates.AddOrUpdate((int)2, TutorialState.Started);
+                m_tutorialStates.AddOrUpdate(2, TutorialState.Started);
             }
             else if (string.Equals(tutorialID, "TutorialHotel3"))
             {
-                m_tutorialStates.AddOrUpdate((int)3, TutorialState.Started);
+                m_tutorialStates.AddOrUpdate(3, TutorialState.Started);
             }
             else if (string.Equals(tutorialID, "TutorialHotel4"))
             {
-                m_tutorialStates.AddOrUpdate((int)4, TutorialState.Started);
+                m_tutorialStates.AddOrUpdate(4, TutorialState.Started);
             }
             else if (string.Equals(tutorialID, "TutorialHotel5"))
             {
-                m_tutorialStates.AddOrUpdate((int)5, TutorialState.Started);
+                m_tutorialStates.AddOrUpdate(5, TutorialState.Started);
             }
 
             // An ID with no loaded data updates state above but queues nothing.
@@ -124,7 +124,7 @@ namespace Goth
                 }
                 else
                 {
-                    m_tutorialStates.AddOrUpdate((int)4, TutorialState.Ready);
+                    m_tutorialStates.AddOrUpdate(4, TutorialState.Ready);
                 }
             }
             else if (tutorialID == 5)
@@ -136,7 +136,7 @@ namespace Goth
                 }
                 else
                 {
-                    m_tutorialStates.AddOrUpdate((int)5, TutorialState.Ready);
+                    m_tutorialStates.AddOrUpdate(5, TutorialState.Ready);
                 }
             }
             else if (tutorialID == 6)
@@ -148,7 +148,7 @@ namespace Goth
                 }
                 else
                 {
-                    m_tutorialStates.AddOrUpdate((int)6, TutorialState.Ready);
+                    m_tutorialStates.AddOrUpdate(6, TutorialState.Ready);
                 }
             }
         }
