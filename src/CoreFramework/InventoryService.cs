@@ -106,7 +106,7 @@ namespace CoreFramework
         public void Save(bool immediate = false)
         {
             var data = (Dictionary<string, object>)Serialize();
-            GlobalDirector.Service<SaveDataService>().Save(k_filePath, data, immediate, true);
+            GlobalDirector.Service<SaveDataService>().Save(k_filePath, data, immediate, k_encrypted);
         }
 
         /// <summary>

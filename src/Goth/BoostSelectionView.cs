@@ -40,7 +40,6 @@ namespace Goth
 
         public void Initialise(LocalDirector localDirector, LevelController levelController)
         {
-            bool flagTrue = true;
             var boostDataLoader = GlobalDirector.Service<MetadataService>().GetLoader<BoostData>() as BoostDataLoader;
             var boostDatas = boostDataLoader.GetAllItems();
 
@@ -95,8 +94,8 @@ namespace Goth
             {
                 // A boost is listed if it unlocks at this level or its unlock level has
                 // progression data recorded.
-                bool include = boostData.m_levelUnlocked == levelNumber || m_progressionService.ProgressionData.m_levelData.ContainsKey(boostData.m_levelUnlocked) == flagTrue;
-                bool useable = flagTrue;
+                bool include = boostData.m_levelUnlocked == levelNumber || m_progressionService.ProgressionData.m_levelData.ContainsKey(boostData.m_levelUnlocked);
+                bool useable = true;
 
                 if (include && levelHasUnlockedBoosts)
                 {

@@ -78,11 +78,7 @@ namespace Goth
       // Preloading runs on the global director and signals completion through m_preloadedContent,
       // so placement waits until every gathered prefab has finished loading.
       GlobalDirector.ExecuteCoroutine(PreloadContent(holders));
-      yield return new WaitUntil(() =>
-      {
-        bool returnValue = true;
-        return m_preloadedContent == returnValue;
-      });
+      yield return new WaitUntil(() => m_preloadedContent);
 
       // Frame budget example: if 25 ms have passed since timeStarted, the loop waits for end of
       // frame and restarts the clock before the next holder. The check runs before each holder, so

@@ -123,8 +123,7 @@ namespace Goth
             // Here the menu is closed first, then the complete notification is posted, then the
             // game is unpaused.
             ToggleMenu();
-            NotificationService notificationService = GlobalDirector.Service<NotificationService>();
-            notificationService.PostNotification(GothNotifications.k_completedLevel);
+            m_notificationService.PostNotification(GothNotifications.k_completedLevel);
             m_pauseService.Unpause();
         }
 

@@ -25,10 +25,7 @@ namespace Goth
     {
       m_notificationService.PostNotification(GothNotifications.k_completedLevel);
 
-      Vector3 pos = new Vector3();
-      pos = transform.position;
-
-      m_pooledObjectsService.SpawnObject("LevelParticles", "EndLevelCelebration", pos);
+      m_pooledObjectsService.SpawnObject("LevelParticles", "EndLevelCelebration", transform.position);
 
       m_audioService.Play2DSound("FlagReached");
     }

@@ -137,14 +137,13 @@ namespace Goth
 			{
 				m_audioService.MuteChannel(k_musicChannel);
 			}
-			int audioChannel = k_sfxChannels;
 			if (m_sfxEnabled)
 			{
-				m_audioService.UnmuteChannel(audioChannel);
+				m_audioService.UnmuteChannel(k_sfxChannels);
 			}
 			else
 			{
-				m_audioService.MuteChannel(audioChannel);
+				m_audioService.MuteChannel(k_sfxChannels);
 			}
 
 		}

@@ -83,9 +83,7 @@ namespace Goth
 
         public static string ConvertToInternalProductId(string productId)
         {
-            Dictionary<string, string> nextGenDictionary = k_packToTabTaleGoogle;
-
-            foreach (KeyValuePair<string, string> element in nextGenDictionary)
+            foreach (KeyValuePair<string, string> element in k_packToTabTaleGoogle)
             {
                 if (element.Value == productId)
                 {

@@ -1721,8 +1721,7 @@ namespace Goth
 
         private bool IsCeremonyPending()
         {
-            const bool kValidCeremonyCheck = true;
-            return m_triggerFullZoneComplete || m_triggerLevelComplete || m_triggerWolfPupZoneComplete == kValidCeremonyCheck;
+            return m_triggerFullZoneComplete || m_triggerLevelComplete || m_triggerWolfPupZoneComplete;
         }
 
         /// <summary>

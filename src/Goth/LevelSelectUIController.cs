@@ -319,8 +319,7 @@ namespace Goth
 			currentDate = DateTime.Now;
 
 			//get old
-			Int64 temp = Convert.ToInt64(PlayerPrefs.GetString("LastDailyReward"));
-			DateTime oldDate = DateTime.FromBinary(temp);
+			DateTime oldDate = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("LastDailyReward")));
 
 			// Local clock time is used, so changing the device clock changes the result.
 			if ( (currentDate.Subtract(oldDate).TotalHours) >= 24 )

@@ -253,12 +253,10 @@ namespace Goth
         // check if the lock is locked. this check can apply to permanent locks as well as temp locks
         public bool IsLocked(string in_name)
         {
-            bool in_checkTempLocks = true;
-
             LockInfo lockInfo;
             if (m_locks.TryGetValue(in_name, out lockInfo))
             {
-                return ((lockInfo.Locked) && (lockInfo.IsTempLocked() == in_checkTempLocks));
+                return ((lockInfo.Locked) && (lockInfo.IsTempLocked()));
             }
 
             return false;
@@ -360,8 +358,7 @@ namespace Goth
         // check if the lock is newly unlocked and still unseen by the player
         public bool IsNewUnlock(string in_name)
         {
-            bool lockShouldBeLocked = true;
-            return (m_locks.ContainsKey(in_name) && (m_locks[in_name].NewUnlock == lockShouldBeLocked));
+            return (m_locks.ContainsKey(in_name) && (m_locks[in_name].NewUnlock));
         }
 
         // sets the lock state. the lock state is true if the lock is newly unlocked and the player hasn't seen the lock yet

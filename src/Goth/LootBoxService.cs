@@ -84,10 +84,8 @@ namespace Goth
 		{
 			if (m_regenerating)
 			{
-				// Despite its name, atEnd is true while time remains. Regeneration ends once UTC
-				// now reaches the stored end time.
-				bool atEnd = m_timeService.GetUTCNow() < m_timeRegenEnd;
-				m_regenerating = atEnd;
+				// Regeneration ends once UTC now reaches the stored end time.
+				m_regenerating = m_timeService.GetUTCNow() < m_timeRegenEnd;
 			}
 
 			base.ServiceUpdate();

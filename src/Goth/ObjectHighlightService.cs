@@ -419,16 +419,14 @@ namespace Goth
 
 		void HighlightCustom(HighlightDefinition highlightDefinition)
 		{
-            // Constant, so the check below passes whenever the input manager reports a mobile
-            // device or mobile mode is forced.
-            var isMobile = true;
-
+			// The check below passes whenever the input manager reports a mobile device or mobile
+			// mode is forced.
 			switch (highlightDefinition.m_objectName)
 			{
 				case k_customNameJumpButton:
 				{
 					var inputManger = MoreMountains.Tools.Singleton<MoreMountains.CorgiEngine.InputManager>.Instance;
-					var shouldHighlight = inputManger.ForcedMode == MoreMountains.CorgiEngine.InputManager.InputForcedMode.Mobile || inputManger.IsMobile == isMobile;
+					var shouldHighlight = inputManger.ForcedMode == MoreMountains.CorgiEngine.InputManager.InputForcedMode.Mobile || inputManger.IsMobile;
 					if (shouldHighlight)
 					{
 						// The fixed image object is highlighted in place of the button, under the
@@ -443,7 +441,7 @@ namespace Goth
 				case k_customNameShootButton:
 				{
 					var inputManger = MoreMountains.Tools.Singleton<MoreMountains.CorgiEngine.InputManager>.Instance;
-					var shouldHighlight = inputManger.ForcedMode == MoreMountains.CorgiEngine.InputManager.InputForcedMode.Mobile || inputManger.IsMobile == isMobile;
+					var shouldHighlight = inputManger.ForcedMode == MoreMountains.CorgiEngine.InputManager.InputForcedMode.Mobile || inputManger.IsMobile;
 					if (shouldHighlight)
 					{
 						var gameObject = GameObject.Find("ShootButtonImage");

@@ -482,15 +482,11 @@ namespace Goth
 
     public bool IsZoneFullyProgressed(int zoneNumber)
     {
-      const bool l_ignoreCase = true;
-
       bool l_progressComplete = false;
 
       // Test 1: Has the player finished all non character levels?
       int l_zoneFinalLevel = GetZoneLastNonCharacterLevel(zoneNumber);
-      // l_ignoreCase is just the constant true here, so the comparison simply tests whether the
-      // zone's last non-character level has been completed.
-      bool l_zoneLevelComplete = m_data.m_levelData.ContainsKey(l_zoneFinalLevel) == l_ignoreCase;
+      bool l_zoneLevelComplete = m_data.m_levelData.ContainsKey(l_zoneFinalLevel);
 
       if (l_zoneLevelComplete)
       {
@@ -824,8 +820,6 @@ namespace Goth
 
     public void DebugUnlockZone(int zoneNumber, bool collectWolfPups)
     {
-      const bool k_collecting = true;
-
       List<int> l_zoneLevelIds = null;
       if (zoneNumber == 0)
       {
@@ -848,7 +842,7 @@ namespace Goth
             {
               m_fastestTime = 71 * 60 + 11,
               m_stars = 1,
-              m_wolfPup = (l_levelContentData.m_uniqueCollectible && (collectWolfPups == k_collecting))
+              m_wolfPup = (l_levelContentData.m_uniqueCollectible && collectWolfPups)
             };
 
             m_data.m_levelData.Add(l_levelNumber, l_progressionLevelData);

@@ -85,9 +85,8 @@ namespace Goth
         {
             TweenUtils.Stop(m_vignetteTweenSequence, false);
 
-            var image = m_vignetteImage;
             // The ease barely matters over 0.001 s; this is effectively an instant hide.
-            var fadeOutTween = image.DOFade(0f, k_quickFadeDuration).SetEase(Ease.InCirc);
+            var fadeOutTween = m_vignetteImage.DOFade(0f, k_quickFadeDuration).SetEase(Ease.InCirc);
             m_vignetteTweenSequence.Append(fadeOutTween);
 
             m_vignetteTweenSequence.Play();

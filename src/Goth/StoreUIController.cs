@@ -533,9 +533,7 @@ namespace Goth
             string title = localisationManager.GetLocalisedText("Store", "StoreFailedDialogTitle");
             string body = localisationManager.GetLocalisedText("Store", "StoreFailedDialogBody");
 
-            System.Action triggerPop = null;
-
-            dialogService.PushSingleButtonDialog(title, body, triggerPop, triggerPop);
+            dialogService.PushSingleButtonDialog(title, body);
 
             if (m_fsm.IsInState(StoreFSMDescriptor.State.Hidden) == false)
             {

@@ -551,8 +551,7 @@ namespace Goth
             });
             
             // Collected grind
-            int grindCombined = m_controller.m_grindcollected;
-            m_textCoins.text = grindCombined.ToString();
+            m_textCoins.text = m_controller.m_grindcollected.ToString();
             
             // Optional shown if any collected
             if(m_controller.m_shrunkenHeads > 0)

@@ -784,11 +784,7 @@ namespace Goth
 		{
 			TutorialService tutorialService = GlobalDirector.Service<TutorialService>();
 			
-			yield return new WaitUntil((() =>
-			{
-				bool expectedReadyValue = true;
-				return tutorialService.IsReadyToContinueTutorial(tutorialID) == expectedReadyValue;
-			}));
+			yield return new WaitUntil(() => tutorialService.IsReadyToContinueTutorial(tutorialID));
 
 			if (m_activeCommand == null)
 			{
