@@ -79,8 +79,8 @@ namespace Goth
 
         private void Update()
         {
-            int currentAge = 0;
-            bool wasDraggedFast = false;
+            int currentRow = 0;
+            bool snapToRow = false;
 
             //Stop weird behaviour
             float verticalVelocity = Mathf.Abs(m_scrollRect.velocity.y);
@@ -88,24 +88,24 @@ namespace Goth
             // view snaps to the nearest whole row.
             if(verticalVelocity != 0 && verticalVelocity < k_scrollRectMaxVelocity && !m_scrollView.ActivelyDragged){
                 m_scrollRect.velocity = Vector2.zero;
-                wasDraggedFast = true;
+                snapToRow = true;
             }
             if (m_firstLaunchResetComplete)
             {
                 // Row from scroll position. For example, 0.5 gives round(398 × 0.5) = 199.
-                currentAge = Mathf.RoundToInt(k_ageRange * (1.0f - m_scrollRect.verticalNormalizedPosition));
+                currentRow = Mathf.RoundToInt(k_ageRange * (1.0f - m_scrollRect.verticalNormalizedPosition));
             }
             else
             {
                 m_scrollRect.StopMovement();
                 m_scrollRect.verticalNormalizedPosition = k_startAgeScrollPosition;
-                currentAge = k_minClampIndex;
+                currentRow = k_minClampIndex;
                 m_firstLaunchResetComplete = true;
-                wasDraggedFast = true;
+                snapToRow = true;
             }
             
-            if(wasDraggedFast){
-                ClampToScrollIndex(currentAge);
+            if(snapToRow){
+                ClampToScrollIndex(currentRow);
             }
         }
 

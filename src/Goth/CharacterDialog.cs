@@ -71,9 +71,9 @@ namespace Goth
                 { DialogData.DialogCharacter.UncleGene, m_portraitUncleGene }
             };
 
-            TMP_FontAsset giantsFont = GlobalDirector.Service<LanguageService>().GetCyrillicFont();
-            if (giantsFont != null) {
-                m_textDialog.font = giantsFont;
+            TMP_FontAsset cyrillicFont = GlobalDirector.Service<LanguageService>().GetCyrillicFont();
+            if (cyrillicFont != null) {
+                m_textDialog.font = cyrillicFont;
             }
         }
 

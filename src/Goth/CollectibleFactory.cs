@@ -103,8 +103,8 @@ namespace Goth
                 case SpawnTimeType.OnTrigger:
                     // OnTrigger leaves the spawning to a CollectibleSpawner on the same object,
                     // which must be present for the assert to pass.
-                    var collectibleSpawned = collectibleData.gameObject.GetComponentOrAssert<CollectibleSpawner>();
-                    collectibleSpawned.Initialise(localDirector, levelController, collectibleData);
+                    var collectibleSpawner = collectibleData.gameObject.GetComponentOrAssert<CollectibleSpawner>();
+                    collectibleSpawner.Initialise(localDirector, levelController, collectibleData);
                     break;
 
                 default:

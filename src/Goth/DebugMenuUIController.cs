@@ -66,9 +66,9 @@ namespace Goth
         {
             // When the language service returns a Cyrillic font it replaces the level name font,
             // otherwise the prefab font stays.
-            TMP_FontAsset giantsFont = GlobalDirector.Service<LanguageService>().GetCyrillicFont();
-            if (giantsFont != null) {
-                m_levelNameText.font = giantsFont;
+            TMP_FontAsset cyrillicFont = GlobalDirector.Service<LanguageService>().GetCyrillicFont();
+            if (cyrillicFont != null) {
+                m_levelNameText.font = cyrillicFont;
             }
         }
 
@@ -191,9 +191,9 @@ namespace Goth
         public void OnToggleFPSPressed()
         {
             // Only the first FPS counter found is toggled. If there is none, nothing happens.
-            FPSCounter fpsCounters = FindObjectOfType<FPSCounter>();
-            if (fpsCounters != null) {
-                fpsCounters.enabled = !fpsCounters.enabled;
+            FPSCounter fpsCounter = FindObjectOfType<FPSCounter>();
+            if (fpsCounter != null) {
+                fpsCounter.enabled = !fpsCounter.enabled;
             }
         }
 

@@ -161,21 +161,21 @@ namespace Goth
 			// True when the player has fewer total stars than required; in that case the card
 			// shows the star requirement, greys the decor and hides the buy button. For example,
 			// 12 stars against a requirement of 15 gives true.
-			var isOwned = m_progressionService.GetTotalStars() < m_decorData.m_starsRequired;
+			var isLocked = m_progressionService.GetTotalStars() < m_decorData.m_starsRequired;
 
-			m_backingImage.sprite = isOwned ? m_inactiveSprite : m_activeSprite;
+			m_backingImage.sprite = isLocked ? m_inactiveSprite : m_activeSprite;
 
-			m_objectStarsRequired.SetActive(isOwned);
-			m_objectBuyButton.SetActive(!isOwned);
+			m_objectStarsRequired.SetActive(isLocked);
+			m_objectBuyButton.SetActive(!isLocked);
 
-			m_canBuy = !isOwned;
+			m_canBuy = !isLocked;
 
 			foreach (var decorSprite in m_decorSprites)
 			{
-				decorSprite.material = isOwned ? m_materialGreyscale : m_materialDefault;
+				decorSprite.material = isLocked ? m_materialGreyscale : m_materialDefault;
 			}
 
-			if (isOwned)
+			if (isLocked)
 			{
 				m_textStarsRequired.text = m_decorData.m_starsRequired.ToString();
 			}

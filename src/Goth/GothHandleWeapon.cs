@@ -267,8 +267,8 @@ namespace Goth
           case "HankWeapon":
             // Weapon ids decide the controller type, and the casts throw if the factory returns a
             // different type for that id.
-            var texController = (HankHandController) controller;
-            texController.Initialise(pooledItem, character, m_weaponData.m_weaponPower, handleWeapon.WeaponAttachment,
+            var hankHandController = (HankHandController) controller;
+            hankHandController.Initialise(pooledItem, character, m_weaponData.m_weaponPower, handleWeapon.WeaponAttachment,
               weaponData.m_hitParticle);
             break;
 

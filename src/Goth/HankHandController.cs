@@ -103,9 +103,9 @@ namespace Goth
             // Fired away from our Character so don't need to re-check 'isFacingRight' after this value has been set
             float faceDirection = m_character.IsFacingRight ? 1.0f : -1.0f;
             // Facing left with distance 4 flips the offset to -4 on x from the spawn point.
-            Vector3 throwOffset = m_spawnPosition + (m_throwOffset * faceDirection);
+            Vector3 throwTarget = m_spawnPosition + (m_throwOffset * faceDirection);
 
-            m_translateTween = m_view.transform.DOMove(throwOffset, k_throwTime);
+            m_translateTween = m_view.transform.DOMove(throwTarget, k_throwTime);
             m_translateTween.SetEase(Ease.OutCubic);
             m_translateTween.OnComplete(() => m_fsm.ExecuteAction<ProjectileControllerFSMDescriptor.Action>(ProjectileControllerFSMDescriptor.Action.Reload));
             m_translateTween.Play();

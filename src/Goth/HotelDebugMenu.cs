@@ -46,9 +46,9 @@ namespace Goth
             // button shows.
             m_debugPanel.SetActive(false);
             m_backgroundObject.SetActive(false);
-            TMP_FontAsset giantsFont = GlobalDirector.Service<LanguageService>().GetCyrillicFont();
-            if (giantsFont != null) {
-                m_textNumStars.font = giantsFont;
+            TMP_FontAsset cyrillicFont = GlobalDirector.Service<LanguageService>().GetCyrillicFont();
+            if (cyrillicFont != null) {
+                m_textNumStars.font = cyrillicFont;
             }
         }
 

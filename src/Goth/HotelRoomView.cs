@@ -27,11 +27,11 @@ namespace Goth
 		{
 			// A null result means the current language needs no font swap, so the prefab font
 			// stays.
-			TMP_FontAsset currentFont = GlobalDirector.Service<LanguageService>().GetCyrillicFont();
+			TMP_FontAsset cyrillicFont = GlobalDirector.Service<LanguageService>().GetCyrillicFont();
 
-			if (currentFont != null)
+			if (cyrillicFont != null)
 			{
-				m_textRoomNumber.font = currentFont;
+				m_textRoomNumber.font = cyrillicFont;
 			}
 		}
 

@@ -553,8 +553,8 @@ namespace Goth {
                         // In the tutorial the rush dialog opens only once the given encounter is
                         // recorded, so earlier tutorial steps cannot pull the player into a
                         // purchase.
-                        var firstEncounter = GlobalDirector.Service<FirstEncounterService>().IsEncountered("TutorialHotel4");
-                        if (firstEncounter) {
+                        var tutorialHotel4Encountered = GlobalDirector.Service<FirstEncounterService>().IsEncountered("TutorialHotel4");
+                        if (tutorialHotel4Encountered) {
                             TriggerRushDialog(timeRemaining);
                         }
                     }

@@ -337,8 +337,8 @@ namespace Goth
                     // An invalid premium cost marks an item that cannot be bought with currency.
                     if (premiumCost == IAPData.k_invalidPremiumCost)
                     {
-                        string tmpString = IAPUtils.ConvertToLiveProductId(iapData.m_id);
-                        StoreDebugController.LogMsg(string.Format("Invalid purchase attempted. ProductId: {0} ServerId: {1}", iapData.m_id, tmpString));
+                        string serverId = IAPUtils.ConvertToLiveProductId(iapData.m_id);
+                        StoreDebugController.LogMsg(string.Format("Invalid purchase attempted. ProductId: {0} ServerId: {1}", iapData.m_id, serverId));
 						if (OnPurchaseComplete != null)
 							OnPurchaseComplete(iapData.m_id, false, string.Empty);
                     }

@@ -223,14 +223,14 @@ namespace Goth
                 m_debugCameraFocus.position = focusZeroed;
             }
 
-            Vector2 m_targetPositionDelta2D = m_target.position - m_lastTargetPosition;
-            Vector2 targetPositionAdditional = Vector2.Scale (m_targetPositionDelta2D, m_targetRelativeSpeed);
+            Vector2 targetPositionDelta2D = m_target.position - m_lastTargetPosition;
+            Vector2 targetPositionAdditional = Vector2.Scale (targetPositionDelta2D, m_targetRelativeSpeed);
 
             // On a moving platform the step equals the platform's vertical movement, so the camera
             // tracks it exactly instead of lagging at the normal speed.
-            if (m_corgiController.State.IsGrounded && m_corgiController.State.WasGroundedLastFrame && m_targetPositionDelta2D.y != 0 && m_corgiController.State.OnAMovingPlatform)
+            if (m_corgiController.State.IsGrounded && m_corgiController.State.WasGroundedLastFrame && targetPositionDelta2D.y != 0 && m_corgiController.State.OnAMovingPlatform)
             {
-                moveSpeed = Mathf.Abs(m_targetPositionDelta2D.y);
+                moveSpeed = Mathf.Abs(targetPositionDelta2D.y);
             }
             else
             {
@@ -270,7 +270,7 @@ namespace Goth
 
             newTargetPosition = m_cameraTarget = ClampPosition(new Vector3(targetX, targetY, transform.position.z));
             newCameraPosition = Vector3.MoveTowards(transform.position, newTargetPosition, moveSpeed);
-            newCameraPosition.x += m_targetPositionDelta2D.x;
+            newCameraPosition.x += targetPositionDelta2D.x;
 
             newCameraPosition = ClampPosition(newCameraPosition);
 

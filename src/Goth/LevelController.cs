@@ -211,14 +211,14 @@ namespace Goth
         private void ShowFindAllWolfPupsToolTip(Action _onToolTipDismissed = null)
         {
             GothDialogService dialogService = GlobalDirector.Service<DialogService>() as GothDialogService;
-            int zoneCollectibles = m_progressionService.GetZoneLastNonCharacterLevel(m_zoneNumber);
+            int zoneLastLevel = m_progressionService.GetZoneLastNonCharacterLevel(m_zoneNumber);
             dialogService.PushToolTipDialog(new ToolTip{ 
             body = "ToolTipFindAllWolfPupsBody", 
             iconName = "wolfPupIcon", 
             autoDismiss = true,
             autoDismissDelay = 7.0f,
             onToolTipDismissed = _onToolTipDismissed,
-            bodyParm = zoneCollectibles.ToString()} );
+            bodyParm = zoneLastLevel.ToString()} );
         }
 
         public override void OnEntityDispose()

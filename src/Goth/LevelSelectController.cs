@@ -1141,8 +1141,8 @@ namespace Goth
 
                 m_audioService.Play2DSound("PremiumCurrency");
 
-                int remainingEnergy = account.GetMaximumBalance("Energy");
-                account.Deposit("Energy", remainingEnergy);
+                int maxEnergy = account.GetMaximumBalance("Energy");
+                account.Deposit("Energy", maxEnergy);
 
                 m_dialogService.DismissDisplayedDialogs();
             }
@@ -1264,7 +1264,7 @@ namespace Goth
         /// </summary>
         private void CheckSatisfactionPoints(bool allowShowRateUS)
         {
-            bool levelPlayed = false;
+            bool earnedLargeSatisfaction = false;
 
             var lastPlayedLevel = m_progressionService.GetLastPlayedLevel();
 
@@ -1276,7 +1276,7 @@ namespace Goth
                 {
                     m_encounterService.SetEncountered(encounter, false);
 
-                    levelPlayed = true;
+                    earnedLargeSatisfaction = true;
                 }
             }
 
@@ -1285,10 +1285,10 @@ namespace Goth
             if (lastPlayedLevel > 4
                 && m_progressionService.ProgressionData.m_levelData[lastPlayedLevel].m_stars > 2)
             {
-                levelPlayed = true;
+                earnedLargeSatisfaction = true;
             }
 
-            if (levelPlayed)
+            if (earnedLargeSatisfaction)
             {
                 m_rateService.AddLargeSatisfaction();
             }

@@ -331,8 +331,8 @@ namespace Goth
 		}
 		List<LootBoxContentsData> GetLootBoxItems(string lootboxFile)
 		{
-			LootBoxDataLoader boxContents = GlobalDirector.Service<MetadataService>().GetLoader<LootBoxData>() as LootBoxDataLoader;
-			return boxContents.GetItem(lootboxFile).m_contents;
+			LootBoxDataLoader lootBoxLoader = GlobalDirector.Service<MetadataService>().GetLoader<LootBoxData>() as LootBoxDataLoader;
+			return lootBoxLoader.GetItem(lootboxFile).m_contents;
 		}
 
 		#endregion

@@ -101,14 +101,14 @@ namespace Goth
         public void Refresh(int zoneNumber)
         {
             // Swap the background and platform materials for the new zone
-            int idleIndex = m_materialsBackground.Count <= zoneNumber ? 0 : zoneNumber;
+            int materialIndex = m_materialsBackground.Count <= zoneNumber ? 0 : zoneNumber;
             foreach(var background in m_meshesBackground)
             {
-                background.material = m_materialsBackground[idleIndex];
+                background.material = m_materialsBackground[materialIndex];
             }
 
-            idleIndex = m_materialsPlatforms.Count <= zoneNumber ? 0 : zoneNumber;
-            m_meshPlatforms.material = m_materialsPlatforms[idleIndex];
+            materialIndex = m_materialsPlatforms.Count <= zoneNumber ? 0 : zoneNumber;
+            m_meshPlatforms.material = m_materialsPlatforms[materialIndex];
 
             // Refresh the door selection
             List<int> zoneLevels = m_progressionService.GetZoneLevels(zoneNumber);

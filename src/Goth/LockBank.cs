@@ -227,18 +227,18 @@ namespace Goth
 
         public bool RemoveLocksBelowVersion(int in_version, bool in_removeNegativeVersionLocks)
         {
-            List<string> in_locksToRemove = new List<string>();
+            List<string> locksToRemove = new List<string>();
             foreach (var entry in m_locks)
             {
                 if (((entry.Value.Version >= 0) && (entry.Value.Version < in_version)) || ((in_removeNegativeVersionLocks) && (entry.Value.Version < 0) && (entry.Value.Version > -in_version)))
                 {
-                    in_locksToRemove.Add(entry.Key);
+                    locksToRemove.Add(entry.Key);
                 }
             }
 
-            for (int i = 0; i < in_locksToRemove.Count; ++i)
+            for (int i = 0; i < locksToRemove.Count; ++i)
             {
-                m_locks.Remove(in_locksToRemove[i]);
+                m_locks.Remove(locksToRemove[i]);
             }
 
             return true;

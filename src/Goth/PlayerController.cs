@@ -232,8 +232,8 @@ namespace Goth
 
         public void OnMMEvent(MMCharacterEvent characterEvent)
         {
-            MMCharacterEventTypes characterType = characterEvent.EventType;
-            switch (characterType)
+            MMCharacterEventTypes eventType = characterEvent.EventType;
+            switch (eventType)
             {
                 case MMCharacterEventTypes.Jump:
                     // Reacts only when the jump event comes while the movement state is

@@ -558,19 +558,19 @@ namespace Goth
 
       // Find last level that was played by playable character
       int l_lastPlayedLevelNumber = int.MinValue;
-      List<int> l_allZoneNumbers = m_levelContentsData.GetAllLevelNumbers();
+      List<int> l_allLevelNumbers = m_levelContentsData.GetAllLevelNumbers();
 
-      var l_totalLevels = l_allZoneNumbers.Count;
+      var l_totalLevels = l_allLevelNumbers.Count;
       // This scans every level, keeping the highest number among completed non-character levels.
       // Character levels never count as progress.
       for (var idx = l_totalLevels - 1; idx >= 0; idx--)
       {
-        if (l_allZoneNumbers[idx] > l_lastPlayedLevelNumber)
+        if (l_allLevelNumbers[idx] > l_lastPlayedLevelNumber)
         {
-          var l_levelContentData = m_levelContentsData.GetData(l_allZoneNumbers[idx]);
-          if (l_levelContentData.m_playerType == PlayerType.All && m_data.m_levelData.ContainsKey(l_allZoneNumbers[idx]))
+          var l_levelContentData = m_levelContentsData.GetData(l_allLevelNumbers[idx]);
+          if (l_levelContentData.m_playerType == PlayerType.All && m_data.m_levelData.ContainsKey(l_allLevelNumbers[idx]))
           {
-            l_lastPlayedLevelNumber = l_allZoneNumbers[idx];
+            l_lastPlayedLevelNumber = l_allLevelNumbers[idx];
           }
         }
       }

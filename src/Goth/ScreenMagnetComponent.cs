@@ -52,11 +52,11 @@ namespace Goth
             var unityCamera = levelController.GetCamera().Camera;
             // orthographicSize is half the view height, so this is the full height; a size of 5 at
             // 16:9 gives 10 by 17.78 units.
-            var orthoSize = (unityCamera.orthographicSize * 2f);
-            var cameraWidth = unityCamera.aspect * orthoSize;
+            var cameraHeight = (unityCamera.orthographicSize * 2f);
+            var cameraWidth = unityCamera.aspect * cameraHeight;
 
             // At 0.6 the box covers 10.67 by 6 units in that example, centred on the camera.
-            boxCollider2D.size = new Vector2(cameraWidth * k_screenRatio, orthoSize * k_screenRatio);
+            boxCollider2D.size = new Vector2(cameraWidth * k_screenRatio, cameraHeight * k_screenRatio);
 
             var playerTransform = levelController.GetPlayer().m_view.transform;
             m_viewFollowComponent.SetTarget(playerTransform);

@@ -15,7 +15,7 @@ namespace Goth
         //
         // Members
         //
-        private const string k_arrowPrefabPath = "Prefabs/Boosts/SeekerBug";
+        private const string k_bugPrefabPath = "Prefabs/Boosts/SeekerBug";
 
         private const float k_minRelativeRadius = 0.9f;
         private const float k_maxRelativeRadius = 1.2f;
@@ -164,15 +164,15 @@ namespace Goth
         {
             m_character = character;
 
-            var orthoSize = camera.orthographicSize * 2;
-            var cameraWidth = orthoSize * camera.aspect;
+            var cameraHeight = camera.orthographicSize * 2;
+            var cameraWidth = cameraHeight * camera.aspect;
             // The trigger uses the larger half-extent times 1.2 and the lead distance the smaller
             // times 0.9; for a 10 by 17.78 view that is 10.67 and 4.5 units.
-            m_circleCollider.radius = Mathf.Max(cameraWidth, orthoSize) * 0.5f * k_maxRelativeRadius;
-            m_visibleDistance = Mathf.Min(cameraWidth, orthoSize) * 0.5f * k_minRelativeRadius;
+            m_circleCollider.radius = Mathf.Max(cameraWidth, cameraHeight) * 0.5f * k_maxRelativeRadius;
+            m_visibleDistance = Mathf.Min(cameraWidth, cameraHeight) * 0.5f * k_minRelativeRadius;
 
             // Setup bug
-            m_bugObject = ResourceUtils.LoadAndInstantiateGameObject(k_arrowPrefabPath);
+            m_bugObject = ResourceUtils.LoadAndInstantiateGameObject(k_bugPrefabPath);
             m_bugObject.transform.localPosition = Vector3.zero;
             m_seekerView = m_bugObject.GetComponentOrAssert<SeekerView>();
             m_seekerView.Initialise();

@@ -37,7 +37,7 @@ namespace Goth
         private float m_preShootWaitTime;
         private float m_postShootWaitTime;
         private float m_currWaitTime;
-        private int m_playerLayer;
+        private int m_playerLayerMask;
         /// <summary>
         /// False while the player is inside the trigger box; this holds back the Appear action.
         /// </summary>
@@ -143,7 +143,7 @@ namespace Goth
             m_canShow = true;
             // This is a layer mask, not a layer index, so it can be ANDed with 1 shifted by a
             // collider's layer.
-            m_playerLayer = 1 << LayerMask.NameToLayer("Player");
+            m_playerLayerMask = 1 << LayerMask.NameToLayer("Player");
 
             //Skip straight to appear or hidden but register the delay so we can cut the wait if the player enters the trigger box
             m_fsm.ExecuteAction(ShootingEnemyControllerFSMDescriptor.Action.InitialDelay);
@@ -267,7 +267,7 @@ namespace Goth
             if (m_canShow)
             {
                 //Check if it's player
-                if ((m_playerLayer & (1 << collider.gameObject.layer)) != 0)
+                if ((m_playerLayerMask & (1 << collider.gameObject.layer)) != 0)
                 {
                     m_canShow = false;
                 }
@@ -279,7 +279,7 @@ namespace Goth
             if (!m_canShow)
             {
                 //Check if it's player
-                if ((m_playerLayer & (1 << collider.gameObject.layer)) != 0)
+                if ((m_playerLayerMask & (1 << collider.gameObject.layer)) != 0)
                 {
                     m_canShow = true;
                 }

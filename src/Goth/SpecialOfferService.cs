@@ -120,14 +120,14 @@ namespace Goth
 
         private bool HasCooldownExpired(string cooldownKey, TimeSpan cooldownPeriod)
         {
-            DateTime cooldownExpiryTime;
+            DateTime cooldownStartTime;
 
-            if (!DateTime.TryParse(PlayerPrefs.GetString(cooldownKey, null), out cooldownExpiryTime))
+            if (!DateTime.TryParse(PlayerPrefs.GetString(cooldownKey, null), out cooldownStartTime))
             {
                 return true;
             }
 
-            return (DateTime.Now - cooldownExpiryTime) >= cooldownPeriod;
+            return (DateTime.Now - cooldownStartTime) >= cooldownPeriod;
         }
 
         private void SetCooldown(string cooldownName)

@@ -86,7 +86,7 @@ namespace Goth
         };
 
         private float m_timeMovingCompleted = 0.0f;
-        private float m_timeEnteredIdle = 0.0f;
+        private float m_timeEnteredInitialDelay = 0.0f;
 
         public StomperController(LocalDirector localDirector, StomperView view, ObstacleImportData importData, ObstacleData obstacleData)
             : base(localDirector, view, importData, obstacleData)
@@ -165,14 +165,14 @@ namespace Goth
             }
             else
             {
-                m_timeEnteredIdle = Time.time;
+                m_timeEnteredInitialDelay = Time.time;
             }
         }
 
         private void UpdateInitialDelayState()
         {
             // Strictly greater, so a delay is never cut short by a frame landing exactly on it.
-            if (Time.time - m_timeEnteredIdle > m_importData.m_initialDelay)
+            if (Time.time - m_timeEnteredInitialDelay > m_importData.m_initialDelay)
             {
                 m_fsm.ExecuteAction(StomperFSMDescriptor.Action.Stomp);
             }

@@ -177,7 +177,7 @@ namespace Goth
 
 			// Pack contents text is built for every pack, while the info button's visibility
 			// follows m_hasInfoButton independently.
-			var hasInfoButton						= (iapData.m_iapType == IAPType.Pack);
+			var isPack						= (iapData.m_iapType == IAPType.Pack);
 
 			m_objectInfoButton.SetActive			(iapData.m_hasInfoButton);
 			m_textPackContents.gameObject.SetActive	(false);
@@ -187,7 +187,7 @@ namespace Goth
 			// Relies on RefreshLargeIcon having created an icon; a failed load leaves this null.
 			m_objectLargeIcon.SetActive				(true);
 
-			if (hasInfoButton)
+			if (isPack)
 			{
 				m_stringBuilder.Length = 0;
 				var contentsCount = m_iapData.m_contents.Count;

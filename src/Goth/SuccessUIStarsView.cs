@@ -80,19 +80,19 @@ namespace Goth
 			}
 
 			// Create temp vars for easier/cleaner navigation.
-			bool star2 = subScore == null;
-			bool star3 = subCollect == null;
-			m_star2Complete = star2 ? subTime.IsCompleted() : subScore.IsCompleted();
-			m_star3Complete = star3 ? subTime.IsCompleted() : subCollect.IsCompleted();
+			bool star2UsesTime = subScore == null;
+			bool star3UsesTime = subCollect == null;
+			m_star2Complete = star2UsesTime ? subTime.IsCompleted() : subScore.IsCompleted();
+			m_star3Complete = star3UsesTime ? subTime.IsCompleted() : subCollect.IsCompleted();
 
 
 			// Each of the four icon lists needs at least three entries.
 			for (int i=0; i<3; i++) {
-				m_objectsIconStar2Score[i].SetActive(!star2);
-				m_objectsIconStar2Time[i].SetActive(star2);
+				m_objectsIconStar2Score[i].SetActive(!star2UsesTime);
+				m_objectsIconStar2Time[i].SetActive(star2UsesTime);
 
-				m_objectsIconStar3Time[i].SetActive(star3);
-				m_objectsIconStar3Heads[i].SetActive(!star3);
+				m_objectsIconStar3Time[i].SetActive(star3UsesTime);
+				m_objectsIconStar3Heads[i].SetActive(!star3UsesTime);
 			}
 
 			foreach (GameObject obj in m_starIconContainers) {

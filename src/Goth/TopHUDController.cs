@@ -138,11 +138,11 @@ namespace Goth
             m_bankAccount = GlobalDirector.Service<BankService>().GetAccount("LevelAccount");
             
             // unlimmited ammo for wendy
-            var goth = m_player.m_view.GetComponent<GothHandleWeapon>();            
-            m_ammoMax = goth.GetMaxAmmo();
+            var handleWeapon = m_player.m_view.GetComponent<GothHandleWeapon>();            
+            m_ammoMax = handleWeapon.GetMaxAmmo();
             
             // limited or unlimited ammo
-            if (goth.UnlitmedAmmo)
+            if (handleWeapon.UnlitmedAmmo)
             {
                 m_ammunitionText.text = "∞";                
             }

@@ -54,7 +54,7 @@ namespace Goth
         private bool m_startup = true;
 
         private float m_timeStartedCharging = 0.0f;
-        private float m_timeEnteredIdle = 0.0f;
+        private float m_timeEnteredInitialDelay = 0.0f;
         private float m_timeBecameActive = 0.0f;
         private float m_timeBecameInactive = 0.0f;
         private float m_timeOverflow = 0.0f;
@@ -178,13 +178,13 @@ namespace Goth
             }
             else
             {
-                m_timeEnteredIdle = Time.time - m_timeOverflow;
+                m_timeEnteredInitialDelay = Time.time - m_timeOverflow;
             }
         }
 
         private void UpdateInitialDelayState()
         {
-            float timeSinceStateChange = Time.time - m_timeEnteredIdle;
+            float timeSinceStateChange = Time.time - m_timeEnteredInitialDelay;
             if (timeSinceStateChange >= m_importData.m_initialDelay)
             {
                 m_timeOverflow = timeSinceStateChange - m_importData.m_initialDelay;

@@ -120,20 +120,19 @@ namespace Goth
                     }
                     else
                     {
-                        int numAchieved, numAvailable;
-                        // numAchieved is shown as stars and numAvailable as pups, e.g. 12 and 2
-                        // give "12/60" and "2/3".
-                        progressionService.GetNumCollectionsForZone(zoneNumber, out numAchieved, out numAvailable);
+                        int numStars, numWolfPups;
+                        // For example, 12 stars and 2 pups give "12/60" and "2/3".
+                        progressionService.GetNumCollectionsForZone(zoneNumber, out numStars, out numWolfPups);
 
                         // Length = 0 reuses the one builder allocated in Awake instead of creating
                         // a new one per string.
                         m_stringBuilder.Length = 0;
-                        m_stringBuilder.Append(numAchieved.ToString());
+                        m_stringBuilder.Append(numStars.ToString());
                         m_stringBuilder.Append(k_numStarsSuffix);
                         m_textNumStars.text = m_stringBuilder.ToString();
 
                         m_stringBuilder.Length = 0;
-                        m_stringBuilder.Append(numAvailable.ToString());
+                        m_stringBuilder.Append(numWolfPups.ToString());
                         m_stringBuilder.Append(k_numWolfPupsSuffix);
                         m_textNumWolfpups.text = m_stringBuilder.ToString();
                     }

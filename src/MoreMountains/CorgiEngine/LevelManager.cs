@@ -126,20 +126,20 @@ namespace MoreMountains.CorgiEngine
                 return importData.m_ignoreCheckpointAreas;
             }
 
-            ObstacleImportData importData1 =
+            ObstacleImportData obstacleImportData =
                 ((MonoBehaviour)respawnable).gameObject.GetComponentInParent<ObstacleImportData>();
 
-            if (importData1 != null)
+            if (obstacleImportData != null)
             {
-                return importData1.m_ignoreCheckpointAreas;
+                return obstacleImportData.m_ignoreCheckpointAreas;
             }
 
-            SwitchImportData importData2 =
+            SwitchImportData switchImportData =
                 ((MonoBehaviour)respawnable).gameObject.GetComponentInParent<SwitchImportData>();
 
-            if (importData2 != null)
+            if (switchImportData != null)
             {
-                return importData2.m_ignoreCheckpointAreas;
+                return switchImportData.m_ignoreCheckpointAreas;
             }
 
             return false;
