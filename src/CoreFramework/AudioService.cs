@@ -726,16 +726,16 @@ namespace CoreFramework
 				}
 				else
 				{
-					float currVolumeResult = (currentX - m_fromX) % m_extends.x;
+					float currXInSpan = (currentX - m_fromX) % m_extends.x;
 					float currXDist = currentX - m_fromX;
 					// Once the full span has elapsed, the modulo result would wrap back toward 0,
 					// so it is pinned to the end value.
-					int hasLooped = Mathf.FloorToInt(currXDist / m_extends.x);
-					if (hasLooped >= 1)
+					int loopCount = Mathf.FloorToInt(currXDist / m_extends.x);
+					if (loopCount >= 1)
 					{
-						currVolumeResult = m_extends.x;
+						currXInSpan = m_extends.x;
 					}
-					retNormX = currVolumeResult / m_extends.x;
+					retNormX = currXInSpan / m_extends.x;
 				}
 
 				return retNormX;

@@ -208,10 +208,10 @@ namespace CoreFramework
             bool isUndefinedState = fsmTransaction.GetCurrentState() == FSMDescriptor.k_undefinedState && stateData.m_isEntranceState;
             if (!isUndefinedState)
             {
-                TransitionData exitStateData = fsmTransaction.GetTransitionToState(state);
+                TransitionData transitionData = fsmTransaction.GetTransitionToState(state);
 
-                GlobalDirector.Service<TransactionService>().Spend(exitStateData.m_costs);
-                GlobalDirector.Service<TransactionService>().Reward(exitStateData.m_rewards);
+                GlobalDirector.Service<TransactionService>().Spend(transitionData.m_costs);
+                GlobalDirector.Service<TransactionService>().Reward(transitionData.m_rewards);
             }
         }
 
@@ -220,10 +220,10 @@ namespace CoreFramework
         /// </summary>
         public static void ApplyBypassToState<T>(this FSMTransaction<T> fsmTransaction, string state) where T : FSMDescriptor, new()
         {
-            TransitionData exitStateData = fsmTransaction.GetTransitionToState(state);
+            TransitionData transitionData = fsmTransaction.GetTransitionToState(state);
 
-            GlobalDirector.Service<TransactionService>().Spend(exitStateData.m_bypassCosts);
-            GlobalDirector.Service<TransactionService>().Reward(exitStateData.m_rewards);
+            GlobalDirector.Service<TransactionService>().Spend(transitionData.m_bypassCosts);
+            GlobalDirector.Service<TransactionService>().Reward(transitionData.m_rewards);
         }
 
         /// <summary>
@@ -286,10 +286,10 @@ namespace CoreFramework
         }
 
         /// <summary>
-        /// The parameter is the target. Returns null when the current state is unknown, stored as
-        /// null, or has no transition to the target.
+        /// Returns null when the current state is unknown, stored as null, or has no transition to
+        /// the target.
         /// </summary>
-        private static TransitionData GetTransitionToState<T>(this FSMTransaction<T> fsmTransaction, string exitState) where T : FSMDescriptor, new()
+        private static TransitionData GetTransitionToState<T>(this FSMTransaction<T> fsmTransaction, string targetState) where T : FSMDescriptor, new()
         {
             TransitionData transitionData = null;
 
@@ -299,9 +299,9 @@ namespace CoreFramework
                 StateData stateData = fsmTransaction.m_statesDescriptionData.m_states[state];
                 if (stateData != null)
                 {
-                    if (stateData.m_transitions.ContainsKey(exitState))
+                    if (stateData.m_transitions.ContainsKey(targetState))
                     {
-                        transitionData = stateData.m_transitions[exitState];
+                        transitionData = stateData.m_transitions[targetState];
                     }
                 }
             }

@@ -284,12 +284,12 @@ namespace CoreFramework
             foreach (var s in stagingStorageIDs)
             {
                 // GetItems returns a copy, so resetting the staging storage afterwards does not
-                // empty tmp.
-                var tmp = GetStorage(s).GetItems();
+                // empty stagedItems.
+                var stagedItems = GetStorage(s).GetItems();
 
                 // The same item objects move into the account. For an ID the account already
                 // holds, only the staged amount is added, up to the max.
-                GetStorage(accountID).DepositMultiple(tmp);
+                GetStorage(accountID).DepositMultiple(stagedItems);
 
                 GetStorage(s).ResetData();
             }

@@ -26,16 +26,15 @@ namespace CoreFramework
         /// </summary>
         public void SetState(string state)
         {
-            string oldState = state;
-            if (oldState != m_currentState)
+            if (state != m_currentState)
             {
-                string tempOldState = m_currentState;
-                m_currentState = oldState;
+                string oldState = m_currentState;
+                m_currentState = state;
 
                 if (OnStateChangedEvent != null)
                 {
                     // Arguments are the object, then the previous state, then the new state.
-                    OnStateChangedEvent.Invoke(gameObject, tempOldState, oldState);
+                    OnStateChangedEvent.Invoke(gameObject, oldState, state);
                 }
             }
         }

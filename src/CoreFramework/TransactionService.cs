@@ -112,9 +112,9 @@ namespace CoreFramework
 
       private void RewardItems(List<RewardItem> rewardItems)
       {
-         foreach (var rewardItemPair in rewardItems)
+         foreach (var reward in rewardItems)
          {
-            RewardItem(rewardItemPair);
+            RewardItem(reward);
          }
       }
    }

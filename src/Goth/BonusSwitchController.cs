@@ -38,9 +38,9 @@ namespace Goth
             {
                 // m_triggerables is created in Initialise, which must run before any stomp
                 // arrives.
-                foreach(var triggerables in m_triggerables)
+                foreach(var triggerable in m_triggerables)
                 {
-                    triggerables.OnTriggered();
+                    triggerable.OnTriggered();
                 }
 
                 m_audioService.Play2DSound("BonusSwitchBreak");
@@ -56,13 +56,13 @@ namespace Goth
             {
                 // Every ITriggerable component on each object is collected. An object with none is
                 // logged and adds nothing.
-                var triggerables = obj.GetComponents<ITriggerable>();
-                if (triggerables.Length == 0)
+                var triggerable = obj.GetComponents<ITriggerable>();
+                if (triggerable.Length == 0)
                 {
-                    Debug.LogErrorFormat("Failed to find any triggerables on object: {0}", obj.name);
+                    Debug.LogErrorFormat("Failed to find any triggerable on object: {0}", obj.name);
                 }
 
-                m_triggerables.AddRange(triggerables);
+                m_triggerables.AddRange(triggerable);
             }
         }
 

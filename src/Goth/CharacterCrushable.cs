@@ -43,9 +43,9 @@ namespace Goth
                 }
 
                 // A Crusher on either side counts, but a Stomper counts only from above.
-                bool abovePlatformCrusher = _controller.State.ObjectAbove.CompareTag("Crusher") || _controller.State.ObjectBelow.CompareTag("Crusher");
-                bool abovePlatformStomper = _controller.State.ObjectAbove.CompareTag("Stomper");
-                if (abovePlatformCrusher || abovePlatformStomper)
+                bool crusherAboveOrBelow = _controller.State.ObjectAbove.CompareTag("Crusher") || _controller.State.ObjectBelow.CompareTag("Crusher");
+                bool stomperAbove = _controller.State.ObjectAbove.CompareTag("Stomper");
+                if (crusherAboveOrBelow || stomperAbove)
                 {
                     if (_controller.State.OnAMovingPlatform)
                     {
@@ -64,11 +64,11 @@ namespace Goth
                     // happens. Stomper wins if both tags match.
                     var analyticsService = GlobalDirector.Service<AnalyticsService>();
                     var deathTypeStr = "NA";
-                    if (abovePlatformCrusher)
+                    if (crusherAboveOrBelow)
                     {
                         deathTypeStr = "timedCrusherObstacle";
                     }
-                    if (abovePlatformStomper)
+                    if (stomperAbove)
                     {
                         deathTypeStr = "stomperObstacle";
                     }

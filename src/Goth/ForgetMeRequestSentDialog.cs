@@ -55,11 +55,11 @@ namespace Goth
             {
                 var text = m_texts[i];
                 // The null camera argument is correct only for a Screen Space Overlay canvas.
-                int m_index = TMP_TextUtilities.FindIntersectingLink(text, Input.mousePosition, null);
+                int linkIndex = TMP_TextUtilities.FindIntersectingLink(text, Input.mousePosition, null);
 
-                if (m_index != -1)
+                if (linkIndex != -1)
                 {
-                    TMP_LinkInfo linkInfo = text.textInfo.linkInfo[m_index];
+                    TMP_LinkInfo linkInfo = text.textInfo.linkInfo[linkIndex];
                     string linkId = linkInfo.GetLinkID();
                     return linkId;
                 }

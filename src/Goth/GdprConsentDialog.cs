@@ -64,11 +64,11 @@ namespace Goth
             for (int i = 0; i < m_texts.Length; i++)
             {
                 var text = m_texts[i];
-                int m_index = TMP_TextUtilities.FindIntersectingLink(text, Input.mousePosition, null);
+                int linkIndex = TMP_TextUtilities.FindIntersectingLink(text, Input.mousePosition, null);
 
-                if (m_index != -1)
+                if (linkIndex != -1)
                 {
-                    TMP_LinkInfo linkInfo = text.textInfo.linkInfo[m_index];
+                    TMP_LinkInfo linkInfo = text.textInfo.linkInfo[linkIndex];
                     string linkId = linkInfo.GetLinkID();
                     return linkId;
                 }

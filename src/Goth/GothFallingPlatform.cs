@@ -60,11 +60,11 @@ namespace Goth
             // same transform.
             TweenUtils.Stop(m_reactSequence);
             m_reactSequence = DOTween.Sequence();
-            const float k_Distance = 45.0f / 10.0f;
-            // Despite its name this is a distance: 4.5 * t * t, or half of a gravity of 9 times t
-            // squared. With the default 2 s drop it falls 18 units.
-            float duration = k_Distance * m_dropDuration * m_dropDuration;
-            float targetY = transform.localPosition.y - duration;
+            const float k_halfGravity = 45.0f / 10.0f;
+            // 4.5 * t * t, or half of a gravity of 9 times t squared. With the default 2 s drop it
+            // falls 18 units.
+            float dropDistance = k_halfGravity * m_dropDuration * m_dropDuration;
+            float targetY = transform.localPosition.y - dropDistance;
             
             var dropTween = transform.DOLocalMoveY(targetY, m_dropDuration).SetEase(Ease.InQuad);
 

@@ -98,10 +98,10 @@ namespace Goth
             m_levelBounds = LevelManager.Instance.LevelBounds;
 
             // Calculate camera
-            float orthographicSize = m_cameraUnitWidth / m_camera.aspect;
+            float cameraHeight = m_cameraUnitWidth / m_camera.aspect;
             // Fixes the visible width to m_cameraUnitWidth units: orthographicSize is half height,
             // so e.g. aspect 16/9 gives height 9.98 and size 4.99.
-            m_camera.orthographicSize = orthographicSize * 0.5f;
+            m_camera.orthographicSize = cameraHeight * 0.5f;
 
             // Add background
             string backgroundPath;

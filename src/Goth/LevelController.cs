@@ -872,7 +872,7 @@ namespace Goth
                         }, true, true );
                     }
                     else {
-                        Action SwitchScene = () =>
+                        Action loadLevel = () =>
                         {
                             m_sceneService.SwitchToScene( "Level", () =>
                             {
@@ -886,10 +886,10 @@ namespace Goth
                         if ( !m_energyService.IsInfinite() && EnergyConfig.DoesLevelRequireEnergy( m_levelNumber )) 
                         {
                             m_bankService.Withdraw( "Energy", 1, "DefaultPlayerBank" );
-                            m_uiController.FailedUIController.TriggerEnergyUseCeremony( () => SwitchScene() );
+                            m_uiController.FailedUIController.TriggerEnergyUseCeremony( () => loadLevel() );
                         }
                         else {
-                            SwitchScene();
+                            loadLevel();
                         }
                     }
                 };

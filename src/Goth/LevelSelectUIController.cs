@@ -14,7 +14,7 @@ namespace Goth
 	{
 		#region Constants
 
-		public const string k_prefabPathRoomUI = "Prefabs/UI/LevelSelect/ZoneSelectUI";
+		public const string k_prefabPathZoneSelectUI = "Prefabs/UI/LevelSelect/ZoneSelectUI";
 		public const string k_prefabPathLevelAreaUI = "Prefabs/UI/LevelSelect/LevelSelectUI";
 		public const string k_prefabPathCharacterSelectUI = "Prefabs/UI/LevelSelect/CharacterSelectUI";
 		public const string k_prefabPathLevelInfoUI = "Prefabs/UI/LevelSelect/LevelInfoUI";
@@ -106,9 +106,9 @@ namespace Goth
 			m_progressionService.OnCharacterSwitched -= OnCharacterSwitched;
 			m_progressionService.OnCharacterSwitched += OnCharacterSwitched;
 
-			//Room Select
-			GameObject roomSelectInstance = ResourceUtils.LoadAndInstantiateGameObject(k_prefabPathRoomUI);
-			m_zoneSelectView = roomSelectInstance.GetComponentOrAssert<ZoneSelectUIView>();
+			//Zone Select
+			GameObject zoneSelectInstance = ResourceUtils.LoadAndInstantiateGameObject(k_prefabPathZoneSelectUI);
+			m_zoneSelectView = zoneSelectInstance.GetComponentOrAssert<ZoneSelectUIView>();
 			m_zoneSelectView.Initialise(localDirector, levelSelectController, cameraController.Camera);
 			m_zoneSelectView.OnQuitClicked += OnQuitClicked;
 

@@ -139,9 +139,9 @@ namespace Goth
 		{
 			// The child count is read once before the loop. Destroy is deferred to the end of the
 			// frame, so indices stay valid while iterating.
-			for (int i = m_contentsTransform.childCount, child = 0; child < i; child++)
+			for (int childCount = m_contentsTransform.childCount, i = 0; i < childCount; i++)
 			{
-				Destroy(m_contentsTransform.GetChild(child).gameObject);
+				Destroy(m_contentsTransform.GetChild(i).gameObject);
 			}
 
 			m_rewards.Clear();

@@ -491,13 +491,12 @@ namespace Goth
       if (l_zoneLevelComplete)
       {
         // Test 2: Has the player obtained 60% of wolf pups for this zone?
-        int numStars, numWolfPups;
-        GetZoneWolfPupCollection(zoneNumber, out numStars, out numWolfPups);
+        int l_numCollected, l_numTotal;
+        GetZoneWolfPupCollection(zoneNumber, out l_numCollected, out l_numTotal);
 
         // This compares collected wolf pups with 60% of the zone's total, rounded up. With 5 pups,
-        // 3 are needed. The out parameters are named numStars/numWolfPups, but they receive
-        // collected/total.
-        if (numStars >= Math.Ceiling(numWolfPups * 0.6))
+        // 3 are needed.
+        if (l_numCollected >= Math.Ceiling(l_numTotal * 0.6))
         {
           l_progressComplete = true;
         }
