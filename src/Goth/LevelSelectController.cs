@@ -1482,7 +1482,7 @@ namespace Goth
                 m_sceneService.SwitchToScene("LevelSelect", delegate
                 {
                     var localDirector = UnityEngine.Object.FindObjectOfType<LevelSelectLocalDirector>();
-                    localDirector.TriggerLevelCompleteCeremonyEnd(m_targetZone + 1);
+                    localDirector.TriggerZoneCompleteCeremonyEnd(m_targetZone + 1);
                 }, allowSameScene: true);
             }
         }

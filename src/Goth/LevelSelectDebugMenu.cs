@@ -191,7 +191,7 @@ namespace Goth
                 // a new director.
                 m_sceneService.SwitchToScene("LevelSelect", () => {
                     LevelSelectLocalDirector localDirector = FindObjectOfType<LevelSelectLocalDirector>();
-                    localDirector.DebugTriggerLevelCompleteCeremony();
+                    localDirector.DebugTriggerZoneCompleteCeremony();
                 }, true, true);
             }
         }

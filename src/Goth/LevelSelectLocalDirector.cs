@@ -95,7 +95,7 @@ namespace Goth
 		{
 		}
 
-		public void DebugTriggerLevelCompleteCeremony()
+		public void DebugTriggerZoneCompleteCeremony()
 		{
 			m_forceZoneCompleteCeremonyStart = true;
 		}
@@ -103,7 +103,7 @@ namespace Goth
 		/// <summary>
 		/// Must be called before the level select is created, or the outro is not played.
 		/// </summary>
-		public void TriggerLevelCompleteCeremonyEnd(int targetZone)
+		public void TriggerZoneCompleteCeremonyEnd(int targetZone)
 		{
 			m_triggerZoneCompleteCeremonyEnd = true;
 			m_targetZoneUnlocked = targetZone;
