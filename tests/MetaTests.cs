@@ -15,7 +15,7 @@ using Xunit;
 namespace Goth.Tests
 {
     /// <summary>
-    /// Jobs 10 to 13: settings, tutorials, rate-us, ads and the A/B group, scene switching.
+    /// Settings, tutorials, rate-us, ads and the A/B group, scene switching.
     /// </summary>
     public sealed class MetaTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Goth.Tests
 {
     /// <summary>
-    /// Jobs 8 (store) and 9 (hotel), driven as the store and hotel views drive them.
+    /// The store and the hotel, driven as the store and hotel views drive them.
     /// </summary>
     public sealed class StoreHotelTests
     {
