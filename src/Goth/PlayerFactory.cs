@@ -39,7 +39,7 @@ namespace Goth
             // The ammo cap comes from the character data, so it is set before the player spawns.
             levelAccount.SetCurrencyMaximum("PhlegmBall", characterData.m_maxAmmo);
 
-            // Create vellanex character and view.
+            // Create Corgi character and view.
             GameObject gameObject = ResourceUtils.LoadAndInstantiateGameObject(characterData.m_prefabPath);
             LevelPlayerView playerView = gameObject.GetComponentOrAssert<LevelPlayerView>();
             Character playerCharacter = gameObject.GetComponentOrAssert<Character>();
