@@ -56,13 +56,13 @@ namespace Goth
             {
                 // Every ITriggerable component on each object is collected. An object with none is
                 // logged and adds nothing.
-                var triggerable = obj.GetComponents<ITriggerable>();
-                if (triggerable.Length == 0)
+                var triggerables = obj.GetComponents<ITriggerable>();
+                if (triggerables.Length == 0)
                 {
-                    Debug.LogErrorFormat("Failed to find any triggerable on object: {0}", obj.name);
+                    Debug.LogErrorFormat("Failed to find any triggerables on object: {0}", obj.name);
                 }
 
-                m_triggerables.AddRange(triggerable);
+                m_triggerables.AddRange(triggerables);
             }
         }
 
