@@ -337,12 +337,7 @@ namespace Goth
             // The previous sequence is stopped before new tweens are appended, so only one fade
             // drives the canvas group at a time.
             TweenUtils.Stop(m_sequenceRoomVignette);
-            m_sequenceRoomVignette = null;
-
-            if (m_sequenceRoomVignette == null)
-            {
-                m_sequenceRoomVignette = DOTween.Sequence();
-            }
+            m_sequenceRoomVignette = DOTween.Sequence();
 
             // Fade in the room vignette
             Tween fadeSepiaTween = m_roomVignetteCanvasGroup.DOFade(targetAlpha, tweenDuration).SetEase(Ease.InSine);
@@ -356,12 +351,7 @@ namespace Goth
             m_roomVignetteCanvasGroup.alpha = 1.0f;
 
             TweenUtils.Stop(m_sequenceRoomVignette);
-            m_sequenceRoomVignette = null;
-
-            if (m_sequenceRoomVignette == null)
-            {
-                m_sequenceRoomVignette = DOTween.Sequence();
-            }
+            m_sequenceRoomVignette = DOTween.Sequence();
 
             // Fade out the room vignette
             Tween fadeSepiaTween = m_roomVignetteCanvasGroup.DOFade(0.0f, tweenDuration).SetEase(Ease.OutSine);
@@ -404,12 +394,7 @@ namespace Goth
         public void TriggerHotelVignetteFade(bool active)
         {
             TweenUtils.Stop(m_sequenceHotelVignette);
-            m_sequenceHotelVignette = null;
-
-            if (m_sequenceHotelVignette == null)
-            {
-                m_sequenceHotelVignette = DOTween.Sequence();
-            }
+            m_sequenceHotelVignette = DOTween.Sequence();
 
             float alpha = (active ? 1.0f : 0.0f);
             // The hotel vignette always takes 0.8 seconds, starting from its current alpha.

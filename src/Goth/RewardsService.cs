@@ -83,7 +83,6 @@ namespace Goth
 					break;
 				default:
 					Debug.LogError("Unhandled item type: " + poolKey);
-					targetLocation = Vector3.zero;
 					return;
 			}
 			Camera mainCam = Camera.main;
