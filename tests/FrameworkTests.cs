@@ -30,12 +30,16 @@ namespace Goth.Tests
             Assert.NotNull(GameHost.Service<AudioService>().Play2DSound("ButtonSelect_Positive"));
             Assert.Equal(100, GameHost.Service<BankService>().GetBalance("Grind"));
 
-            // Pause reaches the services: the audio service raises its event, save data is written at once.
+            // Pause reaches the services: the audio service raises its event, save data is written
+            // at once, a save still queued for the save thread among it.
             bool audioPaused = false;
             ((GothAudioService)GameHost.Service<AudioService>()).OnAudioPaused += () => audioPaused = true;
+            SaveDataService saves = GameHost.Service<SaveDataService>();
+            saves.Save("Queued.json", new Dictionary<string, object> { { "Name", "Mavis" } }, false);
             Engine.SendApplicationPause(true);
             Assert.True(audioPaused);
             Assert.True(File.Exists(Path.Combine(host.m_saveFolder, "FirstEncounters.json")));
+            Assert.True(File.Exists(Path.Combine(host.m_saveFolder, "Queued.json")));
 
             // A second global director (the first scene loaded again) removes itself.
             BankService bank = GameHost.Service<BankService>();
@@ -45,6 +49,11 @@ namespace Goth.Tests
             Assert.True(second == null);
             Assert.Same(bank, GameHost.Service<BankService>());
             Assert.Empty(host.m_errors);
+
+            // Resumed, a queued save goes out on the save thread again.
+            Engine.SendApplicationPause(false);
+            saves.Save("AfterResume.json", new Dictionary<string, object> { { "Name", "Mavis" } }, false);
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.Combine(host.m_saveFolder, "AfterResume.json")), 5000));
         }
 
         [Fact]

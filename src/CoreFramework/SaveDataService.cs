@@ -41,16 +41,33 @@ namespace CoreFramework
 		}
         
         /// <summary>
-        /// Pause and quit save every savable with immediate set, so the writes finish before the
-        /// call returns instead of waiting in the queue.
+        /// Pause and quit first stop the save thread and write what it still holds queued, then
+        /// save every savable with immediate set, so the writes finish before the call returns and
+        /// no older queued write lands after them. Resume starts a new save thread.
         /// </summary>
         public override void OnApplicationPause()
         {
+			if (m_saveHandler != null)
+			{
+				m_saveHandler.OnApplicationPause();
+			}
 			SaveDataImmediate();
+		}
+
+        public override void OnApplicationResume()
+        {
+			if (m_saveHandler != null)
+			{
+				m_saveHandler = new SaveHandlerThreaded();
+			}
 		}
         
 		public override void OnApplicationQuit()
         {
+			if (m_saveHandler != null)
+			{
+				m_saveHandler.OnApplicationPause();
+			}
             SaveDataImmediate();
         }
         #endregion
