@@ -91,9 +91,18 @@ namespace Goth.Tests
         }
 
         [Fact]
-        public void RestorePurchasesShowsItsResultOverSettings()
+        public void RestorePurchasesShowsItsResultOverSettingsAndARenovationLootBoxsCallbackRunsOnlyAsItCloses()
         {
             GameHost host = StoreHotelTests.BootWithDialogs();
+            // A renovation's loot box, as the hotel shows it, opened and its reward confirmed.
+            int boxClosed = 0;
+            GameHost.Service<LootBoxService>().RewardRenovationLootBox(() => boxClosed++);
+            LootBoxDialog box = StoreHotelTests.Shown<LootBoxDialog>(host);
+            GameHost.Press(box, "Chest");
+            host.Frames(30);
+            GameHost.Press(box, "ConfirmButton");
+            StoreHotelTests.Hidden(host, box);
+            Assert.Equal(1, boxClosed);
             SettingsDialog settings = OpenSettings(host);
 
             GameHost.Press(settings, "RestorePurchases");
@@ -106,6 +115,7 @@ namespace Goth.Tests
             StoreHotelTests.Hidden(host, result);
             Assert.True(host.RunUntil(() => Object.FindObjectOfType<LoadingDialog>() == null));
             Assert.True(settings.IsRevealed());
+            Assert.Equal(1, boxClosed);
             Assert.Empty(host.m_errors);
         }
 

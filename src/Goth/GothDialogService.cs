@@ -74,8 +74,7 @@ namespace Goth
         private SpecialOfferDialog m_dialogSpecialOffer = null;
 
         /// <summary>
-        /// Each dismissal runs this, and only the loot box push sets it, so a stale callback stays
-        /// until replaced.
+        /// Only the loot box dialog's dismissal runs this, and each loot box push sets it.
         /// </summary>
         private Action m_onDismiss = null;
 
@@ -152,7 +151,10 @@ namespace Goth
         protected override void OnDialogDismissed(DialogView dialogView)
         {
             // This runs before the count check, so the callback sees the dialog already removed.
-            m_onDismiss.SafeInvoke();
+            if (dialogView == m_dialogLootBox)
+            {
+                m_onDismiss.SafeInvoke();
+            }
 
             int dialogCount = GetNumberDialogsInQueue() + GetNumberDialogsInPriorityQueue();
             // The overlay hides only when no dialogs remain and none asked to hold it.
