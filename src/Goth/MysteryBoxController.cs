@@ -75,10 +75,10 @@ namespace Goth
                 return;
             }
 
+            m_numberOfHitsLeft--;
+            // A box that does not spawn on every hit spawns once, on the hit that empties it.
             if (m_mysteryBoxData.m_spawnOnHit || m_numberOfHitsLeft == 0)
             {
-                m_numberOfHitsLeft--;
-
                 var item = m_pool.GetItem();
                 item.m_gameObject.SetActive(true);
                 item.m_gameObject.transform.position = m_view.m_transform.position + k_spawnOffset;
