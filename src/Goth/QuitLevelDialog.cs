@@ -59,12 +59,12 @@ namespace Goth
 			m_analyticsService.LogParameter("UIType", "button"); //can be: button, toggle, checkbox, dragdrop, tab, long press, closeButton, joystick, doubleButton)
 			m_analyticsService.LogEvent("uiInteraction");
 
-			// Cancel raises OnQuitCancelled twice: once here and once inside TriggerDismiss.
+			// Raises OnQuitCancelled here and dismisses through the base, so it is raised once.
 			if (OnQuitCancelled != null)
 			{
 				OnQuitCancelled(this);
 			}
-			TriggerDismiss();
+			base.TriggerDismiss();
 		}
 
 	}
