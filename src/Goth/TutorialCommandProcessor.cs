@@ -702,10 +702,8 @@ namespace Goth
 
 		private void OnSceneChanged(Notification notification)
 		{
-			m_notificationService.RemoveObserver(OnSceneChanged);
-
-			// When the data is missing or the active command is null, the observer is already
-			// removed. The command then never completes and the tutorial stalls.
+			// When the data is missing or the active command is null, the command does not
+			// complete and the observer stays for a later scene change.
 			if (!notification.m_data.ContainsKey("NewScene"))
 			{
 				Debug.LogError("Failed to get new scene data");
@@ -719,10 +717,11 @@ namespace Goth
 			}
 
 			string newScene = notification.m_data["NewScene"].AsString();
-			// On a scene other than the target, the observer is already removed, so a later
-			// arrival at the target is not seen.
+			// On a scene other than the target, the observer stays, so a later arrival at the
+			// target is seen.
 			if (String.Equals(newScene, m_targetScene))
 			{
+				m_notificationService.RemoveObserver(OnSceneChanged);
 				m_targetScene = null;
 				OnCommandExecuted(m_activeCommand);
 			}
