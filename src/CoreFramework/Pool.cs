@@ -81,7 +81,8 @@ namespace CoreFramework {
                 // hold it.
                 if(m_recyclableItems.Count > 0) {
                     var recycleItem = m_recyclableItems.Dequeue();
-                    ReturnToPool(recycleItem);
+                    // Returned through the item, which reparents it to the pool container first.
+                    recycleItem.ReturnToPool();
                 } else if(m_canExpand) {
                     // Grows by 25%, rounded up. For example, capacity 8 becomes 10 and FillPool
                     // creates 2 new items. Capacity 1 becomes 2.
