@@ -116,7 +116,7 @@ namespace Goth
             {
                 // For 4, 5 and 6 a running renovation is cancelled and Ready is deferred. When
                 // NewDecorAdded arrives, this method runs again and re-checks RenovationInProgress
-                // before setting Ready.
+                // before setting Ready, which also removes the deferred observer.
                 if (m_hotelDataService.RenovationInProgress())
                 {
                     m_notificationService.PostNotification(GothNotifications.k_tutorialCancelRenovation);
@@ -124,6 +124,7 @@ namespace Goth
                 }
                 else
                 {
+                    m_notificationService.RemoveObserver(TriggerReadyToContinueTutorial4);
                     m_tutorialStates.AddOrUpdate(4, TutorialState.Ready);
                 }
             }
@@ -136,6 +137,7 @@ namespace Goth
                 }
                 else
                 {
+                    m_notificationService.RemoveObserver(TriggerReadyToContinueTutorial5);
                     m_tutorialStates.AddOrUpdate(5, TutorialState.Ready);
                 }
             }
@@ -148,6 +150,7 @@ namespace Goth
                 }
                 else
                 {
+                    m_notificationService.RemoveObserver(TriggerReadyToContinueTutorial6);
                     m_tutorialStates.AddOrUpdate(6, TutorialState.Ready);
                 }
             }
