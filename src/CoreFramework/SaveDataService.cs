@@ -64,11 +64,7 @@ namespace CoreFramework
         
 		public override void OnApplicationQuit()
         {
-			if (m_saveHandler != null)
-			{
-				m_saveHandler.OnApplicationPause();
-			}
-            SaveDataImmediate();
+            OnApplicationPause();
         }
         #endregion
 
